@@ -1,0 +1,447 @@
+using Firebase;
+using Firebase.Auth;
+using Firebase.Database;
+using Firebase.Unity.Editor;
+using LitJson;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using System.Linq;
+
+public class FirebaseDB : MonoBehaviour
+{
+    public static FirebaseDB Instance { get; private set; }
+    public string databaseURL;
+    public string databaseTestURL;
+    public bool isTest = true;
+    public string PVP_RANKING_DB;
+    public string PVP_GLOBAL_RANKING_DB;
+    public string PVP_RANKING_1;
+    public string PVP_RANKING_2;
+    public string PVP_RANKING_3;
+    public string PVP_RANKING_4;
+    public string PVP_RANKING_5;
+    public string CURRENT_PVP_RANKING;
+    public List<PvPRankUserJson> rankList = new List<PvPRankUserJson>();
+    public List<PvPRankUserJson> rankGlobalList = new List<PvPRankUserJson>();
+    private System.Random random = new System.Random();
+
+    public string PVP_PLAYER_ID = "pvp_player_id";
+    public FirebaseUser user { get; private set; }
+    [Header("Editor Authen")]
+    private DatabaseReference reference;
+    private bool isAuthenticating;
+    private bool isAuthenticated;
+    private string uid = string.Empty;
+    private int level;
+    void Awake()
+    {
+        if (Instance == null)
+            Instance = this;
+        else
+            Destroy(this);
+
+        if (isTest == true)
+        {
+            databaseURL = databaseTestURL;
+        }
+        FirebaseEditorExtensions.SetEditorDatabaseUrl(FirebaseApp.DefaultInstance, databaseURL);
+        reference = FirebaseDatabase.DefaultInstance.GetReference(PVP_RANKING_DB);
+        reference.Database.GoOffline();
+        GameObject.DontDestroyOnLoad(this);
+        if (!isTest)
+        {
+            FirebaseApp.LogLevel = LogLevel.Debug;
+        }
+    }
+    private void Start()
+    {
+        UpdateRanking(true);
+    }
+    public void UpdateRanking(bool isLogin = false)
+    {
+        if (isLogin == true)
+        {
+            level = ProfileManager.Instance.myProfile.m_pvp_level;
+        }
+        else
+        {
+            level = ProfileManager.Instance.myProfile.UpPvPLevelByPvPPoint(ProfileManager.Instance.myProfile.m_pvp_point);
+        }
+        if (level <= 3)
+        {
+            CURRENT_PVP_RANKING = PVP_RANKING_1;
+        }
+        else if (level <= 6)
+        {
+            CURRENT_PVP_RANKING = PVP_RANKING_2;
+        }
+        else if (level <= 9)
+        {
+            CURRENT_PVP_RANKING = PVP_RANKING_3;
+        }
+        else if (level <= 12)
+        {
+            CURRENT_PVP_RANKING = PVP_RANKING_4;
+        }
+        else
+        {
+            CURRENT_PVP_RANKING = PVP_RANKING_5;
+        }
+        Debug.Log("Pvp point = " + ProfileManager.Instance.myProfile.m_pvp_point);
+        Debug.Log("Current rank = " + CURRENT_PVP_RANKING);
+        Debug.Log("ID  = " + PlayerPrefs.GetString(PVP_PLAYER_ID, string.Empty));
+
+        if (!string.IsNullOrEmpty(PlayerPrefs.GetString(PVP_PLAYER_ID, string.Empty)) && ProfileManager.Instance.myProfile.m_pvp_point > 0)
+        {
+            Authenticate((bool callback) =>
+            {
+                UpdatePvpGlobaleRanking();
+            });
+        }
+        else
+        {
+            GetOrRandomUserId(ref uid);
+        }
+    }
+    public void Authenticate(UnityAction<bool> callback = null)
+    {
+        if (isTest == true)
+        {
+            callback?.Invoke(true);
+            return;
+        }
+        if (isAuthenticating)
+        {
+            Debug.Log("Authenticating...");
+            return;
+        }
+
+        if (isAuthenticated)
+        {
+            Debug.Log("Firebase is already authenticated");
+            callback?.Invoke(true);
+            return;
+        }
+
+        Debug.Log("Authenticating with " + databaseURL);
+        if (Application.platform == RuntimePlatform.WindowsEditor)
+        {
+            isAuthenticated = true;
+            callback?.Invoke(true);
+        }
+        else
+        {
+            isAuthenticating = true;
+            FirebaseAuth auth = FirebaseAuth.DefaultInstance;
+            auth.SignInAnonymouslyAsync().ContinueWith(task =>
+            {
+                isAuthenticating = false;
+                isAuthenticated = task.IsCompleted;
+                if (task.IsCanceled)
+                {
+                    callback?.Invoke(false);
+                    Debug.LogError("SignInAnonymouslyAsync was canceled.");
+                    return;
+                }
+
+                if (task.IsFaulted)
+                {
+                    callback?.Invoke(false);
+                    Debug.LogError("SignInAnonymouslyAsync encountered an error: " + task.Exception);
+                    return;
+                }
+
+                callback?.Invoke(true);
+                FirebaseUser signedInUser = task.Result;
+                Debug.LogFormat("User signed in successfully: {0} ({1})", signedInUser.DisplayName, signedInUser.UserId);
+            });
+        }
+
+    }
+    public void GetRankingData(string PvPBadge, UnityAction<List<PvPRankUserJson>> callback = null)
+    {
+        if (isAuthenticated == false)
+        {
+            Debug.Log("Firebase is not authenticate");
+            callback?.Invoke(null);
+        }
+        reference.Database.GoOnline();
+        reference.Child(PvPBadge).LimitToLast(30).GetValueAsync().ContinueWith(task =>
+        {
+            if (task.IsFaulted)
+            {
+                Debug.Log("Error: " + task.Exception);
+                callback?.Invoke(null);
+            }
+            else if (task.IsCompleted)
+            {
+                DataSnapshot snapshot = task.Result;
+                if (snapshot.Exists == true)
+                {
+                    Dictionary<string, object> dictionary = snapshot.Value as Dictionary<string, object>;
+
+                    foreach (KeyValuePair<string, object> item in dictionary)
+                    {
+                        Dictionary<string, object> player = item.Value as Dictionary<string, object>;
+                        PvPRankUserJson data = new PvPRankUserJson();
+                        foreach (KeyValuePair<string, object> item2 in player)
+                        {
+                            if (item2.Key == "Id")
+                            {
+                                data.Id = item2.Value.ToString();
+                            }
+                            if (item2.Key == "RankIcon")
+                            {
+                                data.RankIcon = item2.Value.ToString();
+                            }
+                            if (item2.Key == "RankNo")
+                            {
+                                data.RankNo = item2.Value.ToString();
+                            }
+                            if (item2.Key == "PlayerName")
+                            {
+                                data.PlayerName = item2.Value.ToString();
+                            }
+                            if (item2.Key == "WinRate")
+                            {
+                                data.WinRate = item2.Value.ToString();
+                            }
+                            if (item2.Key == "PvPPoint")
+                            {
+                                data.PvPPoint = item2.Value.ToString();
+                            }
+                        }
+                        rankList.Add(data);
+                    }
+                }
+                else
+                {
+                    callback?.Invoke(null);
+                }
+
+                callback?.Invoke(rankList);
+            }
+            reference.Database.GoOffline();
+        });
+        rankList.Clear();
+    }
+    public void GetRankingGlobalData(string PvPBadge, UnityAction<List<PvPRankUserJson>> callback = null)
+    {
+        if (isAuthenticated == false)
+        {
+            Debug.Log("Firebase is not authenticate");
+            callback?.Invoke(null);
+        }
+        reference.Database.GoOnline();
+        reference.Child(PvPBadge).LimitToLast(30).GetValueAsync().ContinueWith(task =>
+        {
+            if (task.IsFaulted)
+            {
+                Debug.Log("Error: " + task.Exception);
+                callback?.Invoke(null);
+            }
+            else if (task.IsCompleted)
+            {
+                DataSnapshot snapshot = task.Result;
+                if (snapshot.Exists == true)
+                {
+                    Dictionary<string, object> dictionary = snapshot.Value as Dictionary<string, object>;
+
+                    foreach (KeyValuePair<string, object> item in dictionary)
+                    {
+                        Dictionary<string, object> player = item.Value as Dictionary<string, object>;
+                        PvPRankUserJson data = new PvPRankUserJson();
+                        foreach (KeyValuePair<string, object> item2 in player)
+                        {
+                            if (item2.Key == "Id")
+                            {
+                                data.Id = item2.Value.ToString();
+                            }
+                            if (item2.Key == "RankIcon")
+                            {
+                                data.RankIcon = item2.Value.ToString();
+                            }
+                            if (item2.Key == "RankNo")
+                            {
+                                data.RankNo = item2.Value.ToString();
+                            }
+                            if (item2.Key == "PlayerName")
+                            {
+                                data.PlayerName = item2.Value.ToString();
+                            }
+                            if (item2.Key == "WinRate")
+                            {
+                                data.WinRate = item2.Value.ToString();
+                            }
+                            if (item2.Key == "PvPPoint")
+                            {
+                                data.PvPPoint = item2.Value.ToString();
+                            }
+                        }
+                        rankGlobalList.Add(data);
+                    }
+                }
+                else
+                {
+                    callback?.Invoke(null);
+                }
+
+                callback?.Invoke(rankGlobalList);
+            }
+            reference.Database.GoOffline();
+        });
+        rankGlobalList.Clear();
+    }
+    private void UpdatePvpGlobaleRanking()
+    {
+        GetRankingData(CURRENT_PVP_RANKING, (List<PvPRankUserJson> callback) =>
+        {
+            OnRankingLoaded(CURRENT_PVP_RANKING, callback);
+        });
+     
+        StartCoroutine(Wait());
+    }
+    IEnumerator Wait()
+    {
+        yield return new WaitForSeconds(2f);
+        GetRankingGlobalData(PVP_GLOBAL_RANKING_DB, (List<PvPRankUserJson> callback) =>
+        {
+            OnRankingLoaded(PVP_GLOBAL_RANKING_DB, callback);
+        });
+    }
+    void OnRankingLoaded(string PvPBadge, List<PvPRankUserJson> data)
+    {
+        if (data != null)
+        {
+            Sort(data);
+            int currentMyPoint = ProfileManager.Instance.myProfile.m_pvp_point;
+            PvPRankUserJson myData = new PvPRankUserJson(string.Empty,
+                    ProfileManager.Instance.myProfile.m_rank_icon_id.ToString(),
+                    "0",
+                    ProfileManager.Instance.myProfile.m_pvp_name,
+                    ProfileManager.Instance.myProfile.m_win_rate_string,
+                    ProfileManager.Instance.myProfile.m_pvp_point.ToString());
+            string myId = GetOrRandomUserId(ref myData.Id);
+            Debug.Log(myId);
+            bool exist = false;
+            for (int i = 0; i < data.Count; i++)
+            {
+                if (data[i].Id == myId)
+                {
+                    data[i] = myData;
+                    Debug.Log("Existed");
+                    exist = true;
+                    break;
+                }
+            }
+            if (exist == false)
+            {
+                Debug.Log("Not Existed");
+                // id not exist
+                if (data.Count >= 30)
+                {
+                    Debug.Log("Greater than 30");
+                    // exceed 30 tops, should replace the smallest value
+                    if (currentMyPoint > int.Parse(data[data.Count - 1].PvPPoint))
+                    {
+                        Debug.Log("replace min value");
+                        data[data.Count - 1] = myData;
+                    }
+                }
+                else
+                {
+                    Debug.Log("Less than 30, just add");
+                    // still not exceed 30 tops, just add a new id
+                    data.Add(myData);
+                }
+            }
+            Sort(data);
+            Debug.Log("Final sort");
+            Dictionary<string, object> paths = new Dictionary<string, object>();
+            for (int i = 0; i < data.Count; i++)
+            {
+                data[i].RankNo = (i + 1).ToString();
+                paths.Add(data[i].Id, data[i]);
+            }
+            Debug.Log("dic count = " + paths.Count);
+            string json = JsonMapper.ToJson(paths);
+            reference.Database.GoOnline();
+            Debug.Log("GoOnline = ");
+            reference.Child(PvPBadge).SetRawJsonValueAsync(json).ContinueWith(task =>
+            {
+                if (task.IsFaulted)
+                {
+                    Debug.Log("Update IsFaulted");
+                }
+                else if (task.IsCompleted)
+                {
+                    Debug.Log("Update IsCompleted");
+                }
+                else if (task.IsCanceled)
+                {
+                    Debug.Log("Update IsCanceled");
+                }
+                Debug.Log("Update done");
+                reference.Database.GoOffline();
+
+            });
+        }
+        else
+        {
+            PvPRankUserJson myData = new PvPRankUserJson(string.Empty,
+                    ProfileManager.Instance.myProfile.m_rank_icon_id.ToString(),
+                    "1",
+                    ProfileManager.Instance.myProfile.m_pvp_name,
+                    ProfileManager.Instance.myProfile.m_win_rate_string,
+                    ProfileManager.Instance.myProfile.m_pvp_point.ToString());
+            string myId = GetOrRandomUserId(ref myData.Id);
+            string json = JsonMapper.ToJson(myData);
+            reference.Database.GoOnline();
+            reference.Child(PvPBadge).Child(myId).SetRawJsonValueAsync(json).ContinueWith(task =>
+            {
+                reference.Database.GoOffline();
+            });
+        }
+        
+    }
+    void Sort(List<PvPRankUserJson> data)
+    {
+        for (int i = 0; i < data.Count; i++)
+        {
+            for (int j = i; j < data.Count; j++)
+            {
+                if (int.Parse(data[j].PvPPoint) > int.Parse(data[i].PvPPoint))
+                {
+                    PvPRankUserJson temp = data[i];
+                    data[i] = data[j];
+                    data[j] = temp;
+                }
+            }
+        }
+    }
+    public void SignOut()
+    {
+        FirebaseAuth.DefaultInstance.SignOut();
+    }
+    public string RandomString(int length)
+    {
+        return new string(Enumerable.Repeat("0123456789ABCDEFGHIJKLMNOPQRSTabcdefghijklmnopqrst", length)
+            .Select(s => s[random.Next(s.Length)]).ToArray());
+            
+    }
+
+    public string GetOrRandomUserId(ref string id)
+    {
+        id = PlayerPrefs.GetString(PVP_PLAYER_ID, string.Empty);
+        if (string.IsNullOrEmpty(id))
+        {
+            id = RandomString(10);
+            PlayerPrefs.SetString(PVP_PLAYER_ID, id);
+        }
+        return id;
+    }
+
+}

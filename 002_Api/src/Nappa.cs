@@ -1,0 +1,6 @@
+/// <summary>
+/// Relies only on BaseCharacter behaviour.
+/// </summary>
+public class Nappa : BaseCharacter {
+	
+}
