@@ -656,7 +656,7 @@ public class AttackBox : MonoBehaviour
             }
 
             pet.TakeHit(damage * powerMult, this, hitPos == default(Vector3) ? transform.position : hitPos);
-            pet.petOwner.TakeHit(damage * powerMult * .5f, this, hitPos, isChipped: true);
+            pet.petOwner.TakeHit(damage * powerMult * .5f, this, hitPos, isRedirected: true);
 
             pet.petOwner.PlayAnimGetHit(animIndex);
 

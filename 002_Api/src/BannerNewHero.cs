@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.Storage;
-using DragonBones;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using JsonFx.Json;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
@@ -91,7 +90,7 @@ public partial class BaseCharacter : MonoBehaviour {
 			// call must move the timer to -1 or below, or it fires again every frame.
 			currentBacktrackTime -= Time.deltaTime;
 		} else if (currentBacktrackTime > -1) {
-			Backtrack ();
+			Backtrack (false);
 		}
 
 		if (currentClipName.In(idleClipNames)){

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Firebase.Analytics;
 using System.Linq;
-using JsonFx.Json;
 
 /// <summary>
 /// "Get**" thuoc tinh chi su dung trong code, khong can phai set trong Inspector

@@ -542,7 +542,7 @@ public partial class BaseCharacter : MonoBehaviour
                             GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (4);
                         } else
                         {
-                            GameManager.instance.FlashSkillSlotHighlight (1);
+                            GameManager.instance.FlashSkillSlotHighlight (1, true);
                         }
                     }
                     string skillDataD = GetSkillDataAt (1).id;
@@ -560,7 +560,7 @@ public partial class BaseCharacter : MonoBehaviour
                             GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (1);
                         } else
                         {
-                            GameManager.instance.FlashSkillSlotHighlight (2);
+                            GameManager.instance.FlashSkillSlotHighlight (2, true);
                         }
                     }
                     string skillDataB = GetSkillDataAt (2).id;
@@ -1175,5 +1175,970 @@ public partial class BaseCharacter : MonoBehaviour
         }
     }
 		
+    #endregion
+
+    #region fields
+
+    public delegate void CharEvent ();
+
+    [Header ("References")]
+    public BaseCharacter bcEnemy;
+    public BasePet myPet;
+    public CharHud hud;
+    public BombTarget objBombTarget;
+    public Emblem objEmblem;
+    public HeroStats heroStats;
+    public Animator animator;
+    public BoxCollider2D hitBox;
+    public BoxCollider2D hitBoxStand;
+    public BoxCollider2D hitBoxKnockdown;
+    public BoxCollider2D clickBox;
+    public AttackBox abHeavyAttack;
+    public AttackBox[] attackBoxes;
+
+    [Header ("Mounts")]
+    public Transform modelContainer;
+    public Transform animChargeContainer;
+    public Transform attackSlashesTContainer;
+    public Transform beamAimRot;
+    public Transform scatterAimRot;
+    public Transform bodyParticleContainer;
+    public Transform bone_hip;
+    public Transform hardPoint_throw;
+    public Transform hardPoint_throw_T;
+    public Transform hardPoint_kame;
+    public Transform hardPoint_kame_T;
+    public Transform hardPoint_bomb;
+    public Transform hardPoint_bomb_T;
+    public Transform hardPoint_disc;
+    public Transform hardPoint_ulti;
+    public Transform mount_face;
+    public Transform mount_handLeft;
+    public Transform mount_handRight;
+    public Transform mount_bellyFront;
+    public Transform mount_headOver;
+    public GameObject objWeapon;
+    public GameObject oriMesh;
+    public GameObject transMesh;
+    public GameObject posMiniShieldFly;
+    public GameObject posMiniShieldStand;
+    public GameObject teleportProjTarget;
+
+    [Header ("Effects")]
+    public ParticleSystem effectDash;
+    public ParticleSystem effectDebuff;
+    public ParticleSystem effectFear;
+    public ParticleSystem effectFocus;
+    public ParticleSystem effectFrozen;
+    public ParticleSystem effectMiniShield;
+    public ParticleSystem effectTeleport;
+    public ParticleSystem effectTransBuff;
+    public ParticleSystem effectCarried;
+    public ParticleSystem effect_breath;
+    public ParticleSystem effect_overcharge;
+    public ParticleSystem slashT_particle;
+    public ParticleSystem trueFormHalo;
+    public ParticleSystem ultiGlow;
+    public ParticleSystem tmcTransOut;
+    public ParticleSystem tepTransPre;
+    public ParticleSystem[] effectFly;
+    public ParticleSystem[] aliveParticles;
+    public ParticleSystem[] aliveParticles_grayscale;
+    public Renderer[] meshRenderers;
+    public Renderer[] extraMeshRenderers;
+    public Renderer[] meshRenderersT;
+    public Material transMat;
+    public MatAnim[] transMatAnims;
+    public MatFade[] transMatColorFades;
+    public MatFade[] transMatFades;
+    public TweenPosition twnFly;
+    public TweenAlpha twnAlpha_Landing;
+    public TweenAlpha twnAlpha_Glasses;
+    public TweenPosition twnPos_Glasses;
+    public AudioClip acChargeUp;
+    public AudioSource asFocus;
+    public Color mainColor = Color.white;
+
+    [Header ("Settings")]
+    public HeroClass heroClass;
+    public VoiceType voiceType;
+    public bool isFemale;
+    public float voicePitch = 1;
+    public string[] idleClipNames = { "IdleStand", "IdleFly" };
+    public string[] clipNames_Attack = { "Attack" };
+    public string[] clipNames_AttackT = { "AttackT" };
+    // Clips played on the upper body while the fly pose stays on the lower layer.
+    public static string[] lowerClipNames = { "Attack", "AttackT", "Block", "GetHit", "Focus" };
+    public bool[] transSkillSlots = new bool[3];
+    public short[] spreads;
+    public int singleThrowHand = -1;
+    public bool hasClassDebuff = true;
+    public bool canBeDisruptedOnTrans;
+    public bool isDeadKnockdownImmune;
+    public bool isBeamAimFromCharge;
+    public float flyHitBoxOffset;
+    public float frozenMapHeight;
+    public float meleeReach = 1.5f;
+    public float blockTime = 0.4f;
+    public float finishDashTime = 0.15f;
+    public float knockdownRecoverTime = 1.2f;
+    public float genHPDelay = 3f;
+    public float maxGotHitMeleeComboDelay = 1f;
+    public float hookEndDist = 1.5f;
+    public float hookMoveSpeed = 15f;
+    public float onGroundSpeed = 1f;
+    public float underWaterSpeed = 0.7f;
+    public float backtrackTime = 0.5f;
+    public float backtrackRecordTime = 0.1f;
+    public int maxBacktrackTicks = 10;
+    public float kiblastShotDelay = 0.12f;
+    public Vector2 petOutsideCamOffset = Vector2.one;
+    // Base knockdown slide speed; it is also the volume of a male voice (above 1 plays at full).
+    [SerializeField] protected float _knockdownFlySpeed = 12f;
+
+    [Header ("Runtime")]
+    public bool isPlayer;
+    public bool isDead;
+    public bool canDie = true;
+    public string emblemId;
+    public int emblemLevel;
+    public int heroLevel;
+    public float powerRating;
+    public float prDiffResistBonus;
+    public float spawnX;
+
+    // Skills
+    public SkillData skillDataSmall;
+    public SkillData sonicBlastData;
+    public SkillData heavyAttackData;
+    public string sonicId;
+    public Dictionary<string, float> skillsCooldown = new Dictionary<string, float> ();
+    public Transform currentHardPoint;
+    public SkillProjectile skillMediumProjectile;
+    public SkillProjectile currentBomb;
+    public SkillProjectile current2ndBeam;
+    public SkillProjectile carrier;
+    public List<SkillProjectile> myProjectiles = new List<SkillProjectile> ();
+    public List<SkillProjectile> aliveProjectiles = new List<SkillProjectile> ();
+    public List<MediumCharge> mediumCharge = new List<MediumCharge> ();
+    Dictionary<KeyValuePair<SkillData, Transform>, MediumCharge> mediumCharges;
+    public AudioSource asChargeUp;
+    int _SelectedSkillSlot;
+    // The slot the player last asked for; Update applies it once the character is ready.
+    public static int myLastSelectedSkillSlot;
+    int tmpSelectedSkillSLot;
+    public bool isChargingMedium;
+    public bool isReleasingMedium;
+    public bool isLackOfMana;
+    public bool isAutoAim;
+    public bool isInstantMax;
+    public bool isUsingVerticalSkill;
+    public bool isBreakingFireFinishingTime;
+    public float currentMediumChargeTime = -1;
+    public float mediumChargeMaxTime;
+    public float currentFireFinishingTime = -1;
+    public float castTimeLasted = -1;
+    public int remainingKiblastShots = -1;
+    float _totalMedChargeMult;
+    Vector3 _targetFirePos;
+    Vector3 _bombTarget;
+    public Vector3 oriFirePos;
+    Quaternion oriAnimChargeRot;
+    Vector3 oriAnimChargeContainerPos;
+    GameObject aimTargetObj;
+    public string repeat_skillId;
+    public float repeat_timePerShot = 0.2f;
+    public int repeat_shotsLeft;
+    public float current_repeat_timePerShot = -1;
+
+    // Permissions (tutorial and controllers turn these off)
+    public bool canMove = true;
+    public bool canMoveX = true;
+    public bool canMoveFree = true;
+    public bool canMoveY = true;
+    public bool canMoveY0 = true;
+    public bool canMoveY1 = true;
+    public bool canMoveY2 = true;
+    public bool canSkill0 = true;
+    public bool canSkill1 = true;
+    public bool canSkill2 = true;
+    public bool canChargeSkill = true;
+    public bool canShield = true;
+    public bool canHeavy = true;
+    public bool hasMultiExcuse;
+
+    // Stats
+    public float maxHealth;
+    public float maxMana;
+    float _health;
+    float _mana;
+    public float genHPPerSec;
+    public float genMPPerSec;
+    public float currentGenHPDelay;
+    public float baseMeleeDamage;
+    public float moveSpeed = 5f;
+    public float manaPerMeleeHit;
+    public float hitStunTime;
+    public float meleeRestTime;
+    public float critRate;
+    public float critMult = 1;
+    public float shieldHealthToMana;
+    public bool canBlockHeavy;
+    public float damageDealtMult = 1;
+    public float damageTakenMult = 1;
+    public float ultiChargeAddRate = 1;
+    float _ultiCharge;
+
+    // Movement
+    int _teamId;
+    int _heightLevel;
+    bool _isFlying;
+    bool _isDashing;
+    bool _isAttackQueued;
+    public Vector3 targetDashPos;
+    public int queueHeightLevel = -1;
+    public bool isChangingHeight;
+    public bool isLandingQueued;
+    public bool alwaysFly;
+    public int forcedDashHeight = -1;
+    public float forcedDashPosX;
+    public float[] dashXOverride;
+    public float minDashRangeOverride;
+    public bool isDashClamped;
+    public float currentFinishDashTime;
+    public Vector3 driftPos;
+    public Vector3 suckPos;
+    public Vector3 posLastFrame;
+    public float distanceTraveledLastFrame;
+    public float prevFrameY;
+    Vector3 oriAnimatorPos;
+    public bool isCarried;
+    public bool hookedByEnemy;
+    public GameObject hookedToObject;
+
+    // Combat state
+    public bool isUsingMelee;
+    public bool isUsingHeavyAttack;
+    public bool isUsingMiniShield;
+    public float currentAttackRestTime;
+    public float currentStunTime;
+    public float currentBlockTime = -1;
+    public float currentCapturedDuration;
+    public int gotHitMeleeCombo;
+    public float curGotHitMeleeComboDelay = -1;
+    public bool isKnockdownFlying;
+    public bool knockdownFlyToLeft;
+    public bool knockdownQueued;
+    public float knockdownQueuedFlyMult = 1;
+    public bool isKnockdownImmune;
+    public bool isKnockbackImmnue;
+    public bool isImmortal;
+    public Vector3 knockdownOriPos;
+    public float currentKnockdownRecoverTime = -1;
+    public float currentKnockdownFlySpeed;
+    public float currentKnockdownFlySpeedAdd;
+    public float currentFallSpeed;
+    public float curAnimSpeed = 1;
+    public float animDebuffRate = 1;
+    public float curFrozenDur = -1;
+    public float curFearDur = -1;
+    Material myFrozenMat;
+    public float overchargeDur = -1;
+    public float currentBacktrackCooldown = -1;
+    public float currentBacktrackTime = -1;
+    public float currentBacktrackRecordTime = -1;
+    public List<Vector3> backtrackPos = new List<Vector3> ();
+    public int queuedForEffectFlyClear = -1;
+    bool isLateHipRotNeeded;
+    public bool isPlayingTrueFormAnim;
+
+    // Debuff
+    public JsonData debuffData;
+    public string currentDebuffType;
+    public float currentDebuffDur = -1;
+    public float currentDebuffLevel;
+
+    // Transformation
+    public bool isTransUnlocked;
+    public bool isSonicBlastUnlocked;
+    public bool isOnTrans;
+    public bool isTransForever;
+    public bool isTransMelee;
+    public bool ultiIgnoreShield;
+    public bool usedTransSkill;
+    public float currentTransDur = -1;
+    public bool isEthereal;
+    public bool isKeen;
+    public bool isKeenMelee;
+    public bool isElectrified;
+    public bool isDragonborn;
+    public bool isBiohazard;
+    public bool isRage;
+    public bool isSubZero;
+    public bool isBloodLust;
+
+    // Pet
+    public Vector3 targetPetScalee = Vector3.one;
+
+    // Visual state
+    public Material[] oriMats;
+    public float[] oriAliveParticleSize;
+
+    // Events
+    public CharEvent onDashFinish;
+    public CharEvent onGettingAttacked;
+    public CharEvent onHookEnds;
+    public CharEvent onKnockdownRecover;
+    public CharEvent onTriggerAttack;
+
+    // Match statistics
+    public int skill1totalUses;
+    public int skill2totalUses;
+    public int skill3totalUses;
+    public int skill1totalHits;
+    public int skill2totalHits;
+    public int skill3totalHits;
+    public float skill1totalDamage;
+    public float skill2totalDamage;
+    public float skill3totalDamage;
+    public int skill2totalKnockdowns;
+    public int skill3totalKnockdowns;
+    public int totalShieldKnockdowns;
+    public int totalShieldBlocks;
+    public int totalHeavyAttackHits;
+    public float totalHeavyAttackDamage;
+    public int totalMeleeHits;
+    public float totalMeleeDamage;
+    public int totalHandBlocks;
+    public int totalHeightChanges;
+    public int totalCrits;
+    public float totalCritMult;
+    public float totalManaUsed;
+    public float totalManaOwned;
+    public float totalMovedDistance;
+
+    #endregion
+
+    #region lifecycle and state
+
+    protected virtual void Awake ()
+    {
+        oriAnimatorPos = animator.transform.localPosition;
+        oriAnimChargeRot = animChargeContainer.localRotation;
+        oriAnimChargeContainerPos = animChargeContainer.localPosition;
+        targetDashPos = transform.position;
+    }
+
+    protected virtual void Start ()
+    {
+        targetDashPos = transform.position;
+        effectDash.Stop ();
+        if (twnFly != null)
+        {
+            twnFly.enabled = alwaysFly || isFlying;
+        }
+    }
+
+    public bool isKnockdown {
+        get {
+            return isKnockdownFlying || currentKnockdownRecoverTime > 0;
+        }
+    }
+
+    public bool isStunned {
+        get {
+            return currentStunTime > 0;
+        }
+    }
+
+    public bool isIdle {
+        get {
+            string clip = currentClipName;
+            return clip != null && clip.In (idleClipNames);
+        }
+    }
+
+    public bool isBlocking {
+        get {
+            return currentBlockTime > 0 || isUsingMiniShield;
+        }
+    }
+
+    public int SelectedSkillSlot {
+        get {
+            return _SelectedSkillSlot;
+        }
+        set {
+            if (isPlayer)
+            {
+                // The request is kept; while a skill is busy Update applies it later.
+                myLastSelectedSkillSlot = value;
+                if (!isReadyToChangeSkill ())
+                    return;
+                tmpSelectedSkillSLot = value;
+            }
+            _SelectedSkillSlot = value;
+            EquipSmallSkill (value);
+        }
+    }
+
+    public void ForceEquipSkillSlot (int slotIndex)
+    {
+        if (isChargingMedium || currentMediumChargeTime >= 0)
+        {
+            CancelMedium ();
+        }
+        if (isPlayer)
+        {
+            myLastSelectedSkillSlot = slotIndex;
+            tmpSelectedSkillSLot = slotIndex;
+        }
+        _SelectedSkillSlot = slotIndex;
+        EquipSmallSkill (slotIndex);
+    }
+
+    public bool isReadyToChangeSkill ()
+    {
+        return !isChargingMedium && !isReleasingMedium && remainingKiblastShots < 0 && currentFireFinishingTime <= 0;
+    }
+
+    public float ultiCharge {
+        get {
+            return _ultiCharge;
+        }
+        set {
+            _ultiCharge = Mathf.Clamp01 (value);
+            // While transformed the ultimate bar shows the remaining form time instead.
+            if (isOnTrans)
+                return;
+            if (hud != null)
+            {
+                hud.progUltimate.progress = _ultiCharge;
+                hud.effectUltiReady.gameObject.SetActive (_ultiCharge >= 1);
+            }
+            if (isPlayer)
+            {
+                GameManager.instance.charCtrl.actrlRightV2.ShowButtonUlti (_ultiCharge >= 1);
+            }
+        }
+    }
+
+    public void LoseUlti ()
+    {
+        ultiCharge = 0;
+        // The form is ended through the normal revert path in Update.
+        if (isOnTrans && !isTransForever)
+        {
+            currentTransDur = 0;
+        }
+    }
+
+    #endregion
+
+    #region animator
+
+    public void SetAnimatorTrigger (string triggerName)
+    {
+        if (animator.gameObject.activeInHierarchy)
+            animator.SetTrigger (triggerName);
+    }
+
+    public void ResetAnimatorTrigger (string triggerName)
+    {
+        if (animator.gameObject.activeInHierarchy)
+            animator.ResetTrigger (triggerName);
+    }
+
+    public void SetAnimatorBool (string paramName, bool value)
+    {
+        if (animator.gameObject.activeInHierarchy)
+            animator.SetBool (paramName, value);
+    }
+
+    public void SetAnimatorInteger (string paramName, int value)
+    {
+        if (animator.gameObject.activeInHierarchy)
+            animator.SetInteger (paramName, value);
+    }
+
+    public void PlayAnimatorState (string stateName)
+    {
+        if (animator.gameObject.activeInHierarchy)
+            animator.Play (stateName, 0, 0);
+    }
+
+    /// <summary>
+    /// A speed of zero or more becomes the base animation speed; -1 only reapplies it. The debuff
+    /// rate scales it, and a frozen character stands still.
+    /// </summary>
+    public void ApplyAnimSpeed (float speed)
+    {
+        if (speed >= 0)
+        {
+            curAnimSpeed = speed;
+        }
+        animator.speed = curFrozenDur > 0 ? 0 : curAnimSpeed * animDebuffRate;
+    }
+
+    public void ResetBlockerAnimTriggers ()
+    {
+        ResetAnimatorTrigger ("Attack");
+        ResetAnimatorTrigger ("AttackHeavy");
+        ResetAnimatorTrigger ("AttackHeavyEnd");
+        ResetAnimatorTrigger ("Block");
+        ResetAnimatorTrigger ("BlockEnd");
+        ResetAnimatorTrigger ("GetHit");
+        ResetAnimatorTrigger ("GetHitHeavy");
+        ResetAnimatorTrigger ("GetHitKnockdown");
+        ResetAnimatorTrigger ("KnockdownRecover");
+        ResetAnimatorTrigger ("KnockdownFlyEnd");
+        ResetAnimatorTrigger ("Focus");
+        ResetAnimatorTrigger ("FocusEnd");
+        ResetAnimatorTrigger ("FireSkillPre");
+        ResetAnimatorTrigger ("FireSkill");
+        ResetAnimatorTrigger ("FireSkillDone");
+        ResetAnimatorTrigger ("CancelCharging");
+        ResetAnimatorTrigger ("dashFinish");
+        SetAnimatorBool ("isKnockdown", false);
+    }
+
+    public void onIdle ()
+    {
+        // Back in an idle clip, the melee swing is over and the pet may face the enemy again.
+        isUsingMelee = false;
+        if (myPet != null && !isChargingMedium && !isReleasingMedium)
+        {
+            myPet.faceEnemyBlocked = false;
+        }
+    }
+
+    public void ClearEffectFly ()
+    {
+        if (effectFly == null)
+            return;
+        for (int i = 0; i < effectFly.Length; i++)
+        {
+            effectFly [i].Stop (true);
+            effectFly [i].Clear (true);
+        }
+    }
+
+    public void InitAttackSlashesT ()
+    {
+        // The slashes live beside the character so they stay where the swing happened;
+        // AlignAttackSlashTContainer moves them at each attack.
+        attackSlashesTContainer.SetParent (transform.parent);
+        AlignAttackSlashTContainer ();
+    }
+
+    void refreshTransPreMats ()
+    {
+        Renderer r = tepTransPre.GetComponent<Renderer> ();
+        if (r != null && meshRenderers.Length > 0)
+        {
+            r.sharedMaterials = meshRenderers [0].sharedMaterials;
+        }
+    }
+
+    public void ResetModelRotation ()
+    {
+        modelContainer.localRotation = Quaternion.identity;
+    }
+
+    public void WeaponReturn ()
+    {
+        objWeapon.SetActive (true);
+    }
+
+    #endregion
+
+    #region movement
+
+    public void SetFacingDirection (bool faceLeft)
+    {
+        // A positive x scale faces left.
+        Vector3 s = transform.localScale;
+        s.x = Mathf.Abs (s.x) * (faceLeft ? 1 : -1);
+        transform.localScale = s;
+    }
+
+    public void FaceEnemy ()
+    {
+        if (bcEnemy.transform.position.x != transform.position.x)
+        {
+            SetFacingDirection (bcEnemy.transform.position.x < transform.position.x);
+        }
+    }
+
+    /// <summary>
+    /// Dashes to a point. playAnim plays the forward/backward dash; applyLimits applies the
+    /// tutorial x range (dashXOverride). With isDashClamped the dash stops before the enemy on the
+    /// same lane instead of passing it.
+    /// </summary>
+    public void DashTo (Vector3 pos, bool playAnim = true, bool applyLimits = true)
+    {
+        if (!canMove || isKnockdown || isCarried || hookedByEnemy)
+            return;
+        if (applyLimits && dashXOverride != null && dashXOverride.Length > 1)
+        {
+            pos.x = Mathf.Clamp (pos.x, dashXOverride [0], dashXOverride [1]);
+        }
+        if (isDashClamped && !bcEnemy.isDead && bcEnemy.heightLevel == heightLevel)
+        {
+            float gap = hitBox.size.x / 2 + bcEnemy.hitBox.size.x / 2 + ConfigManager.minCharGap;
+            if (transform.position.x < bcEnemy.transform.position.x)
+            {
+                pos.x = Mathf.Min (pos.x, bcEnemy.transform.position.x - gap);
+            } else
+            {
+                pos.x = Mathf.Max (pos.x, bcEnemy.transform.position.x + gap);
+            }
+        }
+        pos.x = Mathf.Clamp (pos.x, -GameManager.mapWidth / 2f, GameManager.mapWidth / 2f);
+        targetDashPos = pos;
+        isDashing = true;
+        if (playAnim && pos.x != transform.position.x)
+        {
+            // Forward is toward the enemy.
+            if ((pos.x - transform.position.x) * (bcEnemy.transform.position.x - transform.position.x) > 0)
+            {
+                PlayAnimDashForward ();
+            } else
+            {
+                PlayAnimDashBackward ();
+            }
+            effectDash.Play ();
+        }
+    }
+
+    /// <summary>
+    /// Queues a forced move; Update carries it out on the next idle frame, height first, then x.
+    /// </summary>
+    public void ForceDashTo (float posX, int height)
+    {
+        forcedDashPosX = posX;
+        forcedDashHeight = height;
+    }
+
+    /// <summary>
+    /// A plain move with no dash animation, as pets use; a height level of 0 or more is taken at
+    /// once.
+    /// </summary>
+    public void MoveTo (Vector3 pos, int hLevel = -1)
+    {
+        targetDashPos = pos;
+        if (hLevel >= 0)
+        {
+            heightLevel = hLevel;
+        }
+    }
+
+    /// <summary>
+    /// True when moving along dir on x would run into the enemy's body on the same lane.
+    /// </summary>
+    public bool isObstructedOn (Vector3 dir)
+    {
+        if (dir.x == 0 || bcEnemy.isDead || bcEnemy.isKnockdown || isEthereal || bcEnemy.isEthereal || isCarried)
+            return false;
+        if (bcEnemy.heightLevel != heightLevel || isChangingHeight || bcEnemy.isChangingHeight)
+            return false;
+        float gap = bcEnemy.transform.position.x - transform.position.x;
+        if (gap * dir.x <= 0)
+            return false;
+        return Mathf.Abs (gap) <= hitBox.size.x / 2 + bcEnemy.hitBox.size.x / 2 + ConfigManager.minCharGap;
+    }
+
+    public Vector3 GetTeleportPos (Vector3 projPos, Vector3 launchPos, SkillData skd)
+    {
+        // The body goes where the projectile is, less the offset of the hard point it left from.
+        Transform hp = GetHardPoint (skd);
+        if (hp == null)
+        {
+            hp = currentHardPoint;
+        }
+        Vector3 pos = projPos - (hp.position - transform.position);
+        pos.x = Mathf.Clamp (pos.x, -GameManager.mapWidth / 2f, GameManager.mapWidth / 2f);
+        // A carried body follows freely; a plain teleport lands on the nearest lane.
+        pos.y = skd.carryOwner ? Mathf.Max (pos.y, GameManager.height0) : ConfigManager.GetClosestHeight (pos.y);
+        pos.z = launchPos.z;
+        return pos;
+    }
+
+    public void SetIdle ()
+    {
+        isUsingMelee = false;
+        isAttackQueued = false;
+        ResetBlockerAnimTriggers ();
+        if (!isKnockdown)
+        {
+            PlayAnimatorState (idleClipNames [0]);
+        }
+    }
+
+    /// <summary>
+    /// Stops charging, volleys, heavy attack and movement. keepBlocking leaves a block or mini
+    /// shield running.
+    /// </summary>
+    public void StopAllActions (bool keepBlocking = false)
+    {
+        CancelAllCharging ();
+        StopRepeatSkill ();
+        StopAllMovements ();
+        isUsingMelee = false;
+        if (!keepBlocking)
+        {
+            if (currentBlockTime > 0)
+            {
+                currentBlockTime = 0;
+            }
+            if (isUsingMiniShield)
+            {
+                StopUsingMiniShield ();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Control is blocked by hard states; unless asked for a defensive action, also by a release,
+    /// a block, a mini shield or a heavy attack in progress.
+    /// </summary>
+    public bool isControlBlocked (bool isDefensive = false)
+    {
+        if (isDead || isKnockdown || isCarried || hookedByEnemy || curFrozenDur > 0 || currentCapturedDuration > 0 || isPlayingTrueFormAnim || GameManager.instance.isUsingUlti)
+            return true;
+        if (isDefensive)
+            return false;
+        return isReleasingMedium || currentFireFinishingTime > 0 || isBlocking || isUsingHeavyAttack;
+    }
+
+    #endregion
+
+    #region skills helpers
+
+    public bool CheckSkillCoolingDown (string skillId, bool showWarning = false)
+    {
+        bool cooling = skillsCooldown.ContainsKey (skillId) && skillsCooldown [skillId] > 0;
+        if (cooling && showWarning && isPlayer)
+        {
+            GameManager.instance.ShowMessageEffectAt (transform.position + Vector3.up, "COOLDOWN");
+        }
+        return cooling;
+    }
+
+    public void UseHeavyAttack (bool isForced = false)
+    {
+        if (!isForced)
+        {
+            if (!canHeavy || isKnockdown || isStunned || isUsingHeavyAttack || remainingKiblastShots > 0 || isControlBlocked () || CheckSkillCoolingDown (heavyAttackData.id, true))
+                return;
+        }
+        StopAllActions ();
+        skillsCooldown [heavyAttackData.id] = heavyAttackData.cooldown;
+        isUsingHeavyAttack = true;
+        ResetAnimatorTrigger ("AttackHeavyEnd");
+        SetAnimatorTrigger ("AttackHeavy");
+        abHeavyAttack.gameObject.SetActive (true);
+        // The charge runs along the own lane to the melee spot beside the enemy; the dash end stops it.
+        Vector3 pos = GetMeleeApproachPos ();
+        pos.y = transform.position.y;
+        FaceEnemy ();
+        DashTo (pos, false, false);
+    }
+
+    public void StopUsingMiniShield ()
+    {
+        isUsingMiniShield = false;
+        effectFocus.Stop (true);
+        asFocus.Stop ();
+        ResetAnimatorTrigger ("Focus");
+        SetAnimatorTrigger ("FocusEnd");
+    }
+
+    public void CancelMedium ()
+    {
+        isChargingMedium = false;
+        currentMediumChargeTime = -1;
+        totalMedChargeMult = 0;
+        foreach (MediumCharge mc in mediumCharge)
+        {
+            mc.effectMain.Stop (true);
+            mc.effectMain.Clear (true);
+        }
+        ResetAnimatorTrigger ("UseKame");
+        ResetAnimatorTrigger ("UseThrow");
+        ResetAnimatorTrigger ("UseBomb");
+        ResetAnimatorTrigger ("UseDisc");
+        ResetAnimatorTrigger ("FireSkillPre");
+        SetAnimatorTrigger ("CancelCharging");
+        if (asChargeUp != null)
+        {
+            asChargeUp.Stop ();
+        }
+        if (skillMediumProjectile != null)
+        {
+            skillMediumProjectile.gameObject.SetActive (false);
+            skillMediumProjectile = null;
+        }
+        if (objBombTarget != null && objBombTarget.isTracking)
+        {
+            objBombTarget.Hide ();
+        }
+        if (isPlayer)
+        {
+            GameManager.instance.targetLock.HideLaserPoint ();
+        }
+        targetPetScalee = Vector3.one;
+        if (myPet != null)
+        {
+            myPet.faceEnemyBlocked = false;
+        }
+    }
+
+    /// <summary>
+    /// Fires the charged skill. autoAim aims it at the enemy's body instead of the tracked point.
+    /// </summary>
+    public void ReleaseMedium (bool autoAim = false)
+    {
+        if (!isChargingMedium || isReleasingMedium)
+            return;
+        isChargingMedium = false;
+        isAutoAim = autoAim;
+        if (autoAim)
+        {
+            targetFirePos = bcEnemy.transform.position + (Vector3)bcEnemy.hitBox.offset;
+            TrackMedium ();
+        }
+        if (asChargeUp != null)
+        {
+            asChargeUp.Stop ();
+        }
+        if (isPlayer)
+        {
+            GameManager.instance.targetLock.HideLaserPoint ();
+        }
+        StartCoroutine (_ReleaseMedium ());
+    }
+
+    /// <summary>
+    /// Cast time, then the shot (a volley of one shot per spread entry for throws), then the
+    /// finishing time that Update counts down. Clearing isReleasingMedium (a hit) stops it.
+    /// </summary>
+    public IEnumerator _ReleaseMedium ()
+    {
+        isReleasingMedium = true;
+        SkillData skd = skillDataSmall;
+        float mult = totalMedChargeMult;
+        skillsCooldown [skd.id] = skd.cooldown;
+        SetAnimatorTrigger ("FireSkillPre");
+        if (skd.castTime > 0)
+        {
+            castTimeLasted = 0;
+            yield return new WaitForSeconds (skd.castTime);
+            castTimeLasted = -1;
+            if (!isReleasingMedium)
+                yield break;
+        }
+        SetAnimatorTrigger ("FireSkill");
+        int shots = skd.type == "throw" && spreads != null && spreads.Length > 0 ? spreads.Length : 1;
+        remainingKiblastShots = shots - 1;
+        while (remainingKiblastShots >= 0)
+        {
+            remainingKiblastShots--;
+            UseSkillMedium (mult, skd);
+            if (remainingKiblastShots >= 0)
+            {
+                yield return new WaitForSeconds (kiblastShotDelay);
+                if (!isReleasingMedium)
+                    yield break;
+            }
+        }
+        currentMediumChargeTime = -1;
+        totalMedChargeMult = 0;
+        currentFireFinishingTime = skd.fireFinishingTime;
+        isReleasingMedium = false;
+    }
+
+    public void FireRepeatSkill ()
+    {
+        SkillProjectile sp = CreateSkillMediumProjectile (repeat_skillId);
+        Transform hp = GetHardPoint (sp.skillData);
+        sp.transform.position = (hp != null ? hp : currentHardPoint).position;
+        sp.moveSpeed = sp.skillData.moveSpeed;
+        sp.Launch ((bcEnemy.transform.position + (Vector3)bcEnemy.hitBox.offset - sp.transform.position).normalized);
+        repeat_shotsLeft--;
+        if (repeat_shotsLeft > 0)
+        {
+            current_repeat_timePerShot = repeat_timePerShot;
+        } else
+        {
+            StopRepeatSkill ();
+        }
+    }
+
+    public void StopRepeatSkill ()
+    {
+        repeat_skillId = null;
+        repeat_shotsLeft = 0;
+        current_repeat_timePerShot = -1;
+    }
+
+    public void onStopBeamFollow ()
+    {
+        if (current2ndBeam != null)
+        {
+            current2ndBeam.forceStopBeamFollow = true;
+        }
+    }
+
+    /// <summary>
+    /// Applies a debuff from CONFIG_SKILLS["debuff"][type]: "duration" (seconds, scaled by the
+    /// DebuffDurRate stat), optional "animSpeedRate", and the flags "fear" and "frozen". A
+    /// running debuff of the same type keeps the higher level.
+    /// </summary>
+    public void SetDebuff (int level, string type, AttackBox source)
+    {
+        if (isDead)
+            return;
+        JsonData data = ConfigManager.CONFIG_SKILLS ["debuff"] [type];
+        if (currentDebuffDur > 0 && currentDebuffType == type && currentDebuffLevel > level)
+        {
+            level = (int)currentDebuffLevel;
+        }
+        debuffData = data;
+        currentDebuffType = type;
+        currentDebuffLevel = level;
+        currentDebuffDur = data ["duration"].ToFloat () * heroStats.finalStats [HeroStatId.DebuffDurRate];
+        animDebuffRate = data.ContainsKey ("animSpeedRate") ? data ["animSpeedRate"].ToFloat () : 1;
+        ApplyAnimSpeed (-1);
+        if (effectDebuff != null)
+        {
+            effectDebuff.Play (true);
+        }
+        if (hud != null)
+        {
+            hud.txtDebuff.text = type.ToUpper ();
+            hud.progDebuff.fill.color = GameManager.instance.colorDebuffBar;
+            hud.twnAlpha_debuff.PlayForward ();
+        }
+        if (data.ContainsKey ("fear") && data ["fear"].ToBool ())
+        {
+            curFearDur = currentDebuffDur;
+            GameManager.instance.ShowFearEffectAt (transform.position + Vector3.up * 0.5f);
+            if (effectFear != null)
+            {
+                effectFear.Play (true);
+            }
+            if (hud != null)
+            {
+                hud.progDebuff.fill.color = GameManager.instance.colorFearBar;
+            }
+        }
+        if (data.ContainsKey ("frozen") && data ["frozen"].ToBool ())
+        {
+            curFrozenDur = currentDebuffDur;
+            SetFrozen ();
+        }
+    }
+
     #endregion
 }

@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
-using AudioGlobal;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
-using MelnoRel;
 using EvneLin;
 using UnityEngine.EventSystems;
 using System.Linq;
@@ -1358,6 +1356,11 @@ public class ConfigManager : MonoBehaviour
         }
         data["listData"] = listData;
         return data;
+    }
+
+    public static bool IsShowingSurvivalMap()
+    {
+        return FormFight.isSurvival;
     }
 
     public static void LeaveCurrentPlanet()

@@ -137,7 +137,7 @@ public class CubeComponentSpin : CardHero
         {
             this.classHero.gameObject.SetActive(true);
             // Character class icons are loaded by the numeric "type" in the character config.
-            this.classHero.sprite = Resources.Load<Sprite>("Prefabs/GUI2/HeroClass/" + CSharp.ExtensionMethods.ToInt(ConfigManager.CONFIG_CHARACTERS[FormCubeSpin.cubeComponentInfoList[indexReward].key]["type"]));
+            this.classHero.sprite = Resources.Load<Sprite>("Prefabs/GUI2/HeroClass/" + ExtensionMethods.ToInt(ConfigManager.CONFIG_CHARACTERS[FormCubeSpin.cubeComponentInfoList[indexReward].key]["type"]));
         }
         else
         {

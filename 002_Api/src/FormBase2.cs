@@ -87,7 +87,7 @@ public class FormBase2 : BaseGameObject
     public GameObject[] tabObject;
     public bool escapeKeyBack;
 
-    public virtual void ChangeForm(FormBase2 formNext, int tabOpening)
+    public virtual void ChangeForm(FormBase2 formNext, int tabOpening = 0)
     {
         if (formNext.gameObject != null)
         {

@@ -1,13 +1,12 @@
 using UnityEngine;
-using JsonFx.Json;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using LitJson;
-using EvneLin.Data.Vo;
 
 public class FormFight : FormBase2
 {
 	public GameObject[] locks;
+	public static bool isSurvival;
 
 	#region instance
 	private static FormFight _instance;

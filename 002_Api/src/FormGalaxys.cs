@@ -532,7 +532,7 @@ public class FormGalaxys : FormBase2
 		FormLanding.sttStar = idStarSelect;
 		FormLanding.sttPlanet = idPlanetSelect;
 
-		ChangeForm(FormLanding.instance, Direction.LEFT);
+		ChangeForm(FormLanding.instance);
 	}
 	public void OpenPopUpChangePlanet()
 	{

@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using DG.Tweening;
 using Firebase.Auth;
 using EvneLin;
 using UnityEngine;

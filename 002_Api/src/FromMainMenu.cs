@@ -1,5 +1,4 @@
 using System;
-using DG.Tweening;
 using LitJson;
 using EvneLin;
 using UnityEngine;
@@ -57,7 +56,7 @@ public class FromMainMenu : FormBase2 {
 
 		PlayAnimIntro();
 
-        if (TutorialManagerGUI.instance.listeningTutAction != TutorialController.TutorialAction.None) {
+        if (TutorialManagerGUI.instance.listeningTutAction != TutorialActionGUI.None) {
             return;
         }
 
@@ -238,7 +237,7 @@ public class FromMainMenu : FormBase2 {
     bool isQueuedVideoReward;
 
     void OnFinishVideoReward(AdsCallback ac) {
-        if (ac != null && ac.result == AdsCallback.VideoResult.Finished) {
+        if (ac != null && ac.result == AdsCallback.RESULT.SUCCESS) {
             bool realVideoReward = ConfigManager.ClaimVideoReward(VideoReward.Random);
 
             if (realVideoReward) {

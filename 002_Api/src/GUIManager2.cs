@@ -3,7 +3,6 @@ using LitJson;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using EvneLin;

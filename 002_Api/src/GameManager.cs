@@ -366,7 +366,7 @@ public class GameManager : BaseGameObject
             SceneManager.LoadScene(0);
             return;
         }
-        SceneLoadingBar.Show();
+        SceneLoadingBar.Show(true);
         cgAllHud.alpha = 0;
         cgAllHud.blocksRaycasts = false;
         isReadyToWarmUp = false;
@@ -697,7 +697,7 @@ public class GameManager : BaseGameObject
     private IEnumerator _StartGame()
     {
         Debug.Log("START GAME ----------------------------------------------------------------------");
-        SceneLoadingBar.Show();
+        SceneLoadingBar.Show(true);
         canTimeout = true;
         isGameStarted = false;
         isGameEnded = false;

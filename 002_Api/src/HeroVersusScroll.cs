@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CSharp;
 
 public class HeroVersusScroll : CardHero
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using CSharp;
 
 /// <summary>
 /// Data and view references for one consumable inside a ListItemChild.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
-using CSharp;
 
 /// <summary>
 /// Achievement row; progress is a percentage where 100 or more counts as unlocked.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
-using CSharp;
 /// <summary>
 /// Daily quest row; it matches the achievement row apart from the data store it writes and the
 /// claim follow-up.

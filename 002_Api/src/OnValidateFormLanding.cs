@@ -3,7 +3,6 @@ using EvneLin;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
-using SmartLocalization;
 
 /// <summary>
 /// Editor helper. Setting isOpen rebuilds ids and lines for the map named by nameTarget, optionally

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// Base for stacked pop-ups. Opening pushes onto the GUI manager's pop-up stack and hides the

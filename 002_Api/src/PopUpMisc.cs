@@ -40,7 +40,7 @@ public class PopUpMisc : MonoBehaviour {
         Answer = null;
     }
 
-    public void ShowPopUp(string title, string desc, Action<bool> callback) {
+    public void ShowPopUp(string title, string desc, Action<bool> callback = null) {
         // A null or empty title blanks the title text.
         if (!string.IsNullOrEmpty(title)) {
             txtTitle.text = title;

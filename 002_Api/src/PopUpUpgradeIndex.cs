@@ -1,5 +1,3 @@
-using DragonBones;
-using LoLSDK;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LoLSDK;
 
 /// <summary>
 /// Holds the player profile through a static Instance that this code never assigns.

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
 using System.Collections.Generic;
-using DorveRo;
 using LitJson;
 
 /// <summary>
@@ -104,6 +103,20 @@ public class Purchaser : MonoBehaviour, IStoreListener
 	private bool IsInitialized()
 	{
 		return m_StoreController != null && m_StoreExtensionProvider != null;
+	}
+
+	public void BuyProductID(string productId)
+	{
+		// The store answers through ProcessPurchase or OnPurchaseFailed.
+		if (IsInitialized()) {
+			Product product = m_StoreController.products.WithID(productId);
+			if (product != null && product.availableToPurchase) {
+				m_StoreController.InitiatePurchase(product);
+				return;
+			}
+		}
+		Debug.Log("BuyProductID FAIL: " + productId + " is not available.");
+		PopUpWarning.instance.Show("PURCHASE FAILED", "This item is not available.");
 	}
 
 	public void RestorePurchases()

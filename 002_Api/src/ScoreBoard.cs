@@ -272,7 +272,7 @@ public class ScoreBoard : MonoBehaviour {
 	/// returns.
 	/// </summary>
 	public void OnFinishVideoReward(AdsCallback ac) {
-		if(ac != null && ac.result == AdsCallbackResult.Complete){			
+		if(ac != null && ac.result == AdsCallback.RESULT.SUCCESS){			
 			// Queue double reward
 			isQueuedVideoReward = true;
 		}

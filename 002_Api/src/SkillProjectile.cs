@@ -638,7 +638,7 @@ public class SkillProjectile : AttackBox {
 	}
 
 	public override void ShowHitEffect(BaseCharacter bc, Vector3 hitPos = new Vector3(), bool isCrit = false, float flyMult = 1, BasePet bp = null) {
-		base.ShowHitEffect(bc, hitPos, isCrit);
+		base.ShowHitEffect(bc, hitPos, isCrit, flyMult, bp);
 		if (skillData != null && skillData.type == "bomb" && owner.objBombTarget != null) {
 			owner.objBombTarget.Hide();
 		}

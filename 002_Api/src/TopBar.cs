@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using EvneLin;
 using UnityEngine.SceneManagement;
-using SmartLocalization;
 
 /// <summary>
 /// Top bar shown across forms. It displays gold, diamond and rep from the save data and drives back

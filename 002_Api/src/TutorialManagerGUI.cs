@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System.Linq;
 using System;
-using TMPro;
 
 /// <summary>
 /// Singleton overlay that runs GUI tutorials from the tutorial config: it shows one dialog at a

@@ -1,0 +1,21 @@
+public enum Achievement
+{
+	achievementTutorialFinish,
+	achievementEmblemsCollector,
+	achievementStarBoss,
+	achievementLevelUp,
+	achievementLevelUpExpert,
+	achievementUpgradeHeroEntry,
+	achievementUpgradeHeroAdvanced,
+	achievementUpgradeHeroExpert,
+	achievementSurvival,
+	achievementPlayVersus,
+	achievementWinVersus,
+	achievementCommander,
+	achievementRelativeTeam,
+	achievementClassCollectAll,
+	achievementClassCollect,
+	achievementDefeatHero,
+	achievementGoldMiner,
+	achievementNobodyLikesAds
+}

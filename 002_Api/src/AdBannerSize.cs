@@ -1,0 +1,8 @@
+public enum AdBannerSize
+{
+	Banner,
+	MediumRectangle,
+	IABBanner,
+	Leaderboard,
+	SmartBanner
+}

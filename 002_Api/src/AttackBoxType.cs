@@ -1,0 +1,10 @@
+public enum AttackBoxType
+{
+	Throw,
+	Kame,
+	Disc,
+	Bomb,
+	Shield,
+	Break,
+	Ulti
+}

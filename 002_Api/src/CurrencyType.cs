@@ -1,0 +1,9 @@
+public enum CurrencyType
+{
+	gold,
+	diamond,
+	rep,
+	money,
+	frag_destiny,
+	glory
+}

@@ -1,0 +1,12 @@
+public enum EventCategory
+{
+	TutorialFinishedGUI,
+	AdmobInterRequestSuccess,
+	AdmobInterRequestFailed,
+	AdmobInterOpen,
+	AdmobInterClosed,
+	AdmobVideoLoaded,
+	AdmobVideoOpen,
+	AdmobVideoSuccess,
+	AdmobVideoSkipped
+}

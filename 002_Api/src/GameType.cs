@@ -1,0 +1,8 @@
+public enum GameType
+{
+	None,
+	Training,
+	Story,
+	Galaxy,
+	Versus
+}

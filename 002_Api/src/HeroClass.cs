@@ -1,0 +1,9 @@
+public enum HeroClass
+{
+	FIRE,
+	DARK,
+	TOXIC,
+	ICE,
+	BLOOD,
+	ELECTRIC
+}

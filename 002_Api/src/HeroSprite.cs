@@ -1,0 +1,8 @@
+public enum HeroSprite
+{
+	Portrait,
+	BigPortrait,
+	ColumnPortrait,
+	CubePortrait,
+	CubeTopPrizePortrait
+}

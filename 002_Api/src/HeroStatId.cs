@@ -1,0 +1,20 @@
+public enum HeroStatId
+{
+	Health,
+	Mana,
+	Armor,
+	Resist,
+	Melee,
+	Spell,
+	CritRate,
+	CritMult,
+	Crit,
+	Accu,
+	BaseMeleeDamage,
+	GenHPPerSec,
+	GenMPPerSec,
+	MoveSpeed,
+	UltiChargeRate,
+	DebuffDurRate,
+	ExpRate
+}

@@ -1,0 +1,6 @@
+public enum NodeItem
+{
+	NONE,
+	gold,
+	rp
+}

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+/// <summary>
+/// A stack of reusable objects; new ones are made when the stack is empty. The callbacks run on
+/// each Get and Release.
+/// </summary>
+internal class ObjectPool<T> where T : new()
+{
+	private readonly Stack<T> m_Stack = new Stack<T>();
+	private readonly UnityAction<T> m_ActionOnGet;
+	private readonly UnityAction<T> m_ActionOnRelease;
+
+	public ObjectPool(UnityAction<T> actionOnGet, UnityAction<T> actionOnRelease)
+	{
+		m_ActionOnGet = actionOnGet;
+		m_ActionOnRelease = actionOnRelease;
+	}
+
+	public T Get()
+	{
+		T element = m_Stack.Count == 0 ? new T() : m_Stack.Pop();
+		if (m_ActionOnGet != null) {
+			m_ActionOnGet(element);
+		}
+		return element;
+	}
+
+	public void Release(T element)
+	{
+		if (m_Stack.Count > 0 && ReferenceEquals(m_Stack.Peek(), element)) {
+			UnityEngine.Debug.LogError("Internal error. Trying to destroy object that is already released to pool.");
+		}
+		if (m_ActionOnRelease != null) {
+			m_ActionOnRelease(element);
+		}
+		m_Stack.Push(element);
+	}
+}

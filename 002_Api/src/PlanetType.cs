@@ -1,0 +1,7 @@
+public enum PlanetType
+{
+	FIRE,
+	DARK,
+	TOXIC,
+	BLOOD
+}

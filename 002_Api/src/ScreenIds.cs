@@ -1,0 +1,5 @@
+public enum ScreenIds
+{
+	Upgrade,
+	Emblem
+}

@@ -1,0 +1,14 @@
+public enum StoreCategory
+{
+	promo,
+	potions,
+	boosters,
+	elixirs,
+	cubes,
+	emblems,
+	scrolls,
+	chests,
+	misc,
+	gold,
+	diamond
+}

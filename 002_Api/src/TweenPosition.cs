@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Moves its transform (localPosition) from one point to another.
+/// </summary>
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+
+	public Vector3 value
+	{
+		get { return transform.localPosition; }
+		set { transform.localPosition = value; }
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = from * (1f - factor) + to * factor;
+	}
+}

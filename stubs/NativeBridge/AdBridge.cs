@@ -1,0 +1,53 @@
+// Stand-in for the native ad/pay SDK bridge (not the real one): there is no ad network, so no ad shows and no video completes.
+using System;
+using UnityEngine;
+
+public class Adunion4Unity
+{
+	static Adunion4Unity s_Instance;
+
+	protected Adunion4Unity() { }
+
+	public static Adunion4Unity Instance { get { return s_Instance ?? (s_Instance = new Evledex4Unity()); } }
+
+	public void CloseBanner()
+	{
+		Debug.Log("Ad bridge: no ad network, no banner to close");
+	}
+
+	// A video's end would reach AdVedioCallBack's callback; with no network none plays, so the callback is not called.
+	public void ShowVideoAd(string adPosition)
+	{
+		Debug.Log("Ad bridge: no ad network, video ad at position " + adPosition + " not shown");
+	}
+
+	public void DoScreenAd(string adPosition)
+	{
+		Debug.Log("Ad bridge: no ad network, screen ad at position " + adPosition + " not shown");
+	}
+}
+
+// The same SDK facade under its other name (AdPayCallback calls it so); one object serves both names.
+public sealed class Evledex4Unity : Adunion4Unity
+{
+}
+
+public class AdVedioCallBack
+{
+	static AdVedioCallBack s_Instance;
+
+	Action m_Callback;
+
+	public static AdVedioCallBack Instance { get { return s_Instance ?? (s_Instance = new AdVedioCallBack()); } }
+
+	// Kept for the end of the next video, which never comes without an ad network.
+	public void SetCallback(Action callback)
+	{
+		m_Callback = callback;
+	}
+
+	public void DoDelay(string adPosition)
+	{
+		Debug.Log("Ad bridge: no ad network, delayed ad at position " + adPosition + " not shown");
+	}
+}

@@ -1,0 +1,32 @@
+// Stand-in for UnityEngine's Canvas and CanvasGroup (not the real ones): they hold their settings; nothing is drawn.
+namespace UnityEngine
+{
+	public class Canvas : Behaviour
+	{
+	}
+
+	public class CanvasGroup : Behaviour
+	{
+		[SerializeField] float m_Alpha = 1f;
+		[SerializeField] bool m_Interactable = true;
+		[SerializeField] bool m_BlocksRaycasts = true;
+
+		public float alpha
+		{
+			get { return m_Alpha; }
+			set { m_Alpha = Mathf.Clamp01(value); }
+		}
+
+		public bool interactable
+		{
+			get { return m_Interactable; }
+			set { m_Interactable = value; }
+		}
+
+		public bool blocksRaycasts
+		{
+			get { return m_BlocksRaycasts; }
+			set { m_BlocksRaycasts = value; }
+		}
+	}
+}

@@ -1,0 +1,184 @@
+// Stand-in for the Unity engine's Animator (not the real engine): parameters kept in dictionaries, layer weights, and the current state of layer 0 with its time; no transitions.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	/// A clip of the controller; in this stand-in each state of layer 0 is named after its clip.
+	public class AnimationClip : Object
+	{
+		public float length = 1f;
+		public bool isLooping;
+	}
+
+	/// The controller's clips name its states; the first one is the entry (default) state.
+	public class RuntimeAnimatorController : Object
+	{
+		public AnimationClip[] animationClips = new AnimationClip[0];
+	}
+
+	public struct AnimatorClipInfo
+	{
+		public AnimationClip clip { get; internal set; }
+		public float weight { get; internal set; }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal string name;
+
+		public int shortNameHash { get { return Animator.StringToHash(name ?? ""); } }
+		public float normalizedTime { get; internal set; }
+		public float length { get; internal set; }
+
+		public bool IsName(string name)
+		{
+			return this.name != null && (name == this.name || name == "Base Layer." + this.name);
+		}
+	}
+
+	public class Animator : Behaviour
+	{
+		public RuntimeAnimatorController runtimeAnimatorController;
+		public float speed = 1f;
+
+		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+
+		[System.NonSerialized] AnimationClip state;
+		[System.NonSerialized] float stateStartTime;
+		[System.NonSerialized] bool started;
+
+		public void SetTrigger(string name) { bools[name] = true; }
+		public void ResetTrigger(string name) { bools[name] = false; }
+		public void SetBool(string name, bool value) { bools[name] = value; }
+		public void SetInteger(string name, int value) { ints[name] = value; }
+		public void SetFloat(string name, float value) { floats[name] = value; }
+
+		public bool GetBool(string name)
+		{
+			bool v;
+			return bools.TryGetValue(name, out v) && v;
+		}
+
+		public int GetInteger(string name)
+		{
+			int v;
+			return ints.TryGetValue(name, out v) ? v : 0;
+		}
+
+		public float GetFloat(string name)
+		{
+			float v;
+			return floats.TryGetValue(name, out v) ? v : 0f;
+		}
+
+		public void SetLayerWeight(int layerIndex, float weight)
+		{
+			layerWeights[layerIndex] = weight;
+		}
+
+		public float GetLayerWeight(int layerIndex)
+		{
+			float w;
+			if (layerIndex == 0) {
+				return 1f;
+			}
+			return layerWeights.TryGetValue(layerIndex, out w) ? w : 0f;
+		}
+
+		/// Unity's hash of a state or parameter name (CRC-32 of its characters).
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (char ch in name) {
+				crc ^= (byte)ch;
+				for (int k = 0; k < 8; k++) {
+					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+				}
+			}
+			return (int)~crc;
+		}
+
+		AnimationClip FindState(int hash)
+		{
+			if (runtimeAnimatorController == null) {
+				return null;
+			}
+			foreach (AnimationClip c in runtimeAnimatorController.animationClips) {
+				if (c != null && StringToHash(c.name) == hash) {
+					return c;
+				}
+			}
+			return null;
+		}
+
+		public bool HasState(int layerIndex, int stateID)
+		{
+			return layerIndex == 0 && FindState(stateID) != null;
+		}
+
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			AnimationClip clip = FindState(StringToHash(stateName));
+			if (clip == null) {
+				Debug.LogWarning("Animator.GotoState: State could not be found: " + stateName);
+				return;
+			}
+			state = clip;
+			started = true;
+			float t = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+			stateStartTime = Time.time - t * clip.length / (speed != 0f ? speed : 1f);
+		}
+
+		/// The current state of layer 0: the entry state until Play; a state whose clip does not loop returns to the entry state once it has played through.
+		AnimationClip CurrentState(out float elapsed)
+		{
+			elapsed = 0f;
+			if (runtimeAnimatorController == null || runtimeAnimatorController.animationClips.Length == 0) {
+				return null;
+			}
+			AnimationClip entry = runtimeAnimatorController.animationClips[0];
+			if (!started) {
+				state = entry;
+				stateStartTime = Time.time;
+				started = true;
+			}
+			elapsed = (Time.time - stateStartTime) * speed;
+			if (state != entry && !state.isLooping && elapsed >= state.length) {
+				stateStartTime += state.length / (speed != 0f ? speed : 1f);
+				state = entry;
+				elapsed = (Time.time - stateStartTime) * speed;
+			}
+			return state;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			float elapsed = 0f;
+			AnimationClip clip = layerIndex == 0 ? CurrentState(out elapsed) : null;
+			if (clip == null) {
+				return new AnimatorStateInfo();
+			}
+			var info = new AnimatorStateInfo();
+			info.name = clip.name;
+			info.length = clip.length;
+			info.normalizedTime = clip.length > 0f ? elapsed / clip.length : 0f;
+			return info;
+		}
+
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+		{
+			float elapsed = 0f;
+			AnimationClip clip = layerIndex == 0 ? CurrentState(out elapsed) : null;
+			if (clip == null) {
+				return new AnimatorClipInfo[0];
+			}
+			var info = new AnimatorClipInfo();
+			info.clip = clip;
+			info.weight = 1f;
+			return new AnimatorClipInfo[] { info };
+		}
+	}
+}
