@@ -1,0 +1,72 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The game's three scenes and the prefabs it loads by path, built in code as Unity would load
+/// them: scene 0 with the managers, the menu scene, and the match scene.
+/// </summary>
+public static class Scenes
+{
+	public const string BUFFER_SCENE = "Buffer";
+
+	public static void Register()
+	{
+		EngineLoop.RegisterScene(0, BUFFER_SCENE, BuildBuffer);
+		EngineLoop.RegisterScene(1, BufferManager.MENU_SCENE, BuildMenu);
+		EngineLoop.RegisterScene(2, BufferManager.GAME_SCENE, BuildIngame);
+		Prefabs.Register();
+	}
+
+	// Scene 0: the managers that live through every scene.
+	static void BuildBuffer()
+	{
+		SceneBuilder.BeginScene();
+		Type[] managers = { typeof(ConfigManager), typeof(BufferManager), typeof(SceneLoadingBar), typeof(AudioManager),
+			typeof(AdmobManager), typeof(Purchaser), typeof(AdPayCallback), typeof(FirebaseDB), typeof(InputManager),
+			typeof(ToastMessage), typeof(CornerNotification) };
+		GameObject[] roots = managers.Select(t => SceneBuilder.Make(t.Name, null, t)).ToArray();
+		SceneBuilder.Wire(roots);
+		SceneLoadingBar bar = roots[2].GetComponent<SceneLoadingBar>();
+		bar.twnAlpha.SetOnFinished(bar.OnFinishFadeOut);
+	}
+
+	// The menu: GUIManager2 with the top bar, every form and pop-up (hidden until opened) and
+	// the menu tutorial.
+	static void BuildMenu()
+	{
+		SceneBuilder.BeginScene();
+		GameObject root = SceneBuilder.Make("Canvas", null, typeof(RectTransform), typeof(GUIManager2), typeof(ProfileManager));
+		root.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+		root.GetComponent<GUIManager2>().mainRectT = root.GetComponent<RectTransform>();
+		foreach (Type form in FormTypes()) {
+			GameObject go = SceneBuilder.Make(form.Name, root.transform, form);
+			go.SetActive(form == typeof(FromMainMenu) || form == typeof(TopBar));
+		}
+		SceneBuilder.Make("TutorialManagerGUI", root.transform, typeof(TutorialManagerGUI));
+		SceneBuilder.Wire(root);
+	}
+
+	// The match: the game manager, both fighters' controllers, camera, HUD and the match's panels.
+	static void BuildIngame()
+	{
+		SceneBuilder.BeginScene();
+		SceneBuilder.Make("Main Camera", null, typeof(Camera), typeof(CameraFollow)).tag = "MainCamera";
+		GameObject root = SceneBuilder.Make("Canvas", null, typeof(RectTransform), typeof(IngameGUIManager));
+		Type[] parts = { typeof(GameManager), typeof(CharController), typeof(AIController), typeof(EnvironmentManager),
+			typeof(ScoreBoard), typeof(DialogBox), typeof(PauseMenu), typeof(TutorialManager), typeof(PopUpMisc) };
+		foreach (Type t in parts) {
+			SceneBuilder.Make(t.Name, root.transform, t);
+		}
+		SceneBuilder.Wire(GameObject.Find("Main Camera"), root);
+		GameManager gm = GameManager.FindObjectOfType<GameManager>();
+		gm.twnProgResumeGame.SetOnFinished(gm.ActualResumeGame);
+	}
+
+	static Type[] FormTypes()
+	{
+		return typeof(FormBase2).Assembly.GetTypes()
+			.Where(t => typeof(FormBase2).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(PopUpBase2) && t != typeof(FormBase2))
+			.OrderBy(t => t.Name).ToArray();
+	}
+}
