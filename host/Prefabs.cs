@@ -10,6 +10,19 @@ public static class Prefabs
 	{
 		EngineLoop.RegisterAsset("Prefabs/Characters/", Character);
 		EngineLoop.RegisterAsset("Prefabs/GUI2/DialogBox", path => Build("DialogBox", typeof(DialogBox)));
+		EngineLoop.RegisterAsset("Prefabs/GUI2/ItemIcons/", ItemIcon);
+	}
+
+	// Item art exists for items and currencies; a hero prize ("<heroId>_gacha") has none.
+	static UnityEngine.Object ItemIcon(string path)
+	{
+		string key = path.Substring(path.LastIndexOf('/') + 1);
+		if (key.EndsWith("_gacha") && ConfigManager.CONFIG_CHARACTERS.ContainsKey(key.Replace("_gacha", ""))) {
+			return null;
+		}
+		Sprite icon = Sprite.Create(new Texture2D(0, 0), new Rect(0, 0, 0, 0), new Vector2(0.5f, 0.5f));
+		icon.name = key;
+		return icon;
 	}
 
 	// A fighter of the hero's own class, named after the hero id.

@@ -15,11 +15,26 @@ public static class SceneBuilder
 	static readonly Dictionary<Type, Component> sceneInstances = new Dictionary<Type, Component>();
 
 	// Arrays the code indexes by fixed slot ("Type.field" → length); other arrays load empty.
-	public static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int>();
+	static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
+		{ "FromMainMenu.introTweens", 1 },
+	};
+
+	// Fields whose object the code reads as a more specific part than the declared type.
+	static readonly Dictionary<string, Type> fieldTypes = new Dictionary<string, Type> {
+		{ "FromMainMenu.introTweens", typeof(TweenPosition) },
+	};
 
 	// Types that are only made at run time (fighters from their prefabs): a reference to one
 	// stays empty until the game sets it.
 	static readonly Type[] runtimeOnly = { typeof(BaseCharacter) };
+
+	// The plainest concrete part for an abstract one.
+	static readonly Dictionary<Type, Type> concreteOf = new Dictionary<Type, Type> {
+		{ typeof(UnityEngine.UI.Graphic), typeof(UnityEngine.UI.Image) },
+		{ typeof(UnityEngine.UI.MaskableGraphic), typeof(UnityEngine.UI.Image) },
+		{ typeof(Collider2D), typeof(BoxCollider2D) },
+		{ typeof(Renderer), typeof(SpriteRenderer) },
+	};
 
 	const int MaxDepth = 3;
 
@@ -111,7 +126,7 @@ public static class SceneBuilder
 			}
 			for (int i = 0; i < array.Length; i++) {
 				if (array.GetValue(i) == null || (array.GetValue(i) is UnityEngine.Object && !(UnityEngine.Object)array.GetValue(i))) {
-					array.SetValue(Make(element, f.Name + i, owner, depth, queue), i);
+					array.SetValue(Make(FieldType(f, element), f.Name + i, owner, depth, queue), i);
 				}
 			}
 			return array;
@@ -123,12 +138,18 @@ public static class SceneBuilder
 			return Activator.CreateInstance(type);
 		}
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type)) {
-			return Make(type, f.Name, owner, depth, queue);
+			return Make(FieldType(f, type), f.Name, owner, depth, queue);
 		}
 		if (type.IsClass && !type.IsAbstract && type.IsSerializable && type.Assembly != typeof(object).Assembly && type.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(type)) {
 			return Activator.CreateInstance(type);
 		}
 		return null;
+	}
+
+	static Type FieldType(FieldInfo f, Type declared)
+	{
+		Type type;
+		return fieldTypes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out type) ? type : declared;
 	}
 
 	static object Make(Type type, string name, Component owner, int depth, Queue<KeyValuePair<Component, int>> queue)
@@ -137,7 +158,7 @@ public static class SceneBuilder
 			return Child(name, owner).gameObject;
 		}
 		if (type == typeof(Transform) || type == typeof(RectTransform)) {
-			return Child(name, owner);
+			return Child(name, owner, type == typeof(RectTransform));
 		}
 		if (typeof(Component).IsAssignableFrom(type)) {
 			Component existing;
@@ -149,10 +170,23 @@ public static class SceneBuilder
 					return kv.Value;
 				}
 			}
+			Type concrete;
+			if (concreteOf.TryGetValue(type, out concrete)) {
+				type = concrete;
+			}
 			if (type.IsAbstract || depth >= MaxDepth || Array.Exists(runtimeOnly, r => r.IsAssignableFrom(type))) {
 				return null;
 			}
-			Component c = Child(name, owner).gameObject.AddComponent(type);
+			GameObject go = Child(name, owner).gameObject;
+			if (typeof(UnityEngine.UI.Selectable).IsAssignableFrom(type)) {
+				// A control is drawn by an image on its own object, as Unity's default controls are.
+				go.AddComponent<UnityEngine.UI.Image>();
+			}
+			Component c = go.AddComponent(type);
+			if (c is UITweener) {
+				// A tween waits for the code to play it.
+				((UITweener)c).enabled = false;
+			}
 			if (IsSceneSingleton(type)) {
 				sceneInstances[type] = c;
 			}
@@ -186,9 +220,10 @@ public static class SceneBuilder
 		return false;
 	}
 
-	static Transform Child(string name, Component owner)
+	// Under a UI object the child is a UI object too.
+	static Transform Child(string name, Component owner, bool rect = false)
 	{
-		var go = new GameObject(name);
+		var go = rect || owner.transform is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 		go.transform.SetParent(owner.transform, false);
 		return go.transform;
 	}

@@ -26,6 +26,7 @@ public static class Scenes
 			typeof(AdmobManager), typeof(Purchaser), typeof(AdPayCallback), typeof(FirebaseDB), typeof(InputManager),
 			typeof(ToastMessage), typeof(CornerNotification) };
 		GameObject[] roots = managers.Select(t => SceneBuilder.Make(t.Name, null, t)).ToArray();
+		roots[Array.IndexOf(managers, typeof(FirebaseDB))].AddComponent<ProfileManager>();
 		SceneBuilder.Wire(roots);
 		SceneLoadingBar bar = roots[2].GetComponent<SceneLoadingBar>();
 		bar.twnAlpha.SetOnFinished(bar.OnFinishFadeOut);
@@ -36,14 +37,16 @@ public static class Scenes
 	static void BuildMenu()
 	{
 		SceneBuilder.BeginScene();
-		GameObject root = SceneBuilder.Make("Canvas", null, typeof(RectTransform), typeof(GUIManager2), typeof(ProfileManager));
+		GameObject root = SceneBuilder.Make("Canvas", null, typeof(RectTransform), typeof(GUIManager2));
 		root.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
-		root.GetComponent<GUIManager2>().mainRectT = root.GetComponent<RectTransform>();
+		GUIManager2 gui = root.GetComponent<GUIManager2>();
+		gui.mainRectT = root.GetComponent<RectTransform>();
+		gui.rootContainer = SceneBuilder.Make("Root", root.transform, typeof(RectTransform));
 		foreach (Type form in FormTypes()) {
-			GameObject go = SceneBuilder.Make(form.Name, root.transform, form);
+			GameObject go = SceneBuilder.Make(form.Name, gui.rootContainer.transform, form);
 			go.SetActive(form == typeof(FromMainMenu) || form == typeof(TopBar));
 		}
-		SceneBuilder.Make("TutorialManagerGUI", root.transform, typeof(TutorialManagerGUI));
+		SceneBuilder.Make("TutorialManagerGUI", root.transform, typeof(TweenAlpha), typeof(TutorialManagerGUI)).GetComponent<TweenAlpha>().enabled = false;
 		SceneBuilder.Wire(root);
 	}
 

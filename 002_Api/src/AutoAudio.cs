@@ -12,8 +12,8 @@ public class AutoAudio : MonoBehaviour
 	public float fadeMult = 1f;
 
 	AudioSource src;
-	float oriVolume = -1f;
-	float delayLeft;
+	float oriVolume;
+	float elapsed;
 	bool played;
 
 	void OnEnable()
@@ -23,15 +23,15 @@ public class AutoAudio : MonoBehaviour
 			oriVolume = src.volume;
 		}
 		src.volume = oriVolume;
-		delayLeft = delay;
+		elapsed = 0f;
 		played = false;
 	}
 
 	void Update()
 	{
 		if (!played) {
-			delayLeft -= Time.deltaTime;
-			if (delayLeft <= 0f) {
+			elapsed += Time.deltaTime;
+			if (elapsed >= delay) {
 				played = true;
 				src.Play();
 			}

@@ -73,9 +73,6 @@ public class CharController : MonoBehaviour
 		isAnalogOffBtnDown = false;
 		isChargingByHold = false;
 		queuedMeleeHeight = -1;
-		if (targetBC != null && chargingSlot >= 0 && targetBC.isChargingMedium) {
-			targetBC.ReleaseMedium(isAutoTrack);
-		}
 		chargingSlot = -1;
 	}
 
@@ -252,9 +249,11 @@ public class CharController : MonoBehaviour
 		if (!canAct || !targetBC.canHeavy) {
 			return;
 		}
-		ReportSpecialAbility(-1);
 		targetBC.UseHeavyAttack(false);
-		TutorialManager.OnFinishAction(TutorialAction.UseHeavy);
+		if (targetBC.isUsingHeavyAttack) {
+			ReportSpecialAbility(-1);
+			TutorialManager.OnFinishAction(TutorialAction.UseHeavy);
+		}
 	}
 
 	public void Shield()
@@ -263,7 +262,9 @@ public class CharController : MonoBehaviour
 			return;
 		}
 		targetBC.UseMiniShield();
-		TutorialManager.OnFinishAction(TutorialAction.UseShield);
+		if (targetBC.isUsingMiniShield) {
+			TutorialManager.OnFinishAction(TutorialAction.UseShield);
+		}
 	}
 
 	public void Ultimate()

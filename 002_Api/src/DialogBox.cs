@@ -417,6 +417,7 @@ public class DialogBox : MonoBehaviour
     string targetContent;
     public void PlayTypeDialog(string content)
     {
+        targetContent = content;
         txtDialog.text = content;
     }
 

@@ -164,7 +164,7 @@ public class GameManager : BaseGameObject
 
     #endregion
 
-    public float versusHealthPerc = 0;
+    public float versusHealthPerc = 1;
 
     public float versusBonusPercent = 0f;
 
@@ -918,8 +918,8 @@ public class GameManager : BaseGameObject
             char1.health = char1.maxHealth;
         }
         // versusHealthPerc carries the player's remaining health fraction from the previous Versus
-        // game. It is set before the Versus continue, and at its default of 0 the player starts on
-        // no health.
+        // game. It is set before the Versus continue, and at its default of 1 the player starts on
+        // full health.
         charCtrl.targetBC.health *= versusHealthPerc;
 
         // The handicap scales both max and current health, so the current health fraction does not

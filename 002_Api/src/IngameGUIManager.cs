@@ -50,7 +50,7 @@ public class IngameGUIManager : MonoBehaviour
 		isQuitting = true;
 		Time.timeScale = 1f;
 		SceneLoadingBar.Show(true);
-		SceneManager.LoadScene("MainGUI");
+		SceneManager.LoadScene(BufferManager.MENU_SCENE);
 	}
 
 	public void OnSliderAnalogRightGapChanged(float value)

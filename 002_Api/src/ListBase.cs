@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using LitJson;
 
 /// <summary>
@@ -15,9 +16,10 @@ public class ListBase : MonoBehaviour
 	public JsonData listData;
 
 	/// <summary>
-	/// Renders every entry of data into a row. With animate, each row's tweens play from the start.
+	/// Renders every entry of data into a row. With resetScroll, the ScrollRect holding the list
+	/// goes back to the top-left; lists nested in another list's rows pass false.
 	/// </summary>
-	public void RenderList(JsonData data, bool animate = true)
+	public void RenderList(JsonData data, bool resetScroll = true)
 	{
 		listData = data;
 		Transform parent = container != null ? container : transform;
@@ -32,16 +34,19 @@ public class ListBase : MonoBehaviour
 			ListItem item = items[i];
 			item.gameObject.SetActive(true);
 			item.RenderItem(data[i]);
-			if (animate) {
-				foreach (UITweener twn in item.GetComponentsInChildren<UITweener>()) {
-					twn.PlayFromStart();
-				}
-			}
 		}
 
 		while (items.Count > data.Count) {
 			Destroy(items[items.Count - 1].gameObject);
 			items.RemoveAt(items.Count - 1);
+		}
+
+		if (resetScroll) {
+			ScrollRect sr = GetComponentInParent<ScrollRect>();
+			if (sr != null) {
+				sr.verticalNormalizedPosition = 1f;
+				sr.horizontalNormalizedPosition = 0f;
+			}
 		}
 	}
 

@@ -1,12 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the player profile through a static Instance that this code never assigns.
+/// Holds the player profile through a static Instance, set on Awake.
 /// </summary>
 public class ProfileManager : MonoBehaviour {
 
 	public static ProfileManager Instance;
 	public PlayerProfile myProfile;
+
+	void Awake () {
+		Instance = this;
+	}
 
 	void Start () {
 	}

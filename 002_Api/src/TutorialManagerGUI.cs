@@ -68,7 +68,7 @@ public class TutorialManagerGUI : MonoBehaviour {
         {
             if (_instance == null)
             {
-                _instance = EvneLin.Utils.FindSceneObjectsOfTypeAll<TutorialManagerGUI>()[0];
+                _instance = EvneLin.Utils.FindSceneObjectsOfTypeAll<TutorialManagerGUI>().FirstOrDefault();
             }
             return _instance;
         }

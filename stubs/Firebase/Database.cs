@@ -147,7 +147,8 @@ namespace Firebase.Database
 		{
 			object value;
 			try {
-				value = Json.ToTree(JsonMapper.ToObject(jsonValue));
+				// Wrapped in an array, as LitJson reads only objects and arrays at the top.
+				value = Json.ToTree(JsonMapper.ToObject("[" + jsonValue + "]")[0]);
 			} catch (JsonException e) {
 				return new FirebaseTask(e);
 			}

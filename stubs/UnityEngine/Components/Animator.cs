@@ -19,16 +19,11 @@ namespace UnityEngine
 	public struct AnimatorClipInfo
 	{
 		public AnimationClip clip { get; internal set; }
-		public float weight { get; internal set; }
 	}
 
 	public struct AnimatorStateInfo
 	{
 		internal string name;
-
-		public int shortNameHash { get { return Animator.StringToHash(name ?? ""); } }
-		public float normalizedTime { get; internal set; }
-		public float length { get; internal set; }
 
 		public bool IsName(string name)
 		{
@@ -43,7 +38,6 @@ namespace UnityEngine
 
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 
 		[System.NonSerialized] AnimationClip state;
@@ -54,38 +48,10 @@ namespace UnityEngine
 		public void ResetTrigger(string name) { bools[name] = false; }
 		public void SetBool(string name, bool value) { bools[name] = value; }
 		public void SetInteger(string name, int value) { ints[name] = value; }
-		public void SetFloat(string name, float value) { floats[name] = value; }
-
-		public bool GetBool(string name)
-		{
-			bool v;
-			return bools.TryGetValue(name, out v) && v;
-		}
-
-		public int GetInteger(string name)
-		{
-			int v;
-			return ints.TryGetValue(name, out v) ? v : 0;
-		}
-
-		public float GetFloat(string name)
-		{
-			float v;
-			return floats.TryGetValue(name, out v) ? v : 0f;
-		}
 
 		public void SetLayerWeight(int layerIndex, float weight)
 		{
 			layerWeights[layerIndex] = weight;
-		}
-
-		public float GetLayerWeight(int layerIndex)
-		{
-			float w;
-			if (layerIndex == 0) {
-				return 1f;
-			}
-			return layerWeights.TryGetValue(layerIndex, out w) ? w : 0f;
 		}
 
 		/// Unity's hash of a state or parameter name (CRC-32 of its characters).
@@ -133,9 +99,8 @@ namespace UnityEngine
 		}
 
 		/// The current state of layer 0: the entry state until Play; a state whose clip does not loop returns to the entry state once it has played through.
-		AnimationClip CurrentState(out float elapsed)
+		AnimationClip CurrentState()
 		{
-			elapsed = 0f;
 			if (runtimeAnimatorController == null || runtimeAnimatorController.animationClips.Length == 0) {
 				return null;
 			}
@@ -145,39 +110,29 @@ namespace UnityEngine
 				stateStartTime = Time.time;
 				started = true;
 			}
-			elapsed = (Time.time - stateStartTime) * speed;
-			if (state != entry && !state.isLooping && elapsed >= state.length) {
+			if (state != entry && !state.isLooping && (Time.time - stateStartTime) * speed >= state.length) {
 				stateStartTime += state.length / (speed != 0f ? speed : 1f);
 				state = entry;
-				elapsed = (Time.time - stateStartTime) * speed;
 			}
 			return state;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			float elapsed = 0f;
-			AnimationClip clip = layerIndex == 0 ? CurrentState(out elapsed) : null;
-			if (clip == null) {
-				return new AnimatorStateInfo();
-			}
+			AnimationClip clip = layerIndex == 0 ? CurrentState() : null;
 			var info = new AnimatorStateInfo();
-			info.name = clip.name;
-			info.length = clip.length;
-			info.normalizedTime = clip.length > 0f ? elapsed / clip.length : 0f;
+			info.name = clip != null ? clip.name : null;
 			return info;
 		}
 
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
 		{
-			float elapsed = 0f;
-			AnimationClip clip = layerIndex == 0 ? CurrentState(out elapsed) : null;
+			AnimationClip clip = layerIndex == 0 ? CurrentState() : null;
 			if (clip == null) {
 				return new AnimatorClipInfo[0];
 			}
 			var info = new AnimatorClipInfo();
 			info.clip = clip;
-			info.weight = 1f;
 			return new AnimatorClipInfo[] { info };
 		}
 	}

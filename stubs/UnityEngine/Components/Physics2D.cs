@@ -93,7 +93,6 @@ namespace UnityEngine
 		public Collider2D collider { get; internal set; }
 		public Vector2 point { get; internal set; }
 		public float distance { get; internal set; }
-		public float fraction { get; internal set; }
 
 		public Transform transform {
 			get { return collider != null ? collider.transform : null; }
@@ -109,7 +108,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 
 		static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 		static readonly Dictionary<Type, MethodInfo> triggerEnterMethods = new Dictionary<Type, MethodInfo>();
@@ -160,7 +158,6 @@ namespace UnityEngine
 				RaycastHit2D hit = new RaycastHit2D();
 				hit.collider = c;
 				hit.distance = t;
-				hit.fraction = float.IsInfinity(distance) ? 0f : t / distance;
 				hit.point = c.ClosestPoint(boxPoint);
 				hits.Add(hit);
 			}

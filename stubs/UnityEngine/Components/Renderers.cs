@@ -6,8 +6,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 
 		Material[] m_Materials = new Material[0];
 		// Materials this renderer copied for itself on reading .material(s), as Unity does.
@@ -16,11 +14,6 @@ namespace UnityEngine
 		public Material[] sharedMaterials {
 			get { return (Material[])m_Materials.Clone(); }
 			set { m_Materials = value != null ? (Material[])value.Clone() : new Material[0]; }
-		}
-
-		public Material sharedMaterial {
-			get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-			set { SetFirst(value); }
 		}
 
 		public Material material {
@@ -64,8 +57,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
-		public bool flipY;
 	}
 
 	public class LineRenderer : Renderer
@@ -75,20 +66,11 @@ namespace UnityEngine
 		public float endWidth = 1f;
 		public float widthMultiplier = 1f;
 
-		public int positionCount {
-			get { return positions.Length; }
-			set { System.Array.Resize(ref positions, value); }
-		}
-
 		public void SetPosition(int index, Vector3 position)
 		{
 			positions[index] = position;
 		}
 
-		public Vector3 GetPosition(int index)
-		{
-			return positions[index];
-		}
 	}
 
 	public class TrailRenderer : Renderer

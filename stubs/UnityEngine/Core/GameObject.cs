@@ -79,8 +79,6 @@ namespace UnityEngine
 			EngineLoop.RefreshTree(transform);
 		}
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		// ---- components ----
 
 		public T AddComponent<T>() where T : Component

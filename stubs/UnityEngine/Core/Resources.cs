@@ -58,7 +58,7 @@ namespace UnityEngine
 					all = built is T ? new Object[] { built } : new Object[0];
 				} else if (Array.IndexOf(artTypes, type) >= 0) {
 					Type slots = typeof(Resources).Assembly.GetType("HeroSprite");
-					all = new Object[slots != null && slots.IsEnum ? Enum.GetValues(slots).Length : 8];
+					all = new Object[slots != null ? Enum.GetValues(slots).Length : 0];
 					for (int i = 0; i < all.Length; i++) {
 						all[i] = Blank(type, path);
 						all[i].name += "_" + i;

@@ -10,10 +10,6 @@ namespace UnityEngine
 		public float inTangent;
 		public float outTangent;
 
-		public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-		{
-		}
-
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
 			this.time = time;
@@ -33,10 +29,6 @@ namespace UnityEngine
 			this.keys = (Keyframe[])keys.Clone();
 			Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
 		}
-
-		public int length { get { return keys.Length; } }
-
-		public Keyframe this[int index] { get { return keys[index]; } }
 
 		/// Before the first key and after the last the curve holds the end value (Unity's default clamp).
 		public float Evaluate(float time)
@@ -66,15 +58,5 @@ namespace UnityEngine
 				+ (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
 		}
 
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-		}
 	}
 }

@@ -29,10 +29,6 @@ namespace UnityEngine
 	{
 		public readonly float height;
 
-		public SpaceAttribute() : this(8f)
-		{
-		}
-
 		public SpaceAttribute(float height)
 		{
 			this.height = height;

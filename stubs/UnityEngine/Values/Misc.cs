@@ -27,22 +27,6 @@ namespace UnityEngine
 			return Array.IndexOf(layerNames, layerName);
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < layerNames.Length ? layerNames[layer] ?? "" : "";
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames) {
-				int layer = NameToLayer(n);
-				if (layer >= 0) {
-					mask |= 1 << layer;
-				}
-			}
-			return mask;
-		}
 	}
 
 	public enum KeyCode
@@ -68,21 +52,9 @@ namespace UnityEngine
 		Self = 1
 	}
 
-	public enum TouchPhase
-	{
-		Began = 0,
-		Moved = 1,
-		Stationary = 2,
-		Ended = 3,
-		Canceled = 4
-	}
-
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
 	}
 
 	public struct Resolution

@@ -35,7 +35,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Repeat360(ax * Mathf.Rad2Deg), Repeat360(ay * Mathf.Rad2Deg), Repeat360(az * Mathf.Rad2Deg));
 			}
-			set { this = Euler(value); }
 		}
 
 		static float Repeat360(float a)
@@ -142,11 +141,6 @@ namespace UnityEngine
 			t = Mathf.Clamp01(t);
 			float sign = Dot(a, b) < 0f ? -1f : 1f;
 			return Normalize(new Quaternion(a.x + (b.x * sign - a.x) * t, a.y + (b.y * sign - a.y) * t, a.z + (b.z * sign - a.z) * t, a.w + (b.w * sign - a.w) * t));
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
 		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)

@@ -1,0 +1,71 @@
+using System.IO;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests
+{
+	static void BootToMenu(string dataFolder = null)
+	{
+		World.Boot(dataFolder);
+		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf);
+	}
+
+	[Fact]
+	public void FirstBootCreatesTheSaveAndASecondBootReloadsIt()
+	{
+		string folder = World.NewDataFolder();
+		BootToMenu(folder);
+		Assert.True(BufferManager.loaded);
+		int gold = ConfigManager.DATA_GAMESAVE["gold"].ToInt() + 250;
+		ConfigManager.DATA_GAMESAVE["gold"] = gold;
+		ConfigManager.SaveGame();
+		Assert.True(File.Exists(Path.Combine(folder, "playerprefs.json")));
+
+		BootToMenu(folder);
+		Assert.Equal(gold, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
+	}
+
+	[Fact]
+	public void MenuSceneBuildsTheEmblemCatalogueAndShowsTheRootAfterTheBar()
+	{
+		World.Boot();
+		World.RunUntil(() => GUIManager2.instance != null);
+		Assert.False(GUIManager2.instance.rootContainer.activeSelf);
+		BootToMenu();
+		Assert.False(SceneLoadingBar.isShown);
+		Assert.Equal(ConfigManager.CONFIG_Equips["emblem"].Count, GUIManager2.instance.listEmblemBase.Length);
+		Assert.Equal(GUIManager2.formCurrent, FromMainMenu.instance);
+	}
+
+	[Fact]
+	public void PopUpsStackOverTheMenuAndEscapeClosesTheTopOne()
+	{
+		BootToMenu();
+		FromMainMenu.instance.OpenPopUpInventory();
+		World.Run(2);
+		Assert.Single(GUIManager2.instance.popUpStack);
+		PopUpBase2 top = GUIManager2.instance.popUpStack[0];
+		Assert.True(top.gameObject.activeSelf);
+
+		EngineLoop.SendKey(KeyCode.Escape);
+		World.Run(20);
+		Assert.Empty(GUIManager2.instance.popUpStack);
+		Assert.False(top.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ChangingFormAndGoingBackReturnsToTheMainMenu()
+	{
+		BootToMenu();
+		FromMainMenu.instance.OpenFormHero();
+		World.Run(20);
+		Assert.Equal(FormHero.instance, GUIManager2.formCurrent);
+		Assert.False(FromMainMenu.instance.gameObject.activeSelf);
+
+		GUIManager2.formCurrent.BackForm();
+		World.Run(20);
+		Assert.Equal(FromMainMenu.instance, GUIManager2.formCurrent);
+		Assert.True(FromMainMenu.instance.gameObject.activeSelf);
+	}
+}

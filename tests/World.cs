@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A fresh world for each test: a clean PlayerPrefs folder, every object destroyed, time reset,
+/// and the game's static state as a new process has it.
+/// </summary>
+public static class World
+{
+	static bool registered;
+
+	public static string NewDataFolder()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	/// Starts the game as the host does, on the given data folder (a new one when null).
+	public static void Boot(string dataFolder = null)
+	{
+		EngineLoop.Reset();
+		ResetStatics();
+		EngineLoop.DataPath = dataFolder ?? NewDataFolder();
+		if (!registered) {
+			Scenes.Register();
+			registered = true;
+		}
+		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+	}
+
+	public static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++) {
+			EngineLoop.RunFrame(Program.FrameTime);
+		}
+	}
+
+	/// Runs frames until the condition holds; fails after the limit.
+	public static void RunUntil(Func<bool> done, int limit = 2000)
+	{
+		for (int i = 0; i < limit && !done(); i++) {
+			EngineLoop.RunFrame(Program.FrameTime);
+		}
+		Assert.True(done(), "condition not reached in " + limit + " frames");
+	}
+
+	// The game's statics back to what a new process starts with: defaults, then each class's
+	// own initializers.
+	static void ResetStatics()
+	{
+		foreach (Type t in typeof(ConfigManager).Assembly.GetTypes()) {
+			if (t.IsGenericTypeDefinition || t.Namespace != null && !t.Namespace.StartsWith("EvneLin")) {
+				continue;
+			}
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+				if (!f.IsLiteral && !f.IsInitOnly) {
+					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				}
+			}
+			if (t.TypeInitializer != null) {
+				t.TypeInitializer.Invoke(null, null);
+			}
+		}
+	}
+}
