@@ -36,7 +36,8 @@ public static class Prefabs
 		return Build(heroId, type, typeof(Animator), typeof(BoxCollider2D));
 	}
 
-	static GameObject Build(string name, params Type[] components)
+	/// A prefab template: the components, then the wiring pass.
+	public static GameObject Build(string name, params Type[] components)
 	{
 		GameObject go = SceneBuilder.Make(name, null, components);
 		SceneBuilder.Wire(go);

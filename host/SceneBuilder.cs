@@ -15,14 +15,10 @@ public static class SceneBuilder
 	static readonly Dictionary<Type, Component> sceneInstances = new Dictionary<Type, Component>();
 
 	// Arrays the code indexes by fixed slot ("Type.field" → length); other arrays load empty.
-	static readonly Dictionary<string, int> arraySizes = new Dictionary<string, int> {
-		{ "FromMainMenu.introTweens", 1 },
-	};
+	public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
 
 	// Fields whose object the code reads as a more specific part than the declared type.
-	static readonly Dictionary<string, Type> fieldTypes = new Dictionary<string, Type> {
-		{ "FromMainMenu.introTweens", typeof(TweenPosition) },
-	};
+	public static readonly Dictionary<string, Type> FieldTypes = new Dictionary<string, Type>();
 
 	// Types that are only made at run time (fighters from their prefabs): a reference to one
 	// stays empty until the game sets it.
@@ -114,7 +110,7 @@ public static class SceneBuilder
 			Type element = type.GetElementType();
 			var array = value as Array;
 			int size;
-			if (!arraySizes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out size)) {
+			if (!ArraySizes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out size)) {
 				return array == null ? Array.CreateInstance(element, 0) : null;
 			}
 			if (array == null || array.Length < size) {
@@ -149,7 +145,7 @@ public static class SceneBuilder
 	static Type FieldType(FieldInfo f, Type declared)
 	{
 		Type type;
-		return fieldTypes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out type) ? type : declared;
+		return FieldTypes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out type) ? type : declared;
 	}
 
 	static object Make(Type type, string name, Component owner, int depth, Queue<KeyValuePair<Component, int>> queue)

@@ -6,7 +6,7 @@ using UnityEngine;
 /// The game's three scenes and the prefabs it loads by path, built in code as Unity would load
 /// them: scene 0 with the managers, the menu scene, and the match scene.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
 	public const string BUFFER_SCENE = "Buffer";
 
@@ -16,6 +16,47 @@ public static class Scenes
 		EngineLoop.RegisterScene(1, BufferManager.MENU_SCENE, BuildMenu);
 		EngineLoop.RegisterScene(2, BufferManager.GAME_SCENE, BuildIngame);
 		Prefabs.Register();
+		MenuRegister();
+		HeroesRegister();
+		StoreRegister();
+		RewardsRegister();
+		GalaxyRegister();
+		VersusRegister();
+		MatchRegister();
+		TutorialRegister();
+	}
+
+	// Each area's own scene data, in host/Areas/: array sizes and field types for the wiring
+	// pass and prefab factories (Register), and what a scene holds beyond the wiring pass.
+	static partial void MenuRegister();
+	static partial void HeroesRegister();
+	static partial void StoreRegister();
+	static partial void RewardsRegister();
+	static partial void GalaxyRegister();
+	static partial void VersusRegister();
+	static partial void MatchRegister();
+	static partial void TutorialRegister();
+	static partial void MenuScene(GameObject root);
+	static partial void HeroesScene(GameObject root);
+	static partial void StoreScene(GameObject root);
+	static partial void RewardsScene(GameObject root);
+	static partial void GalaxyScene(GameObject root);
+	static partial void VersusScene(GameObject root);
+	static partial void TutorialScene(GameObject root);
+	static partial void MatchScene(GameObject root);
+	static partial void GalaxyIngame(GameObject root);
+	static partial void VersusIngame(GameObject root);
+	static partial void TutorialIngame(GameObject root);
+
+	static void SetUpMenu(GameObject root)
+	{
+		MenuScene(root);
+		HeroesScene(root);
+		StoreScene(root);
+		RewardsScene(root);
+		GalaxyScene(root);
+		VersusScene(root);
+		TutorialScene(root);
 	}
 
 	// Scene 0: the managers that live through every scene.
@@ -48,6 +89,7 @@ public static class Scenes
 		}
 		SceneBuilder.Make("TutorialManagerGUI", root.transform, typeof(TweenAlpha), typeof(TutorialManagerGUI)).GetComponent<TweenAlpha>().enabled = false;
 		SceneBuilder.Wire(root);
+		SetUpMenu(root);
 	}
 
 	// The match: the game manager, both fighters' controllers, camera, HUD and the match's panels.
@@ -64,6 +106,10 @@ public static class Scenes
 		SceneBuilder.Wire(GameObject.Find("Main Camera"), root);
 		GameManager gm = GameManager.FindObjectOfType<GameManager>();
 		gm.twnProgResumeGame.SetOnFinished(gm.ActualResumeGame);
+		MatchScene(root);
+		GalaxyIngame(root);
+		VersusIngame(root);
+		TutorialIngame(root);
 	}
 
 	static Type[] FormTypes()

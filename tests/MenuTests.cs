@@ -5,24 +5,18 @@ using Xunit;
 
 public class MenuTests
 {
-	static void BootToMenu(string dataFolder = null)
-	{
-		World.Boot(dataFolder);
-		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf);
-	}
-
 	[Fact]
 	public void FirstBootCreatesTheSaveAndASecondBootReloadsIt()
 	{
 		string folder = World.NewDataFolder();
-		BootToMenu(folder);
+		World.BootToMenu(folder);
 		Assert.True(BufferManager.loaded);
 		int gold = ConfigManager.DATA_GAMESAVE["gold"].ToInt() + 250;
 		ConfigManager.DATA_GAMESAVE["gold"] = gold;
 		ConfigManager.SaveGame();
 		Assert.True(File.Exists(Path.Combine(folder, "playerprefs.json")));
 
-		BootToMenu(folder);
+		World.BootToMenu(folder);
 		Assert.Equal(gold, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
 	}
 
@@ -32,7 +26,7 @@ public class MenuTests
 		World.Boot();
 		World.RunUntil(() => GUIManager2.instance != null);
 		Assert.False(GUIManager2.instance.rootContainer.activeSelf);
-		BootToMenu();
+		World.BootToMenu();
 		Assert.False(SceneLoadingBar.isShown);
 		Assert.Equal(ConfigManager.CONFIG_Equips["emblem"].Count, GUIManager2.instance.listEmblemBase.Length);
 		Assert.Equal(GUIManager2.formCurrent, FromMainMenu.instance);
@@ -41,7 +35,7 @@ public class MenuTests
 	[Fact]
 	public void PopUpsStackOverTheMenuAndEscapeClosesTheTopOne()
 	{
-		BootToMenu();
+		World.BootToMenu();
 		FromMainMenu.instance.OpenPopUpInventory();
 		World.Run(2);
 		Assert.Single(GUIManager2.instance.popUpStack);
@@ -57,7 +51,7 @@ public class MenuTests
 	[Fact]
 	public void ChangingFormAndGoingBackReturnsToTheMainMenu()
 	{
-		BootToMenu();
+		World.BootToMenu();
 		FromMainMenu.instance.OpenFormHero();
 		World.Run(20);
 		Assert.Equal(FormHero.instance, GUIManager2.formCurrent);

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -34,6 +36,13 @@ public static class World
 		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
 	}
 
+	/// Boots and runs until the menu shows its root (the loading bar hidden).
+	public static void BootToMenu(string dataFolder = null)
+	{
+		Boot(dataFolder);
+		RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf);
+	}
+
 	public static void Run(int frames)
 	{
 		for (int i = 0; i < frames; i++) {
@@ -50,22 +59,33 @@ public static class World
 		Assert.True(done(), "condition not reached in " + limit + " frames");
 	}
 
-	// The game's statics back to what a new process starts with: defaults, then each class's
-	// own initializers.
+	// The game's statics back to what a new process starts with: each value as first read,
+	// before any game code ran, with its collections copied anew.
+	static List<KeyValuePair<FieldInfo, object>> initialStatics;
+
 	static void ResetStatics()
 	{
-		foreach (Type t in typeof(ConfigManager).Assembly.GetTypes()) {
-			if (t.IsGenericTypeDefinition || t.Namespace != null && !t.Namespace.StartsWith("EvneLin")) {
-				continue;
-			}
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
-				if (!f.IsLiteral && !f.IsInitOnly) {
-					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+		if (initialStatics == null) {
+			initialStatics = new List<KeyValuePair<FieldInfo, object>>();
+			foreach (Type t in typeof(ConfigManager).Assembly.GetTypes()) {
+				if (t.IsGenericTypeDefinition || t.Namespace != null && !t.Namespace.StartsWith("EvneLin")) {
+					continue;
+				}
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+					if (!f.IsLiteral && !f.IsInitOnly) {
+						initialStatics.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+					}
 				}
 			}
-			if (t.TypeInitializer != null) {
-				t.TypeInitializer.Invoke(null, null);
+		}
+		foreach (var kv in initialStatics) {
+			object value = kv.Value;
+			if (value is Array) {
+				value = ((Array)value).Clone();
+			} else if (value is ICollection && value.GetType().IsGenericType) {
+				value = Activator.CreateInstance(value.GetType(), value);
 			}
+			kv.Key.SetValue(null, value);
 		}
 	}
 }

@@ -26,7 +26,7 @@ public class AnalogControlV2Right : MonoBehaviour
 	public int buttonDown = -1;
 	public int ultiButtonIndex = -1;
 
-	private float _buttonGap = 1f;
+	private float _buttonGap;
 	private Vector3[] oriButtonPos;
 	private float buttonDownTime;
 	private bool usedHeavy;
@@ -37,7 +37,8 @@ public class AnalogControlV2Right : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Spreads the buttons from the cluster's centre: 1 keeps the layout, larger moves them apart.
+	/// Extra space (canvas units) pushing each button out from the cluster's centre; 0 keeps the
+	/// layout.
 	/// </summary>
 	public float buttonGap
 	{
@@ -52,7 +53,7 @@ public class AnalogControlV2Right : MonoBehaviour
 				}
 			}
 			for (int i = 0; i < btns.Length; i++) {
-				btns[i].transform.localPosition = oriButtonPos[i] * _buttonGap;
+				btns[i].transform.localPosition = oriButtonPos[i] + oriButtonPos[i].normalized * _buttonGap;
 			}
 		}
 	}
