@@ -36,10 +36,14 @@ public static class Prefabs
 		return Build(heroId, type, typeof(Animator), typeof(BoxCollider2D));
 	}
 
-	/// A prefab template: the components, then the wiring pass.
+	/// A prefab template: the components, then the wiring pass. Not SceneBuilder.Make: a prefab's
+	/// parts are not the scene's instances of their types.
 	public static GameObject Build(string name, params Type[] components)
 	{
-		GameObject go = SceneBuilder.Make(name, null, components);
+		var go = new GameObject(name);
+		foreach (Type t in components) {
+			go.AddComponent(t);
+		}
 		SceneBuilder.Wire(go);
 		return go;
 	}

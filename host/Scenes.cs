@@ -47,6 +47,7 @@ public static partial class Scenes
 	static partial void GalaxyIngame(GameObject root);
 	static partial void VersusIngame(GameObject root);
 	static partial void TutorialIngame(GameObject root);
+	static partial void VersusBuffer(GameObject firebase);
 
 	static void SetUpMenu(GameObject root)
 	{
@@ -71,6 +72,12 @@ public static partial class Scenes
 		SceneBuilder.Wire(roots);
 		SceneLoadingBar bar = roots[2].GetComponent<SceneLoadingBar>();
 		bar.twnAlpha.SetOnFinished(bar.OnFinishFadeOut);
+		VersusBuffer(roots[Array.IndexOf(managers, typeof(FirebaseDB))]);
+		// The bar's fade hides its canvas group; the sound groups are one mixer's.
+		bar.cg = bar.twnAlpha.gameObject.AddComponent<CanvasGroup>();
+		bar.twnAlpha.to = 0;
+		AudioManager audio = roots[3].GetComponent<AudioManager>();
+		audio.mixerGroupBGM.audioMixer = audio.mixerGroupSFX.audioMixer = audio.mixerGroupSFX_Voice.audioMixer = new UnityEngine.Audio.AudioMixer();
 	}
 
 	// The menu: GUIManager2 with the top bar, every form and pop-up (hidden until opened) and
@@ -84,7 +91,7 @@ public static partial class Scenes
 		gui.mainRectT = root.GetComponent<RectTransform>();
 		gui.rootContainer = SceneBuilder.Make("Root", root.transform, typeof(RectTransform));
 		foreach (Type form in FormTypes()) {
-			GameObject go = SceneBuilder.Make(form.Name, gui.rootContainer.transform, form);
+			GameObject go = SceneBuilder.Make(form.Name, gui.rootContainer.transform, typeof(RectTransform), form);
 			go.SetActive(form == typeof(FromMainMenu) || form == typeof(TopBar));
 		}
 		SceneBuilder.Make("TutorialManagerGUI", root.transform, typeof(TweenAlpha), typeof(TutorialManagerGUI)).GetComponent<TweenAlpha>().enabled = false;

@@ -1,16 +1,229 @@
+using System;
+using System.IO;
+using System.Linq;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class TutorialTests
+public class TutorialTests : IDisposable
 {
+	// The game's errors and exceptions, as the engine logs them, for this test.
+	readonly TextWriter stderr = Console.Error;
+	readonly StringWriter errors = new StringWriter();
+
+	public TutorialTests()
+	{
+		Console.SetError(errors);
+	}
+
+	public void Dispose()
+	{
+		Console.SetError(stderr);
+		stderr.Write(errors.ToString());
+	}
+
+	void AssertNoException()
+	{
+		Assert.DoesNotContain("Exception:", errors.ToString());
+	}
+
+	static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
+	static TutorialManagerGUI Tut { get { return TutorialManagerGUI.instance; } }
+
+	// Restarts the game on a save as the edit leaves it; past the menu's sequential tutorials
+	// unless told otherwise.
+	static string Reboot(Action edit, bool pastMenuTutorials = true)
+	{
+		string folder = World.NewDataFolder();
+		World.BootToMenu(folder);
+		foreach (string tut in new[] { "T1", "T2", "T3" }) {
+			Save["tutorialGUI"][tut]["isDone"] = pastMenuTutorials;
+		}
+		edit();
+		ConfigManager.SaveGame();
+		World.BootToMenu(folder);
+		World.Run(5);
+		return folder;
+	}
+
+	// The fight screen's galaxy button: a first visit lands on the first planet.
+	static void OpenGalaxy()
+	{
+		FromMainMenu.instance.OpenFormFight();
+		World.Run(5);
+		FormFight.instance.OpenFormGalaxy();
+		World.Run(5);
+	}
+
+	static void Continue()
+	{
+		Tut.dialogBox.OnClickContinue();
+		World.Run(2);
+	}
+
+	// J38: the menu tutorial at first boot, where the template save already owns the tutorial hero.
 	[Fact]
-	public void Scratch()
+	public void FirstBootSkipsTheCubeIntroForTheOwnedHeroAndLeadsToTheGalaxy()
 	{
 		World.BootToMenu();
+		World.Run(5);
+		Assert.True(TutorialManagerGUI.isTutDone("T1"));
+		Assert.Equal("T2", Tut.currentTutId);
+		Assert.Equal(TutorialActionGUI.GotFirstHero, Tut.listeningTutAction);
+		Assert.Equal(ConfigManager.CONFIG_CHARACTERS["Goku"]["name"] + " is ready to fight.", Tut.dialogBox.txtDialog.text);
+
+		Continue();
+		Assert.Equal(TutorialActionGUI.OpenFightScreen, Tut.listeningTutAction);
+		FromMainMenu.instance.OpenFormFight();
+		World.Run(5);
+		Assert.Equal(TutorialActionGUI.OpenGalaxyScreen, Tut.listeningTutAction);
+		FormFight.instance.OpenFormGalaxy();
 		World.Run(30);
-		var t = TutorialManagerGUI.instance;
-		System.Console.WriteLine("TUT cur=" + t.currentTutId + " listen=" + t.listeningTutAction + " isOn=" + t.isOn + " dialogActive=" + t.dialogBox.gameObject.activeSelf);
-		System.Console.WriteLine("TUT form=" + GUIManager2.formCurrent + " save=" + ConfigManager.DATA_GAMESAVE["tutorialGUI"].ToJson());
+		Assert.Equal(TutorialActionGUI.SelectFirstStarSystem, Tut.listeningTutAction);
+		Assert.False(Tut.inputBlocker.activeSelf);
+		AssertNoException();
+	}
+
+	// J38: a player without a hero opens the tutorial cube, then the fight tutorial follows.
+	[Fact]
+	public void AFreshPlayerOpensTheTutorialCubeAndTheFightTutorialFollows()
+	{
+		Reboot(() => {
+			Save["bosses"]["Goku"]["unlocked"] = false;
+			Save["teamHeroes"][0] = "Empty";
+			Save["character"] = "";
+			Save["gacha"]["gacha_tutorial"] = 1;
+		}, false);
+		Assert.Equal("T1", Tut.currentTutId);
+		Assert.Equal(TutorialActionGUI.Intro, Tut.listeningTutAction);
+		Continue();
+		FromMainMenu.instance.OpenFormCube();
+		World.Run(5);
+		Assert.Equal(TutorialActionGUI.StartRollingCube, Tut.listeningTutAction);
+		FormCube.instance.OpenFormCubeSpin();
+		World.Run(5);
+		Assert.Equal(TutorialActionGUI.StopRollingCube, Tut.listeningTutAction);
+		FormCubeSpin.instance.StopSpin();
+		World.Run(50);
+		// The stop plays out for 6 seconds behind the input blocker.
+		Assert.True(Tut.inputBlocker.activeSelf);
+		World.Run(300);
+		Assert.False(Tut.inputBlocker.activeSelf);
+		Assert.Equal(TutorialActionGUI.DoneFirstCube, Tut.listeningTutAction);
+		Continue();
+		// The new hero's pop-up is closed, then the back button leaves the cube screen.
+		PopUpCongratulation.instance.Close();
+		TopBar.instance.BackForm();
+		World.Run(5);
+		Assert.True(TutorialManagerGUI.isTutDone("T1"));
+		Assert.Equal("T2", Tut.currentTutId);
+		Assert.Equal(1, ConfigManager.GetOwnedHeroesCount());
+		AssertNoException();
+	}
+
+	// J38: the home screen starts the one event tutorial the save calls for.
+	[Fact]
+	public void TheHomeScreenStartsTheEventTutorialTheSaveCallsFor()
+	{
+		// A galaxy loss and no second skill: the skill tutorial, paused until the team is down.
+		Reboot(() => Save["lossesGalaxy"] = 1);
+		Assert.Equal("E3", Tut.currentTutId);
+		Assert.False(Tut.isOn);
+		Assert.Equal(TutorialActionGUI.None, Tut.listeningTutAction);
+
+		// A hero that has the skill already: both skill tutorials are marked done unseen.
+		Reboot(() => {
+			Save["lossesGalaxy"] = 1;
+			Save["bosses"]["Goku"]["unlockSkill"][1] = true;
+		});
+		Assert.True(string.IsNullOrEmpty(Tut.currentTutId));
+		Assert.True(TutorialManagerGUI.isTutDone("E3") && TutorialManagerGUI.isTutDone("E3a"));
+
+		// The second slot open and a second hero owned: the slot tutorial is marked done unseen.
+		Reboot(() => {
+			Save["teamHeroes"][1] = "Empty";
+			Save["bosses"]["Hulk"]["unlocked"] = true;
+		});
+		Assert.True(string.IsNullOrEmpty(Tut.currentTutId));
+		Assert.True(TutorialManagerGUI.isTutDone("E7"));
+		AssertNoException();
+	}
+
+	// J38: a knocked-out hero on the pre-fight screen starts the potion tutorial, which gives one
+	// free revive and one free heal to a player who has none.
+	[Fact]
+	public void AKnockedOutHeroGetsTheFreePotionsTutorial()
+	{
+		Reboot(() => {
+			Save["inventory"]["potions"]["revive_1"] = 0;
+			Save["inventory"]["potions"]["heal_1"] = 0;
+		});
+		OpenGalaxy();
+		Save["teamHealth"][0] = 0;
+		Node enemy = FormLanding.nodeListAll.First(n => n.name == "Enemy");
+		FormLanding.instance.ClickToNode(enemy);
+		FormLanding.instance.ClickToNode(enemy);
+		World.Run(5);
+		FormVSGalaxy vs = FormVSGalaxy.instance;
+		vs.OnClickHeroCard(vs.heroMyTeam[0]);
+		Assert.Equal("E4", Tut.currentTutId);
+		Assert.Equal(1, ConfigManager.GetInventoryItemQuantity("revive_1"));
+
+		OpenPotions(vs, 1);
+		Assert.Equal(TutorialActionGUI.UseRevive, Tut.listeningTutAction);
+		vs.OnClickItem(vs.itemGeneral[1].itemChild[0]);
+		World.Run(2);
+		Assert.Equal(1, ConfigManager.GetInventoryItemQuantity("heal_1"));
+		OpenPotions(vs, 0);
+		vs.OnClickItem(vs.itemGeneral[0].itemChild[0]);
+		World.Run(2);
+		Assert.True(TutorialManagerGUI.isTutDone("E4"));
+		Assert.Equal(1f, Save["teamHealth"][0].ToFloat());
+		Assert.Equal(0, ConfigManager.GetInventoryItemQuantity("revive_1") + ConfigManager.GetInventoryItemQuantity("heal_1"));
+		AssertNoException();
+	}
+
+	// J39: the landing screen's map editor, run as the Unity editor runs it on a change in the
+	// inspector: it gives the target map the origin map's node parts and redraws its lines.
+	[Fact]
+	public void TheMapEditorRebuildsATargetMapFromItsOrigin()
+	{
+		// The landing screen open, as the designer has it in the editor.
+		Reboot(() => { });
+		OpenGalaxy();
+		Transform maps = FormLanding.instance.mapFatherObj.transform;
+		PlanetMap origin = ConfigManager.InitMap("0_0");
+		PlanetMap target = ConfigManager.InitMap("1_0");
+		foreach (PlanetMap map in new[] { origin, target }) {
+			map.transform.SetParent(maps, false);
+			map.gameObject.SetActive(true);
+		}
+		Transform lineParent = target.transform.Find("LineParent");
+		LineNode[] oldLines = lineParent.GetComponentsInChildren<LineNode>();
+		Transform originBossInfo = origin.transform.Find("NodeParent/Boss/Info");
+
+		OnValidateFormLanding editor = UnityEngine.Object.FindObjectOfType<OnValidateFormLanding>();
+		editor.nameOrigin.text = origin.name;
+		editor.nameTarget.text = target.name;
+		editor.isOpen = true;
+		typeof(OnValidateFormLanding).GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(editor, null);
+
+		Assert.True(editor.imageActive.gameObject.activeSelf);
+		Assert.All(oldLines, l => Assert.Equal(editor.guiManager2, l.transform.parent));
+		LineNode[] lines = lineParent.GetComponentsInChildren<LineNode>();
+		Assert.Equal(5, lines.Length);
+		Node boss = target.transform.Find("NodeParent/Boss").GetComponent<Node>();
+		Assert.Equal(new[] { boss.id, boss.id }, FormLanding.nodeListAll.SelectMany(n => n.lineNode ?? new LineNode[0]).Where(l => l.idEnd == boss.id).Select(l => l.idEnd));
+		Assert.Equal(2, boss.lineNodeBehind.Count);
+		Assert.Equal(boss.transform, originBossInfo.parent);
+		Assert.Same(originBossInfo.Find("Basic/Name").GetComponent<UnityEngine.UI.Text>(), boss.objNode.textName);
+		AssertNoException();
+	}
+
+	static void OpenPotions(FormVSGalaxy vs, int group)
+	{
+		vs.itemGeneral[group].GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+		vs.OnToggleItemGeneral(group);
+		World.Run(2);
 	}
 }

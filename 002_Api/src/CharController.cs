@@ -239,7 +239,9 @@ public class CharController : MonoBehaviour
 		if (Mathf.Abs(enemy.transform.position.x - targetBC.transform.position.x) <= targetBC.meleeReach) {
 			targetBC.Attack();
 		} else if (targetBC.canMoveX) {
-			targetBC.DashTo(targetBC.GetMeleeApproachPos());
+			// Like the heavy attack's charge, the approach ignores the dash limits that keep a
+			// fighter clear of its enemy.
+			targetBC.DashTo(targetBC.GetMeleeApproachPos(), true, false);
 			targetBC.isAttackQueued = true;
 		}
 	}
@@ -276,8 +278,8 @@ public class CharController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Selects the slot and starts charging it. The fighter refuses the charge when the slot is
-	/// locked, cooling down or short of mana.
+	/// Selects the slot and starts charging it. A busy fighter only queues the selection, and
+	/// refuses the charge when the slot is locked, cooling down or short of mana.
 	/// </summary>
 	public void StartSkill(int slot)
 	{
@@ -286,6 +288,9 @@ public class CharController : MonoBehaviour
 		}
 		if (targetBC.SelectedSkillSlot != slot) {
 			targetBC.SelectedSkillSlot = slot;
+			if (targetBC.SelectedSkillSlot != slot) {
+				return;
+			}
 		}
 		chargingSlot = slot;
 		AimAt(targetBC.bcEnemy.transform.position);

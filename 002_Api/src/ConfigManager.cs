@@ -781,6 +781,7 @@ public class ConfigManager : MonoBehaviour
 
     void Start()
     {
+        RefreshSettings();
         SetupAppsFlyer();
         StartCoroutine(CountTimePlayed());
         StartCoroutine(UpdatePerSecond());
@@ -1941,7 +1942,11 @@ public class ConfigManager : MonoBehaviour
 
     public static void SaveData(string name, JsonData data)
     {
-        SetPlayerPrefsString(name, data.ToJson());
+        // Written through a writer: JsonData.ToJson() keeps the text of its first call, so it would
+        // miss every later change made inside nested objects.
+        JsonWriter writer = new JsonWriter();
+        data.ToJson(writer);
+        SetPlayerPrefsString(name, writer.ToString());
     }
 
     public static JsonData LoadConfig(string name)
@@ -3081,7 +3086,7 @@ public class ConfigManager : MonoBehaviour
                 UpdateAchievement(Achievement.achievementUpgradeHeroExpert);
                 UpdateAchievement(Achievement.achievementLevelUp);
                 UpdateAchievement(Achievement.achievementLevelUpExpert);
-                if (!DATA_GAMESAVE["titles"].ContainsKey("Veteran"))
+                if (!DATA_GAMESAVE["titles"].ContainsString("Veteran"))
                 {
                     DATA_GAMESAVE["titles"].Add("Veteran");
                 }
@@ -3106,7 +3111,7 @@ public class ConfigManager : MonoBehaviour
         {
             DATA_GAMESAVE ["justCompensated"] = true;
             Debug.Log("COMPENSATE gold " + GoldGained + " diamond " + DATA_GAMESAVE ["diamond"].ToFloat () + " rep " + DATA_GAMESAVE ["rep"].ToFloat ());
-            if (!DATA_GAMESAVE["titles"].ContainsKey("Veteran"))
+            if (!DATA_GAMESAVE["titles"].ContainsString("Veteran"))
             {
                 DATA_GAMESAVE["titles"].Add("Veteran");
             }

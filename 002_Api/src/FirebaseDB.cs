@@ -110,6 +110,7 @@ public class FirebaseDB : MonoBehaviour
     {
         if (isTest == true)
         {
+            isAuthenticated = true;
             callback?.Invoke(true);
             return;
         }

@@ -395,7 +395,7 @@ public class FormGalaxys : FormBase2
 			if (ConfigManager.DATA_GAMESAVE["galaxy"][idStarSelect]["planets"][planetSelected.id].ContainsKey("bossKills"))
 			{
 				if (ConfigManager.DATA_GAMESAVE["galaxy"][idStarSelect]["planets"][planetSelected.id]["bossKills"].ToInt() > 0)
-					completedPlanet.text = "(Defeaded Boss)";
+					completedPlanet.text = "(Defeated Boss)";
 			}
 
 			//Da complete planet
@@ -477,7 +477,7 @@ public class FormGalaxys : FormBase2
 			planetTotal += ConfigManager.CONFIG_GALAXY[i]["planets"].Count;
 
 			starObj[i].id = i;
-			starObj[i].name = ConfigManager.CONFIG_GALAXY[i]["type"].ToString();
+			starObj[i].name = starObj[i].nameStar = ConfigManager.CONFIG_GALAXY[i]["type"].ToString();
 			starObj[i].planetAmount = ConfigManager.CONFIG_GALAXY[i]["planets"].Count;
 		}
 

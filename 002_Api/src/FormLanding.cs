@@ -110,7 +110,7 @@ public class FormLanding : FormBase2
             // The size is recorded only the first time a map is built, before any zoom scales the
             // content, so it stays the unzoomed base that zoom multiplies.
             if (!oriMapSize.ContainsKey(sttStar + "_" + sttPlanet))
-                oriMapSize.Add(sttStar + "_" + sttPlanet, new Vector2(scrollView.content.rect.width, scrollView.content.rect.height));
+                oriMapSize.Add(sttStar + "_" + sttPlanet, newMap.GetComponent<RectTransform>().sizeDelta);
         }
         oriSRsize = oriMapSize[sttStar + "_" + sttPlanet];
         currentPZ = listMap[idListMap].GetComponent<PitchZoom>();

@@ -110,6 +110,9 @@ public class FormVSGalaxy : FormBase2
 		if (IsHeroSlot(card.idCard)) {
 			idHeroSelected = card.idCard;
 			Refresh();
+			if (!CanFight(card.idCard)) {
+				TutorialManagerGUI.instance.HandleEvent(TutEventConGUI.Select_KOHero);
+			}
 		}
 	}
 
@@ -121,6 +124,8 @@ public class FormVSGalaxy : FormBase2
 		bool isOn = itemGeneral[index].GetComponent<Toggle>().isOn;
 		itemGeneral[index].tableListItem.SetActive(isOn);
 		if (isOn) {
+			// The list shows the potions owned now, such as one the tutorial has just given.
+			Refresh();
 			TutorialManagerGUI.OnFinishAction(index == 0 ? TutorialActionGUI.OpenHealMenu : TutorialActionGUI.OpenReviveMenu);
 		}
 	}

@@ -72,7 +72,7 @@ public class FromMainMenu : FormBase2 {
         if (!ConfigManager.DATA_GAMESAVE.ContainsKey("displayedWelcome21")) {
 			ConfigManager.DATA_GAMESAVE["displayedWelcome21"] = true;
 
-            if (ConfigManager.IsPlayerPrefsHasKey("GameSave")) {
+            if (ConfigManager.IsPlayerPrefsHasKey("GameSave", true)) {
                 PopUpWarning.instance.Show("WELCOME TO SHADOW BATTLE 2.1", "You have now earned the title '<color=cyan>Veteran</color>'.\nYour resources and heroes will be restored after the tutorial.", 0.3f);
             } else {
                 PopUpWarning.instance.Show("WELCOME TO SHADOW BATTLE 2.1", "You have now earned the title '<color=cyan>Rookie</color>'.", 0.3f);
@@ -228,7 +228,7 @@ public class FromMainMenu : FormBase2 {
 	}
 
     public void VideoCallBack() {
-        isQueuedVideoReward = true;
+        isQueuedVideoReward = ConfigManager.ClaimVideoReward(VideoReward.Random);
         OnApplicationFocus(true);
     }
 

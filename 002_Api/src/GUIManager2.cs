@@ -188,13 +188,14 @@ public class GUIManager2 : BaseGameObject {
 	}
 
 	/// <summary>
-	/// Clears backPopUp first so that closing does not reopen a parent popup. This relies on Close
-	/// not changing the list while the loop walks it.
+	/// Clears backPopUp first so that closing does not reopen a parent popup. It walks a copy,
+	/// since Close removes the popup from the list.
 	/// </summary>
 	public void ClearPopUpStack() {
-		for (int i = 0; i < popUpStack.Count; i++) {
-			popUpStack[i].backPopUp = null;
-			popUpStack[i].Close();
+		PopUpBase2[] popUps = popUpStack.ToArray();
+		for (int i = 0; i < popUps.Length; i++) {
+			popUps[i].backPopUp = null;
+			popUps[i].Close();
 		}
 	}
 

@@ -104,6 +104,9 @@ public class ListItem_Store : ListItemIcon {
 		}
 
 		if (txtTimeLeft != null) {
+			// A reused row starts buyable, without the countdown of the offer it showed before.
+			StopAllCoroutines();
+			btnBuy.interactable = true;
 			if (_itemData.ContainsKey("expiresOn")) {
 				txtTimeLeft.transform.parent.gameObject.SetActive(true);
 				// "expiresOn" is stored as DateTime ticks and compared with local DateTime.Now.

@@ -79,7 +79,7 @@ public class PopUpUserInfo : PopUpBase2
 	IEnumerator CountTimePlayed()
 	{
 		// Saved play time plus seconds since app start. Example: 90061 s shows as 1d-1h-1m-1s.
-		timePlay =  Mathf.RoundToInt(ConfigManager.timePlayed + Time.time);
+		timePlay =  Mathf.RoundToInt(ConfigManager.DATA_GAMESAVE["timePlayed"].ToFloat() + Time.time);
 		TimeSpan ts = TimeSpan.FromSeconds(timePlay);
 		string time = ts.Days + "d-" + ts.Hours + "h-" + ts.Minutes + "m-" + ts.Seconds + "s";
 		timePlayText.text = "Time play: " + time;

@@ -1046,13 +1046,11 @@ public class TutorialManagerGUI : MonoBehaviour {
                 else if (!isEventHandled(TutEventIdGUI.E7) 
                     && ConfigManager.DATA_GAMESAVE["teamHeroes"][1].ToString() != "Locked")
                 {
-					// With two or more heroes unlocked, E7 is not shown. This branch instead calls
-					// MarkCurrentTutAsFinished, which acts only when currentTutId is set, and the
-					// check above has already made sure it is not.
+					// With two or more heroes unlocked, E7 is not shown but marked done.
 					if (ConfigManager.GetTotalHeroesUnlocked () < 2) {
 						ShowTut (TutEventIdGUI.E7.ToString ());
 					} else {
-						MarkCurrentTutAsFinished ();
+						MarkTutorialsAsFinished (TutEventIdGUI.E7.ToString ());
 					}
                 }
                 break;

@@ -214,12 +214,24 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
-		[SerializeField] protected string m_Text = string.Empty;
+		[System.Serializable]
+		public class OnChangeEvent : UnityEvent<string> { }
 
+		[SerializeField] protected string m_Text = string.Empty;
+		public OnChangeEvent onValueChanged = new OnChangeEvent();
+
+		// A new text fires onValueChanged, as Unity's does.
 		public string text
 		{
 			get { return m_Text; }
-			set { m_Text = value ?? string.Empty; }
+			set {
+				string v = value ?? string.Empty;
+				if (m_Text == v) {
+					return;
+				}
+				m_Text = v;
+				onValueChanged.Invoke(m_Text);
+			}
 		}
 	}
 

@@ -24,8 +24,13 @@ namespace UnityEngine
 		/// The host's data folder (EngineLoop.DataPath).
 		public static string persistentDataPath { get { return EngineLoop.DataPath; } }
 
-		/// Unity's default bundle version for a project that never set one.
-		public static string version { get { return "1.0"; } }
+		/// The project's bundle version: the game assembly's version (Game.csproj), "1.0" as Unity's default when unset.
+		public static string version {
+			get {
+				System.Version v = typeof(Application).Assembly.GetName().Version;
+				return v.Build > 0 ? v.ToString(3) : v.ToString(2);
+			}
+		}
 
 		/// Unity's default identifier: com.DefaultCompany.<product name>.
 		public static string identifier { get { return "com.DefaultCompany." + typeof(Application).Assembly.GetName().Name; } }

@@ -1,0 +1,65 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+// Scene data of the inventory, daily reward, daily quest and achievement pop-ups: their list
+// row prefabs and the fixed slots the code indexes.
+public static partial class Scenes
+{
+	const string RewardRows = "HostPrefabs/Rewards/";
+
+	static partial void RewardsRegister()
+	{
+		SceneBuilder.ArraySizes["PopUpDailyRewards.listDailyRewards"] = 28;
+		SceneBuilder.ArraySizes["PopUpAchievements.questIconSprites"] = 4;
+		// Row prefabs, as a scene's list widgets hold them: a category tab is a button.
+		EngineLoop.RegisterAsset(RewardRows, path => {
+			string name = path.Substring(RewardRows.Length);
+			Type[] parts = name == "MenuTab" ? new[] { typeof(Image), typeof(Button), typeof(ListItem) }
+				: name == "RewardIcon" ? new[] { typeof(ListItemIcon), typeof(AutoAudio) }
+				: new[] { typeof(BaseGameObject).Assembly.GetType(name) };
+			GameObject row = Prefabs.Build(name, new[] { typeof(RectTransform) }.Concat(parts).ToArray());
+			ListBase rewards = row.GetComponent<ListItem>() is ListDailyQuestItem ? ((ListDailyQuestItem)row.GetComponent<ListItem>()).listRewards
+				: row.GetComponent<ListItem>() is ListAchievementItem ? ((ListAchievementItem)row.GetComponent<ListItem>()).listRewards : null;
+			foreach (TweenColor tween in row.GetComponentsInChildren<TweenColor>(true)) {
+				// A color tween tints the graphic on its own object.
+				if (tween.GetComponent<Graphic>() == null) {
+					tween.gameObject.AddComponent<Image>();
+				}
+			}
+			if (rewards != null) {
+				rewards.itemPrefab = Resources.Load<GameObject>(RewardRows + "ListItemIcon").GetComponent<ListItem>();
+			}
+			return row;
+		});
+	}
+
+	static partial void RewardsScene(GameObject root)
+	{
+		PopUpInventory inventory = root.GetComponentsInChildren<PopUpInventory>(true)[0];
+		SetRow(inventory.listMenu, "MenuTab");
+		SetRow(inventory.listContent, "ListItem_Inventory");
+		PopUpAchievements quests = root.GetComponentsInChildren<PopUpAchievements>(true)[0];
+		SetRow(quests.listDailyQuests, "ListDailyQuestItem");
+		SetRow(quests.listAchievement, "ListAchievementItem");
+		// The reward pop-up's icons each play a sound as they appear.
+		ListBase congratulation = root.GetComponentsInChildren<PopUpCongratulation>(true)[0].listRewards;
+		if (congratulation.itemPrefab.GetComponent<AutoAudio>() == null) {
+			SetRow(congratulation, "RewardIcon");
+		}
+		// Each day's amount is drawn with an outline.
+		foreach (ListItemIcon day in root.GetComponentsInChildren<PopUpDailyRewards>(true)[0].listDailyRewards) {
+			day.txtValue.gameObject.AddComponent<Outline>();
+		}
+	}
+
+	// The list's row prefab in place of the blank row the wiring pass made.
+	static void SetRow(ListBase list, string row)
+	{
+		if (list.itemPrefab != null) {
+			UnityEngine.Object.Destroy(list.itemPrefab.gameObject);
+		}
+		list.itemPrefab = Resources.Load<GameObject>(RewardRows + row).GetComponent<ListItem>();
+	}
+}

@@ -1,0 +1,384 @@
+using System;
+using System.IO;
+using System.Linq;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class GalaxyTests : IDisposable
+{
+	// The game's errors and exceptions, as the engine logs them, for this test.
+	readonly TextWriter stderr = Console.Error;
+	readonly StringWriter errors = new StringWriter();
+
+	public GalaxyTests()
+	{
+		Console.SetError(errors);
+	}
+
+	public void Dispose()
+	{
+		Console.SetError(stderr);
+		stderr.Write(errors.ToString());
+	}
+
+	static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
+	static JsonData Terra2 { get { return Save["galaxy"]["TERRA"]["planets"]["TERRA II"]; } }
+
+	// The menu, then the fight screen's galaxy button.
+	static void OpenGalaxy()
+	{
+		FromMainMenu.instance.OpenFormFight();
+		World.Run(5);
+		FormFight.instance.OpenFormGalaxy();
+		World.Run(5);
+	}
+
+	// A player past the menu tutorials, with the save as the edit leaves it, after a restart.
+	static string BootPlayer(Action edit = null)
+	{
+		string folder = World.NewDataFolder();
+		World.BootToMenu(folder);
+		Save["skippedTutorialGUI"] = true;
+		foreach (string tut in ConfigManager.CONFIG_TutorialsGUI.Keys) {
+			Save["tutorialGUI"][tut] = JsonMapper.ToObject("{\"isDone\":true}");
+		}
+		if (edit != null) {
+			edit();
+		}
+		ConfigManager.SaveGame();
+		World.BootToMenu(folder);
+		return folder;
+	}
+
+	// The first galaxy visit lands on TERRA II by itself.
+	static string BootLanded()
+	{
+		string folder = BootPlayer();
+		OpenGalaxy();
+		Assert.Equal(FormLanding.instance, GUIManager2.formCurrent);
+		return folder;
+	}
+
+	static Node MapNode(string name)
+	{
+		return FormLanding.nodeListAll.First(n => n.name == name);
+	}
+
+	void AssertNoException()
+	{
+		Assert.DoesNotContain("Exception:", errors.ToString());
+	}
+
+	[Fact]
+	public void GalaxyScreenSelectsAStarThenAPlanetAndOpensItsLanding()
+	{
+		BootPlayer(() => {
+			Save["galaxy"]["TERRA"]["finalBossKilled"] = true;
+			Terra2["bossKills"] = 1;
+		});
+		OpenGalaxy();
+		FormGalaxys g = FormGalaxys.instance;
+		Assert.Equal(g, GUIManager2.formCurrent);
+		Assert.Equal(3, g.starTotal);
+		Assert.Equal("TERRA", g.starObj[0].txtNameStar.text);
+
+		g.ClickToStar(g.starObj[1]);
+		Assert.Equal("(Locked)", g.completedStar.text);
+		Assert.False(g.button.interactable);
+		g.ClickToStar(g.starObj[0]);
+		g.ClickToStar(g.starObj[0]);
+		Assert.Equal(2, g.tabOpen);
+		Assert.Equal(1, g.idPlanetSelect);
+
+		g.ClickToPlanet(g.planetObj[0]);
+		Assert.Equal("STAR BOSS", g.namePlanet.text);
+		Assert.Equal("(Locked)", g.completedPlanet.text);
+		Assert.False(g.button.interactable);
+		g.ClickToPlanet(g.planetObj[1]);
+		Assert.Equal("(Defeated Boss)", g.completedPlanet.text);
+		Assert.StartsWith("Defeated: 0/2\nBoss: ", g.infoPlanet.text);
+		g.ClickToPlanet(g.planetObj[1]);
+		World.Run(5);
+		Assert.Equal(FormLanding.instance, GUIManager2.formCurrent);
+		Assert.Equal(1, FormLanding.sttPlanet);
+		Assert.True(PopUpQuestionLand.instance.gameObject.activeSelf);
+		Assert.Equal("", Save["currentPlanet"].ToString());
+		AssertNoException();
+	}
+
+	[Fact]
+	public void AKilledPlanetBossCountsAsConqueredAndPaysDailyGold()
+	{
+		BootPlayer(() => {
+			JsonData planets = Save["galaxy"]["TERRA"]["planets"];
+			Save["galaxy"]["TERRA"]["finalBossKilled"] = true;
+			planets["TERRA I"]["bossKills"] = 1;
+			planets["TERRA II"]["bossKills"] = 1;
+			planets["TERRA II"]["isConquered"] = true;
+		});
+		OpenGalaxy();
+		JsonData terra = Save["galaxy"]["TERRA"];
+		FormGalaxys g = FormGalaxys.instance;
+		Assert.True(terra["planets"]["TERRA I"]["isConquered"].ToBool());
+		Assert.Equal(1, g.starCompleted);
+		Assert.Equal(2, g.planetCompleted);
+		Assert.True(g.starObj[0].isCompleted);
+		Assert.Equal("200", g.goldText.text);
+		Assert.Equal("2", g.diamondText.text);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void LandingConfirmEditsTheTeamAndLands()
+	{
+		BootPlayer(() => {
+			Save["bosses"]["Hulk"]["unlocked"] = true;
+			Save["teamHeroes"][1] = "Empty";
+			Save["teamHealth"][0] = 0.3;
+			Terra2["bossKills"] = 1;
+		});
+		OpenGalaxy();
+		FormGalaxys.instance.buttonNext();
+		World.Run(5);
+		PopUpQuestionLand pop = PopUpQuestionLand.instance;
+		Assert.True(pop.gameObject.activeSelf);
+
+		pop.OpenEditTeam();
+		pop.ClickToSlotHero(pop.heroMyTeam[1]);
+		pop.ClickToCardHero(pop.listAllHero.First(c => c.idHero == "Hulk"));
+		Assert.Equal("Hulk", Save["teamHeroes"][1].ToString());
+		pop.CloseEditTeam();
+		pop.LandingPlanet();
+		World.Run(20);
+		Assert.False(pop.gameObject.activeSelf);
+		Assert.Equal("TERRA II", Save["currentPlanet"].ToString());
+		Assert.Equal("Landing Zone", Save["playerLocation"].ToString());
+		Assert.Equal(1, Save["teamHealth"][0].ToFloat());
+		Assert.True(FormLanding.instance.leavePlanetButton.activeSelf);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void LandingNeedsAHeroAndCancellingLandsNowhere()
+	{
+		BootPlayer(() => Terra2["bossKills"] = 1);
+		OpenGalaxy();
+		FormGalaxys.instance.buttonNext();
+		World.Run(5);
+		PopUpQuestionLand pop = PopUpQuestionLand.instance;
+		pop.OpenEditTeam();
+		Assert.Equal("NOT AVAILABLE", PopUpWarning.instance.type.text);
+		PopUpWarning.instance.Close();
+
+		pop.ClickToSlotHero(pop.heroMyTeam[0]);
+		pop.ClickToCardHero(pop.cardNone);
+		Assert.Equal("", Save["teamHeroes"][0].ToString());
+		pop.LandingPlanet();
+		Assert.Equal("WARNING !", PopUpWarning.instance.type.text);
+		Assert.Equal("", Save["currentPlanet"].ToString());
+		PopUpWarning.instance.Close();
+
+		pop.CancelPlanet();
+		World.Run(20);
+		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
+		Assert.Equal("", Save["currentPlanet"].ToString());
+		AssertNoException();
+	}
+
+	[Fact]
+	public void MapMovesThroughItemAndMysteryNodesAndLeavingResetsThePlanet()
+	{
+		BootLanded();
+		FormLanding f = FormLanding.instance;
+		int gold = Save["gold"].ToInt();
+		Node item = MapNode("Item");
+		f.ClickToNode(item);
+		Assert.Equal("Move", f.textButtonFight.text);
+		f.ClickToNode(item);
+		Assert.Equal(gold + 150, Save["gold"].ToInt());
+		Assert.Equal("Item", Save["playerLocation"].ToString());
+		Assert.True(Terra2["takenItemNodes"].ContainsString("Item"));
+		Assert.Equal(2, MapNode("Landing Zone").lineNode.First(l => l.idEnd == MapNode("Enemy").id).state);
+
+		f.ClickToNode(MapNode("Mystery"));
+		f.MoveButton();
+		Assert.Equal("Mystery", Save["playerLocation"].ToString());
+		Assert.Equal(1, Save["galaxyMatchBuff"].Count);
+		Assert.Equal(new[] { "Landing Zone:Item", "Item:Mystery" }, Terra2["currentPath"].ToArrayString());
+
+		f.OpenPopUpLeavePlanet();
+		PopUpLeavePlanet.instance.ButtonYes();
+		World.Run(20);
+		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
+		Assert.Equal("", Save["currentPlanet"].ToString());
+		Assert.Equal(0, Terra2["currentPath"].Count);
+		Assert.False(Save.ContainsKey("galaxyMatchBuff"));
+		AssertNoException();
+	}
+
+	[Fact]
+	public void OnlyLinkedNodesCanBeReachedAndTheMapResumesAfterARestart()
+	{
+		string folder = BootLanded();
+		FormLanding f = FormLanding.instance;
+		f.ClickToNode(MapNode("Boss"));
+		Assert.False(f.buttonFight.interactable);
+		Assert.False(f.NextToNode(MapNode("Boss")));
+		Assert.Equal("Landing Zone", Save["playerLocation"].ToString());
+		f.ClickToNode(MapNode("Item"));
+		f.MoveButton();
+
+		World.BootToMenu(folder);
+		OpenGalaxy();
+		Assert.Equal(FormLanding.instance, GUIManager2.formCurrent);
+		Assert.Equal(MapNode("Item").id, FormLanding.instance.idNodeStanding);
+		Assert.Equal(1, MapNode("Landing Zone").lineNode.First(l => l.idEnd == MapNode("Item").id).state);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void ZoomButtonsStepTheMapScale()
+	{
+		BootLanded();
+		FormLanding f = FormLanding.instance;
+		PitchZoom zoom = f.listMap[FormLanding.idListMap].GetComponent<PitchZoom>();
+		World.Run(200);
+		float before = zoom.value;
+		f.ZoomStartTrigger(true);
+		World.Run(1);
+		f.ZoomEndTrigger(true);
+		World.Run(1);
+		Assert.Equal(before + (zoom.maxValue - zoom.minValue) / 5, zoom.value, 3);
+		Assert.Equal(zoom.value, zoom.transform.localScale.x, 3);
+		Assert.Equal(zoom.GetComponent<RectTransform>().sizeDelta.x * zoom.value, f.content.sizeDelta.x, 1);
+		AssertNoException();
+	}
+
+	// Restarts the game on the save as it is now and comes back to the galaxy.
+	static void Restart(string folder)
+	{
+		ConfigManager.SaveGame();
+		World.BootToMenu(folder);
+		OpenGalaxy();
+	}
+
+	// Home, then back to the galaxy: the landing screen opens again on the save as it is.
+	static void ReturnToGalaxy()
+	{
+		TopBar.instance.HomeForm();
+		World.Run(20);
+		OpenGalaxy();
+	}
+
+	static void EnterFight(string node)
+	{
+		FormLanding.instance.ClickToNode(MapNode(node));
+		FormLanding.instance.ClickToNode(MapNode(node));
+		World.Run(5);
+		Assert.Equal(FormVSGalaxy.instance, GUIManager2.formCurrent);
+	}
+
+	[Fact]
+	public void AFightNodeStartsAGalaxyMatchAndAWinMovesThePlayerThere()
+	{
+		string folder = BootLanded();
+		Node enemy = MapNode("Enemy");
+		FormLanding.instance.ClickToNode(enemy);
+		Assert.Equal("Fight", FormLanding.instance.textButtonFight.text);
+		EnterFight("Enemy");
+		Assert.Same(enemy.objNode, FormVSGalaxy.instance.enemy);
+		FormVSGalaxy.instance.OnClickFight();
+		Assert.Equal(GameType.Galaxy, GameManager.gameType);
+		Assert.Equal(enemy.objNode.heroId, GameManager.char1stats.heroId);
+		Assert.Equal("Enemy", Save["currentNodeId"].ToString());
+
+		// The match is won: GameManager.ValidateScore marks the node defeated.
+		Save["currentNodeDefeated"] = true;
+		Terra2["currentDefeatedEnemies"].Add("Enemy");
+		Restart(folder);
+		Assert.Equal(FormLanding.instance, GUIManager2.formCurrent);
+		Assert.Equal("Enemy", Save["playerLocation"].ToString());
+		Assert.False(Save["currentNodeDefeated"].ToBool());
+		Assert.Equal(new[] { "Landing Zone:Enemy" }, Terra2["currentPath"].ToArrayString());
+		Assert.Equal(enemy.id, FormLanding.instance.idNodeStanding);
+		Assert.Equal(MapNode("Boss").id, FormLanding.instance.idNodeSelected);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void BeatingThePlanetBossConquersItUnlocksTheNextAndLeaves()
+	{
+		string folder = BootLanded();
+		Assert.Equal(2, Terra2["enemies"].Count);
+		Terra2["currentPath"].Add("Landing Zone:Enemy");
+		Terra2["currentDefeatedEnemies"].Add("Enemy");
+		Terra2["currentDefeatedEnemies"].Add("Boss");
+		Terra2["bossKills"] = 1;
+		Save["playerLocation"] = "Enemy";
+		Save["currentNodeId"] = "Boss";
+		Save["currentNodeDefeated"] = true;
+		Restart(folder);
+		World.Run(120);
+		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
+		Assert.Equal("", Save["currentPlanet"].ToString());
+		Assert.True(Terra2["isConquered"].ToBool());
+		Assert.True(Save["galaxy"]["TERRA"]["planets"]["TERRA I"]["isUnlocked"].ToBool());
+		Assert.Equal(new[] { "Landing Zone:Enemy", "Enemy:Boss" }, Terra2["pastLinks"].ToArrayString());
+		Assert.Equal("VICTORY", PopUpWarning.instance.type.text);
+		Assert.Contains("STAR BOSS", PopUpWarning.instance.info.text);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void AFallenTeamIsRevivedOnceByPotionOrElseLosesThePlanet()
+	{
+		BootLanded();
+		Save["teamHealth"][0] = 0;
+		ReturnToGalaxy();
+		World.Run(120);
+		Assert.Equal(FormLanding.instance, GUIManager2.formCurrent);
+		EnterFight("Enemy");
+		FormVSGalaxy vs = FormVSGalaxy.instance;
+		Assert.False(vs.fightButton.interactable);
+		ItemConsumable heal = vs.itemGeneral[0].itemChild[0], revive = vs.itemGeneral[1].itemChild[0];
+		vs.OnClickHeroCard(vs.heroMyTeam[0]);
+		vs.OnClickItem(heal);
+		Assert.Equal("CANNOT HEAL", PopUpWarning.instance.type.text);
+		PopUpWarning.instance.Close();
+		Assert.Equal(1, ConfigManager.GetInventoryItemQuantity("heal_1"));
+		vs.OnClickItem(revive);
+		vs.OnClickItem(heal);
+		Assert.Equal(1f, Save["teamHealth"][0].ToFloat());
+		Assert.Equal(0, ConfigManager.GetInventoryItemQuantity("heal_1") + ConfigManager.GetInventoryItemQuantity("revive_1"));
+		Assert.True(vs.fightButton.interactable);
+
+		// Down again with the revive used: the planet is lost.
+		Save["teamHealth"][0] = 0;
+		ReturnToGalaxy();
+		World.Run(120);
+		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
+		Assert.Equal("DEFEATED", PopUpWarning.instance.type.text);
+		Assert.Equal("", Save["currentPlanet"].ToString());
+		AssertNoException();
+	}
+
+	[Fact]
+	public void ProbeFullMatch()
+	{
+		BootLanded();
+		EnterFight("Enemy");
+		FormVSGalaxy.instance.OnClickFight();
+		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
+		Console.WriteLine("PROBE started");
+		GameManager.instance.SetWin(GameManager.instance.char0);
+		World.RunUntil(() => GameManager.instance.scoreBoard.gameObject.activeSelf, 3000);
+		Console.WriteLine("PROBE scoreboard");
+		Assert.True(Save["currentNodeDefeated"].ToBool());
+		GameManager.instance.scoreBoard.OnClickContinue();
+		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.formCurrent == FormLanding.instance && FormLanding.instance.gameObject.activeSelf, 3000);
+		Console.WriteLine("PROBE landing");
+		Assert.Equal("Enemy", Save["playerLocation"].ToString());
+		AssertNoException();
+	}
+}

@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class MenuJobsTests
+{
+	static List<PopUpBase2> Stack { get { return GUIManager2.instance.popUpStack; } }
+	static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
+
+	[Fact]
+	public void LoadingBarKeepsItsMinimumTimeThenFadesAndNeverRepeatsATip()
+	{
+		World.BootToMenu();
+		Assert.True(Time.time >= ConfigManager.minLoadTime);
+		var shown = new HashSet<string> { SceneLoadingBar.instance.txtTip.text };
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
+		Assert.Equal(0f, SceneLoadingBar.instance.cg.alpha);
+
+		SceneLoadingBar.Show(true);
+		shown.Add(SceneLoadingBar.instance.txtTip.text);
+		SceneLoadingBar.Show(false);
+		World.Run(2);
+		Assert.True(SceneLoadingBar.isShown);
+		World.RunUntil(() => !SceneLoadingBar.isShown, (int)(ConfigManager.minLoadTime * 60));
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
+
+		// The menu's bar drew the first tip; each tip comes once before any comes again.
+		JsonData tips = ConfigManager.CONFIG_Tips["content"];
+		for (int i = shown.Count; i < tips.Count; i++) {
+			SceneLoadingBar.Show(true);
+			shown.Add(SceneLoadingBar.instance.txtTip.text);
+			SceneLoadingBar.Show(false, 0);
+		}
+		for (int i = 0; i < tips.Count; i++) {
+			Assert.Contains("[TIP] " + tips[i], shown);
+		}
+	}
+
+	[Fact]
+	public void LeavingAScreenClosesEveryPopUpAndBackClosesThePopUpFirst()
+	{
+		World.BootToMenu();
+		TopBar.instance.OpenPopUpSetting();
+		TopBar.instance.OpenPopUpUserInfo();
+		FromMainMenu.instance.OpenFormFight();
+		World.Run(2);
+		Assert.Empty(Stack);
+		Assert.False(PopUpSetting.instance.gameObject.activeSelf);
+		Assert.False(PopUpUserInfo.instance.gameObject.activeSelf);
+		Assert.False(FromMainMenu.instance.gameObject.activeSelf);
+
+		TopBar.instance.OpenPopUpSetting();
+		TopBar.instance.BackForm();
+		Assert.Empty(Stack);
+		Assert.Equal(FormFight.instance, GUIManager2.formCurrent);
+		TopBar.instance.BackForm();
+		World.Run(2);
+		Assert.Equal(FromMainMenu.instance, GUIManager2.formCurrent);
+		Assert.True(GUIManager2.instance.buttonUserInfo.activeSelf);
+		Assert.False(GUIManager2.instance.buttonBackHome.activeSelf);
+
+		// With no hero unlocked the fight screen stays shut.
+		for (int i = 0; i < Save["bosses"].Count; i++) {
+			Save["bosses"][i]["unlocked"] = false;
+		}
+		FromMainMenu.instance.OpenFormFight();
+		Assert.Equal(FromMainMenu.instance, GUIManager2.formCurrent);
+		Assert.Equal("NO HERO", PopUpWarning.instance.type.text);
+	}
+
+	[Fact]
+	public void EscapeOnTheMainMenuAsksToQuitUnlessInputIsBlocked()
+	{
+		World.BootToMenu();
+		GUIManager2.instance.BlockInputFor(1f);
+		EngineLoop.SendKey(KeyCode.Escape);
+		World.Run(2);
+		Assert.Empty(Stack);
+
+		World.Run(50);
+		EngineLoop.SendKey(KeyCode.Escape);
+		World.Run(2);
+		Assert.Equal(PopUpYesNo.instance, Assert.Single(Stack));
+		EngineLoop.SendKey(KeyCode.Escape);
+		World.Run(2);
+		Assert.Empty(Stack);
+		Assert.False(EngineLoop.QuitRequested);
+
+		EngineLoop.SendKey(KeyCode.Escape);
+		World.Run(2);
+		PopUpYesNo.instance.OnClickAnswer(true);
+		Assert.True(EngineLoop.QuitRequested);
+	}
+
+	[Fact]
+	public void FirstActivationGivesTheDailyCubeOnceADayAndStartsTheMonthsRewardRound()
+	{
+		string folder = World.NewDataFolder();
+		World.BootToMenu(folder);
+		World.Run(2);
+		Assert.Equal(1, Save["gacha"]["gacha_daily"].ToInt());
+		Assert.Equal(DateTime.Now.Day, Save["day"].ToInt());
+		Assert.Equal(DateTime.Now.Month, Save["dailyReward"]["month"].ToInt());
+		Assert.Equal(1, Save["dailyReward"]["indexRound"].ToInt());
+		Assert.True(FromMainMenu.instance.icon_AttentionCube.activeSelf);
+		Assert.True(FromMainMenu.instance.icon_AttentionDailyReward.activeSelf);
+
+		Save["gacha"]["gacha_daily"] = 0;
+		Save["gold"] = 777;
+		TopBar.instance.RefreshResource();
+		Assert.Equal("777", TopBar.instance.goldText.text);
+		ConfigManager.SaveGame();
+
+		World.BootToMenu(folder);
+		World.Run(2);
+		Assert.Equal(0, Save["gacha"]["gacha_daily"].ToInt());
+		Assert.Equal(1, Save["dailyReward"]["indexRound"].ToInt());
+		Assert.False(FromMainMenu.instance.icon_AttentionCube.activeSelf);
+	}
+
+	[Fact]
+	public void APlayerOfTheOldVersionIsRestoredAndWelcomedAsVeteranANewOneAsRookie()
+	{
+		foreach (bool oldPlayer in new[] { false, true }) {
+			string folder = World.NewDataFolder();
+			World.BootToMenu(folder);
+			Save["skippedTutorialGUI"] = true;
+			ConfigManager.SaveGame();
+			if (oldPlayer) {
+				PlayerPrefs.SetString("GameSave", "{\"gold\": 500, \"diamond\": 7}");
+				PlayerPrefs.Save();
+			}
+			int gold = Save["gold"].ToInt();
+
+			World.BootToMenu(folder);
+			World.Run(2);
+			Assert.Contains(oldPlayer ? "Veteran" : "Rookie", PopUpWarning.instance.info.text);
+			Assert.Equal(gold + (oldPlayer ? 500 : 0), Save["gold"].ToInt());
+			Assert.Equal(oldPlayer, Save["titles"].ContainsString("Veteran"));
+			Assert.True(Save["displayedWelcome21"].ToBool());
+		}
+	}
+
+	[Fact]
+	public void VideoGiftGivesRandomRewardsThenWaitsForItsCooldown()
+	{
+		World.BootToMenu();
+		Func<string> wealth = () => Save["gold"] + "/" + Save["diamond"] + "/" + ConfigManager.GetInventoryItemQuantity("heal_1");
+		string before = wealth();
+		FromMainMenu.instance.OnClickVideoReward();
+		// The ad SDK calls the game back at the end of the video.
+		FromMainMenu.instance.VideoCallBack();
+		Assert.NotEqual(before, wealth());
+		Assert.Equal(PopUpCongratulation.instance, Stack[Stack.Count - 1]);
+		Assert.True(new DateTime(Save["videoReward"]["Random"].ToLong()) > DateTime.Now.AddMinutes(ConfigManager.CONFIG_Game["videoRewardCooldowns"]["Random"].ToInt() - 1));
+
+		PopUpCongratulation.instance.Close();
+		string after = wealth();
+		FromMainMenu.instance.OnClickVideoReward();
+		FromMainMenu.instance.VideoCallBack();
+		Assert.Equal(after, wealth());
+		Assert.DoesNotContain(PopUpCongratulation.instance, Stack);
+	}
+
+	static float Volume(string name)
+	{
+		float value;
+		AudioManager.instance.mixerGroupBGM.audioMixer.GetFloat(name, out value);
+		return value;
+	}
+
+	[Fact]
+	public void SettingsAreKeptAndAppliedAtTheNextStartAndCreditsCloseWithThem()
+	{
+		string folder = World.NewDataFolder();
+		World.BootToMenu(folder);
+		TopBar.instance.OpenPopUpSetting();
+		PopUpSetting setting = PopUpSetting.instance;
+		Assert.True(setting.toggleBGM.isOn);
+		setting.toggleBGM.isOn = false;
+		setting.toggleSFX.isOn = false;
+		setting.toggleHD.isOn = true;
+		Assert.Equal(-80f, Volume("BGM_Volume"));
+
+		World.BootToMenu(folder);
+		Assert.Equal(-80f, Volume("BGM_Volume"));
+		Assert.Equal(-80f, Volume("SFX_Volume"));
+		TopBar.instance.OpenPopUpSetting();
+		Assert.False(PopUpSetting.instance.toggleBGM.isOn);
+		Assert.True(PopUpSetting.instance.toggleHD.isOn);
+
+		PopUpSetting.instance.OpenPopUpCredits();
+		Assert.Equal("Version " + Application.version, PopUpCredits.instance.txtVersion.text);
+		EngineLoop.SendKey(KeyCode.Escape);
+		World.Run(2);
+		Assert.Empty(Stack);
+	}
+
+	[Fact]
+	public void UserInfoShowsTheAccountFiguresAndOpensTheAvatarChoice()
+	{
+		string folder = World.NewDataFolder();
+		World.BootToMenu(folder);
+		TopBar.instance.OpenPopUpUserInfo();
+		Assert.Equal("Win: 0%", PopUpUserInfo.instance.winRateText.text);
+
+		Save["wins"] = 3;
+		Save["losses"] = 1;
+		Save["accountExp"] = 1234;
+		Save["timePlayed"] = 3600;
+		Save["galaxy"][0]["planets"][0]["isConquered"] = true;
+		ConfigManager.SaveGame();
+		World.BootToMenu(folder);
+		TopBar.instance.OpenPopUpUserInfo();
+		PopUpUserInfo info = PopUpUserInfo.instance;
+		Assert.Equal("Exp: 1234", info.expText.text);
+		Assert.Equal("Total battle: 4", info.totalBattleText.text);
+		Assert.Equal("Win: 75%", info.winRateText.text);
+		Assert.Equal(ConfigManager.CONFIG_GALAXY[0]["planets"][0]["dailyGold"].ToString(), info.goldText.text);
+		Assert.StartsWith("Time play: 0d-1h-0m-", info.timePlayText.text);
+
+		info.OnClickToPopUpAvatarChange();
+		PopUpAvatarChange avatar = Assert.IsType<PopUpAvatarChange>(Stack[Stack.Count - 1]);
+		avatar.OnClickToOk();
+		Assert.Equal(info, Stack[Stack.Count - 1]);
+	}
+}

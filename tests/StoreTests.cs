@@ -1,0 +1,215 @@
+using System;
+using LitJson;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class StoreTests
+{
+	static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
+
+	static CardCube OpenCubeScreenOn(string cubeId)
+	{
+		FromMainMenu.instance.OpenFormCube();
+		World.Run(5);
+		CardCube card = Array.Find(FormCube.instance.listAllCard, c => c.idCube == cubeId);
+		card.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		return card;
+	}
+
+	[Fact]
+	public void BuyingACubeSpendsItsDiamondPriceAndOffersToOpenIt()
+	{
+		World.BootToMenu();
+		int diamonds = Save["diamond"].ToInt();
+		OpenCubeScreenOn("gacha_green");
+		Assert.Equal(GUIManager2.formCurrent, FormCube.instance);
+		Assert.True(FormCube.instance.buyButton.gameObject.activeSelf);
+		Assert.Equal("50", FormCube.instance.costText.text);
+
+		FormCube.instance.OpenPopUpBuy();
+		Assert.True(PopUpBuy.instance.isOpened);
+		PopUpBuy.instance.OnClickBuy();
+		World.Run(5);
+		Assert.Equal(diamonds - 50, Save["diamond"].ToInt());
+		Assert.Equal(1, Save["gacha"]["gacha_green"].ToInt());
+		Assert.True(PopUpCongratulation.instance.isOpened);
+		Assert.True(FormCube.instance.openButton.gameObject.activeSelf);
+		Assert.False(FormCube.instance.buyButton.gameObject.activeSelf);
+	}
+
+	static void SpinToTheEnd()
+	{
+		FormCube.instance.OpenFormCubeSpin();
+		World.Run(30);
+		FormCubeSpin.instance.StopSpin();
+		World.RunUntil(() => PopUpCongratulation.instance.isOpened, 1500);
+	}
+
+	[Fact]
+	public void OpeningTheDailyCubeUsesItAndGrantsTheDrawnPrize()
+	{
+		World.BootToMenu();
+		World.Run(5);
+		Assert.Equal(1, Save["gacha"]["gacha_daily"].ToInt());
+		JsonData before = JsonMapper.ToObject(Save.ToJson());
+		OpenCubeScreenOn("gacha_daily");
+		SpinToTheEnd();
+
+		Assert.Equal(0, Save["gacha"]["gacha_daily"].ToInt());
+		CubeComponentInfo prize = FormCubeSpin.cubeComponentInfoList[FormCubeSpin.instance.cubeComponentSpin[FormCubeSpin.INDEX_CARD_REWARD].indexReward];
+		Assert.Equal(prize.key, PopUpCongratulation.instance.listRewards.listData[0]["icon"].ToString());
+		if (prize.type == "potion") {
+			JsonData potions = before["inventory"]["potions"];
+			Assert.Equal((potions.ContainsKey(prize.key) ? potions[prize.key].ToInt() : 0) + 1, ConfigManager.GetInventoryItemQuantity(prize.key));
+		} else {
+			string currency = ConfigManager.CONFIG_GachaComponent[prize.key]["type"].ToString();
+			Assert.Equal(before[currency].ToInt() + ConfigManager.CONFIG_GachaComponent[prize.key]["amount"].ToInt(), Save[currency].ToInt());
+		}
+		// No cube left: back on the cube list.
+		Assert.Equal(FormCube.instance, GUIManager2.formCurrent);
+	}
+
+	[Fact]
+	public void ADestinyCubeCostsItsFragmentsAndGivesAHero()
+	{
+		World.BootToMenu();
+		Save["frag_destiny"] = 2600;
+		OpenCubeScreenOn("gacha_destiny");
+		Assert.True(FormCube.instance.openButton.interactable);
+		JsonData before = JsonMapper.ToObject(Save.ToJson());
+		SpinToTheEnd();
+
+		Assert.Equal(100, Save["frag_destiny"].ToInt());
+		string hero = PopUpCongratulation.instance.listRewards.listData[0]["icon"].ToString();
+		Assert.True(Save["bosses"][hero]["unlocked"].ToBool());
+		if (before["bosses"][hero]["unlocked"].ToBool()) {
+			// A hero already owned becomes experience.
+			Assert.True(Save["bosses"][hero]["exp"].ToFloat() > before["bosses"][hero]["exp"].ToFloat());
+			Assert.False(PopUpRateUs.instance.isOpened);
+		} else {
+			Assert.Equal(ConfigManager.CONFIG_CHARACTERS[hero]["rare"].ToString() != "Common", PopUpRateUs.instance.isOpened);
+		}
+	}
+
+	static ListItem_Store StoreRow(string itemId)
+	{
+		return PopUpStore.instance.listContent.items.ConvertAll(i => (ListItem_Store)i).Find(r => r.itemData["id"].ToString() == itemId);
+	}
+
+	[Fact]
+	public void TheStoreSellsForGoldAndForDiamonds()
+	{
+		World.BootToMenu();
+		FromMainMenu.instance.OpenPopUpStore();
+		World.Run(5);
+		Assert.Equal(0, PopUpStore.instance.selectedCategoryIndex);
+		Assert.False(PopUpStore.instance.listMenu.items[(int)StoreCategory.emblems].gameObject.activeSelf);
+		PopUpStore.instance.listMenu.items[(int)StoreCategory.potions].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.Equal(ConfigManager.categorizedInventoryConfig["potions"].Count, PopUpStore.instance.listContent.items.Count);
+
+		int gold = Save["gold"].ToInt(), diamonds = Save["diamond"].ToInt(), heals = ConfigManager.GetInventoryItemQuantity("heal_1");
+		StoreRow("heal_1").btnBuy.onClick.Invoke();
+		PopUpBuy.instance.OnClickPlus();
+		Assert.Equal("200", PopUpBuy.instance.txtPrice.text);
+		PopUpBuy.instance.OnClickBuy();
+		Assert.Equal(gold - 200, Save["gold"].ToInt());
+		Assert.Equal(heals + 2, ConfigManager.GetInventoryItemQuantity("heal_1"));
+
+		TopBar.instance.OpenPopUpBuyGold();
+		StoreRow("gold_1").btnBuy.onClick.Invoke();
+		PopUpBuy.instance.OnClickBuy();
+		World.Run(5);
+		Assert.Equal(diamonds - 10, Save["diamond"].ToInt());
+		Assert.Equal(gold - 200 + 1000, Save["gold"].ToInt());
+		Assert.True(PopUpCongratulation.instance.isOpened);
+	}
+
+	[Fact]
+	public void WithoutEnoughMoneyNothingIsSpentAndThePriceFlashes()
+	{
+		World.BootToMenu();
+		Save["diamond"] = 40;
+		TopBar.instance.OpenPopUpBuyGold();
+		StoreRow("gold_2").btnBuy.onClick.Invoke();
+		PopUpBuy.instance.OnClickBuy();
+		Assert.Equal(40, Save["diamond"].ToInt());
+		Assert.True(PopUpBuy.instance.isOpened);
+		Assert.True(PopUpBuy.instance.twnColorWarning.enabled);
+	}
+
+	[Fact]
+	public void ADiamondPackIsGrantedOnlyWhenPaid()
+	{
+		World.BootToMenu();
+		int diamonds = Save["diamond"].ToInt();
+		TopBar.instance.OpenPopUpBuyDiamond();
+		Assert.Equal("$0.99", StoreRow("diamond1").txtValue.text);
+		StoreRow("diamond1").btnBuy.onClick.Invoke();
+		PopUpBuy.instance.OnClickBuy();
+		World.Run(5);
+		Assert.True(PopUpWarning.instance.isOpened);
+		Assert.Equal(diamonds, Save["diamond"].ToInt());
+		Assert.True(Save["isAdsEnabled"].ToBool());
+
+		PopUpWarning.instance.Close();
+		StandardPurchasingModule.PayNextPurchase();
+		StoreRow("diamond1").btnBuy.onClick.Invoke();
+		PopUpBuy.instance.OnClickBuy();
+		World.Run(5);
+		Assert.Equal(diamonds + 50, Save["diamond"].ToInt());
+		Assert.False(Save["isAdsEnabled"].ToBool());
+		Assert.Equal(1, Save["IAP"]["packs"]["diamond1"].ToInt());
+		Assert.True(PopUpCongratulation.instance.isOpened);
+	}
+
+	[Fact]
+	public void DuringDoubleDiamondsOnlyThePacksFirstPurchaseIsDoubled()
+	{
+		World.BootToMenu();
+		Save["events"]["ftx2"]["end"] = DateTime.Now.AddDays(1).Ticks;
+		int diamonds = Save["diamond"].ToInt();
+		for (int i = 0; i < 2; i++) {
+			StandardPurchasingModule.PayNextPurchase();
+			Purchaser.Instance.BuyProductID("diamond2");
+		}
+		Assert.Equal(diamonds + 275 * 3, Save["diamond"].ToInt());
+	}
+
+	[Fact]
+	public void PromoOffersCountDownExpireAndAPaidOnceOnlyPackIsNotOfferedAgain()
+	{
+		World.BootToMenu();
+		FromMainMenu.instance.OpenPopUpStore();
+		World.Run(5);
+		Assert.Equal(ConfigManager.CONFIG_Game["promo"].Count, PopUpStore.instance.listContent.items.Count);
+		string starter = Save["promo"]["starter"]["packId"].ToString();
+		ListItem_Store row = StoreRow(starter);
+		Assert.Matches("^23:59:5", row.txtTimeLeft.text);
+
+		// The offer runs out while the store is shown.
+		Save["promo"]["starter"]["nextRefresh"] = DateTime.Now.AddSeconds(-1).Ticks;
+		PopUpStore.instance.RenderContent(0);
+		World.Run(60);
+		Assert.Equal("EXPIRED", row.txtTimeLeft.text);
+		Assert.False(row.btnBuy.interactable);
+
+		// Opening the store again draws a new offer for the group.
+		PopUpStore.instance.Close();
+		FromMainMenu.instance.OpenPopUpStore();
+		World.Run(5);
+		starter = Save["promo"]["starter"]["packId"].ToString();
+		row = StoreRow(starter);
+		Assert.True(row.btnBuy.interactable);
+
+		int gold = Save["gold"].ToInt();
+		StandardPurchasingModule.PayNextPurchase();
+		row.btnBuy.onClick.Invoke();
+		PopUpBuy.instance.OnClickBuy();
+		World.Run(5);
+		Assert.Equal(gold + ConfigManager.CONFIG_Equips["promo_pack"][starter]["content"]["gold"].ToInt(), Save["gold"].ToInt());
+		Assert.True(Save["promo"]["starter"]["exclude"].ContainsString(starter));
+		Assert.NotEqual(starter, Save["promo"]["starter"]["packId"].ToString());
+		Assert.Null(StoreRow(starter));
+	}
+}
