@@ -33,8 +33,15 @@ public static class Prefabs
 		if (type == null || !typeof(BaseCharacter).IsAssignableFrom(type)) {
 			type = typeof(BaseCharacter);
 		}
-		return Build(heroId, type, typeof(Animator), typeof(BoxCollider2D));
+		GameObject go = Build(heroId, type, typeof(Animator), typeof(BoxCollider2D));
+		if (CharacterParts != null) {
+			CharacterParts(go);
+		}
+		return go;
 	}
+
+	// What the match adds to a fighter (its animator states and effects): host/Areas/Match.cs.
+	public static Action<GameObject> CharacterParts;
 
 	/// A prefab template: the components, then the wiring pass. Not SceneBuilder.Make: a prefab's
 	/// parts are not the scene's instances of their types.

@@ -20,9 +20,9 @@ public static class SceneBuilder
 	// Fields whose object the code reads as a more specific part than the declared type.
 	public static readonly Dictionary<string, Type> FieldTypes = new Dictionary<string, Type>();
 
-	// Types that are only made at run time (fighters from their prefabs): a reference to one
+	// Types that are only made at run time (fighters, skill projectiles from their prefabs): a reference to one
 	// stays empty until the game sets it.
-	static readonly Type[] runtimeOnly = { typeof(BaseCharacter) };
+	static readonly Type[] runtimeOnly = { typeof(BaseCharacter), typeof(SkillProjectile) };
 
 	// The plainest concrete part for an abstract one.
 	static readonly Dictionary<Type, Type> concreteOf = new Dictionary<Type, Type> {

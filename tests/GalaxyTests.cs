@@ -179,7 +179,7 @@ public class GalaxyTests : IDisposable
 		Assert.Equal("", Save["currentPlanet"].ToString());
 		PopUpWarning.instance.Close();
 
-		pop.CancelPlanet();
+		EngineLoop.SendKey(KeyCode.Escape);
 		World.Run(20);
 		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
 		Assert.Equal("", Save["currentPlanet"].ToString());
@@ -360,25 +360,6 @@ public class GalaxyTests : IDisposable
 		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
 		Assert.Equal("DEFEATED", PopUpWarning.instance.type.text);
 		Assert.Equal("", Save["currentPlanet"].ToString());
-		AssertNoException();
-	}
-
-	[Fact]
-	public void ProbeFullMatch()
-	{
-		BootLanded();
-		EnterFight("Enemy");
-		FormVSGalaxy.instance.OnClickFight();
-		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
-		Console.WriteLine("PROBE started");
-		GameManager.instance.SetWin(GameManager.instance.char0);
-		World.RunUntil(() => GameManager.instance.scoreBoard.gameObject.activeSelf, 3000);
-		Console.WriteLine("PROBE scoreboard");
-		Assert.True(Save["currentNodeDefeated"].ToBool());
-		GameManager.instance.scoreBoard.OnClickContinue();
-		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.formCurrent == FormLanding.instance && FormLanding.instance.gameObject.activeSelf, 3000);
-		Console.WriteLine("PROBE landing");
-		Assert.Equal("Enemy", Save["playerLocation"].ToString());
 		AssertNoException();
 	}
 }

@@ -50,6 +50,7 @@ public class HeroesTests
 		form.cardHero[3].toggle.isOn = true;
 		Assert.Equal(form.cardHero[3].idHero, form.idHeroActive);
 		Assert.False(form.buttonUpgrade.interactable);
+		Assert.Equal(form.idHeroActive, form.h2a.heroT.name);
 		Assert.Equal(ConfigManager.CONFIG_CHARACTERS[form.idHeroActive]["name"].ToString(), form.nameHero.text);
 		form.openSortTab();
 		Assert.True(form.sortName.gameObject.activeSelf);

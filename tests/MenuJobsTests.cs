@@ -107,17 +107,18 @@ public class MenuJobsTests
 		Assert.True(FromMainMenu.instance.icon_AttentionCube.activeSelf);
 		Assert.True(FromMainMenu.instance.icon_AttentionDailyReward.activeSelf);
 
+		// The cube is opened; a second start the same day gives no other.
 		Save["gacha"]["gacha_daily"] = 0;
-		Save["gold"] = 777;
-		TopBar.instance.RefreshResource();
-		Assert.Equal("777", TopBar.instance.goldText.text);
 		ConfigManager.SaveGame();
-
 		World.BootToMenu(folder);
 		World.Run(2);
 		Assert.Equal(0, Save["gacha"]["gacha_daily"].ToInt());
 		Assert.Equal(1, Save["dailyReward"]["indexRound"].ToInt());
 		Assert.False(FromMainMenu.instance.icon_AttentionCube.activeSelf);
+
+		Save["gold"] = 777;
+		TopBar.instance.RefreshResource();
+		Assert.Equal("777", TopBar.instance.goldText.text);
 	}
 
 	[Fact]

@@ -78,7 +78,7 @@ public class RewardsTests
 			string currency = round[0][1].ToString();
 			int before = Save[currency].ToInt();
 
-			PopUpDailyRewards.instance.Open();
+			FromMainMenu.instance.transform.Find(Scenes.DailyRewardButton).GetComponent<Button>().onClick.Invoke();
 			World.Run(5);
 			Assert.Equal(before + round[0][2].ToInt(), Save[currency].ToInt());
 			Assert.Equal(1, Save["dailyReward"]["dayAmount"].ToInt());
@@ -88,7 +88,7 @@ public class RewardsTests
 
 			PopUpDailyRewards.instance.Close();
 			World.Run(20);
-			PopUpDailyRewards.instance.Open();
+			FromMainMenu.instance.transform.Find(Scenes.DailyRewardButton).GetComponent<Button>().onClick.Invoke();
 			World.Run(5);
 			Assert.Equal(before + round[0][2].ToInt(), Save[currency].ToInt());
 			Assert.Equal(1, Save["dailyReward"]["dayAmount"].ToInt());

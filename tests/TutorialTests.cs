@@ -183,6 +183,31 @@ public class TutorialTests : IDisposable
 		AssertNoException();
 	}
 
+	// J38: a call to finish another tutorial than the one on screen is ignored; finishing the
+	// last configured one completes the menu tutorials: achievement, rate-us pop-up, game event.
+	[Fact]
+	public void FinishingTheLastMenuTutorialCompletesThemAll()
+	{
+		Reboot(() => {
+			Save["bosses"]["Hulk"]["unlocked"] = true;
+			Save["teamHeroes"][1] = "Empty";
+		});
+		OpenGalaxy();
+		Assert.Equal("E8", Tut.currentTutId);
+		TutorialManagerGUI.FinishTutorial("E3");
+		Assert.False(TutorialManagerGUI.isTutDone("E3"));
+
+		for (int i = 0; i < 3; i++) {
+			Continue();
+		}
+		Assert.True(TutorialManagerGUI.isTutDone("E8"));
+		Assert.True(Save["doneTutorialGUI"].ToBool());
+		Assert.Equal(100, Save["achievements"]["achievementTutorialFinish0"]["progress"].ToInt());
+		Assert.True(PopUpRateUs.instance.gameObject.activeSelf);
+		Assert.True(Save["events"]["ftx2"]["end"].ToLong() > System.DateTime.Now.Ticks);
+		AssertNoException();
+	}
+
 	// J39: the landing screen's map editor, run as the Unity editor runs it on a change in the
 	// inspector: it gives the target map the origin map's node parts and redraws its lines.
 	[Fact]
@@ -217,6 +242,106 @@ public class TutorialTests : IDisposable
 		Assert.Equal(2, boss.lineNodeBehind.Count);
 		Assert.Equal(boss.transform, originBossInfo.parent);
 		Assert.Same(originBossInfo.Find("Basic/Name").GetComponent<UnityEngine.UI.Text>(), boss.objNode.textName);
+		AssertNoException();
+	}
+
+	// Boots a player past the menu tutorials and starts a match from the menu, up to its start.
+	static GameManager StartMatch(GameType type)
+	{
+		Reboot(() => { });
+		GUIManager2.instance.StartGame(type, ConfigManager.baseMapIds[0]);
+		World.RunUntil(() => GameManager.instance != null && GameManager.instance.char1 != null, 3000);
+		World.RunUntil(() => GameManager.isGameStarted, 3000);
+		return GameManager.instance;
+	}
+
+	// J37: a player's first fight runs the battle tutorial: the control choice, steps finished by
+	// the player's own moves, and the done flag in the save.
+	[Fact]
+	public void TheFirstFightRunsTheBattleTutorialFromTheControlChoiceToItsEnd()
+	{
+		GameManager gm = StartMatch(GameType.Story);
+		TutorialManager tm = TutorialManager.instance;
+		Assert.Equal("Level1", tm.currentTutId);
+		Assert.False(gm.char0.canDie || gm.char1.canDie);
+		gm.dialogBox.OnClickContinue();
+		Assert.Equal(TutorialAction.SelectControl, tm.listeningTutAction);
+		Assert.True(tm.twnControlSelector.gameObject.activeSelf);
+
+		tm.OnSelectControl(true);
+		World.Run(100);
+		Assert.True(Save["settings"]["isAnalog"].ToBool());
+		Assert.True(gm.charCtrl.isAnalog);
+		Assert.False(tm.twnControlSelector.gameObject.activeSelf);
+		Assert.Equal(TutorialAction.MoveForward, tm.listeningTutAction);
+
+		// Only the move the step asks for counts.
+		gm.OnClickSkillSlot0();
+		Assert.Equal(TutorialAction.MoveForward, tm.listeningTutAction);
+		gm.charCtrl.MoveBy(3.5f);
+		Assert.Equal(TutorialAction.AttackMelee, tm.listeningTutAction);
+		gm.charCtrl.Melee();
+		World.Run(60);
+		Assert.Equal(TutorialAction.SelectSkill1, tm.listeningTutAction);
+		gm.OnClickSkillSlot0();
+		gm.charCtrl.StartSkill(0);
+		gm.charCtrl.ReleaseSkill();
+		World.Run(40);
+		gm.dialogBox.OnClickContinue();
+		Assert.True(TutorialManager.isTutDone("Level1"));
+		Assert.True(Save["doneTutorial"].ToBool());
+		Assert.True(gm.char0.canDie);
+		Assert.False(GameManager.isTutorial);
+		AssertNoException();
+	}
+
+	// J40: the debug tools: a login needs a known id and its password, the match's debug panel
+	// changes the next fight, and its keys answer only a logged-in tester.
+	[Fact]
+	public void DebugToolsRefuseAWrongLoginAndTheMatchPanelChangesTheNextFight()
+	{
+		GameManager gm = StartMatch(GameType.Training);
+		Assert.Equal(-1, ConfigManager.DebugLogin("Tester", "wrong"));
+		Assert.Equal(-1, ConfigManager.DebugLogin("Nobody", ""));
+		Assert.Equal(-1, ConfigManager.debugLoginId);
+		Save["debugLogin"] = -1;
+		ConfigManager.RefreshLoginDebug();
+		Assert.False(gm.debugContainer.activeSelf || gm.fpsDisplay.gameObject.activeSelf);
+
+		float health = gm.char1.health;
+		EngineLoop.SendKey(KeyCode.F3);
+		World.Run(2);
+		Assert.Equal(health, gm.char1.health);
+
+		gm.OnDebugClicked();
+		Assert.Equal("DEBUG: ON", gm.btnDebugText.text);
+		Assert.True(gm.aiDebugger.gameObject.activeSelf);
+		string enemy = GameManager.char1stats.heroId;
+		gm.OnDebugSelectEnemy(0);
+		Assert.Equal(enemy, GameManager.char1stats.heroId);
+		gm.OnDebugSelectEnemy(3);
+		Assert.Equal(ConfigManager.baseHeroIds[2], GameManager.char1stats.heroId);
+		gm.OnDebugSelectAI(4);
+		Assert.Equal(4, gm.aiCtrl.aiLevel);
+		gm.OnDebugUnlockAll();
+		Assert.Equal(Save["bosses"].Count, ConfigManager.GetTotalHeroesUnlocked());
+
+		// The frame counter shows the frames per second of the last half second.
+		gm.fpsDisplay.gameObject.SetActive(true);
+		World.Run(30);
+		Assert.Equal("FPS - 50", gm.fpsDisplay.txt.text);
+		AssertNoException();
+	}
+
+	// J40: resetting everything starts the next boot from the template save.
+	[Fact]
+	public void ResetAllMakesTheNextBootAFirstOne()
+	{
+		string folder = Reboot(() => Save["gold"] = 5);
+		ConfigManager.ResetAll();
+		World.BootToMenu(folder);
+		Assert.Equal(ConfigManager.LoadConfig("GameSave")["gold"].ToInt(), Save["gold"].ToInt());
+		Assert.False(TutorialManagerGUI.isTutDone("T2"));
 		AssertNoException();
 	}
 

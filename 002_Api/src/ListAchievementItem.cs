@@ -62,6 +62,7 @@ public class ListAchievementItem : ListItem
     {
         if (isRevealed && isUnlocked)
         {
+            btnClaim.gameObject.SetActive(true);
             if (isClaimed)
             {
                 imgCompleted.gameObject.SetActive(true);
@@ -76,7 +77,6 @@ public class ListAchievementItem : ListItem
         else
         {
             imgCompleted.gameObject.SetActive(false);
-            // This hides the button, and nothing in this class shows it again.
             btnClaim.gameObject.SetActive(false);
         }
     }

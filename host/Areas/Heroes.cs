@@ -51,6 +51,11 @@ public static partial class Scenes
 		update.popUpRankUp = HeroesOwn(root, update.popUpRankUp);
 		PopUpSkipUpgrade skip = HeroesOwn(root, update.popUpSkipUpgrade);
 		update.popUpSkipUpgrade = skip;
+		// The rank-up congratulation plays its "Show" animation.
+		PopUpCongratulationRankUp congrats = root.GetComponentsInChildren<PopUpCongratulationRankUp>(true)[0];
+		congrats.animShow.runtimeAnimatorController = new RuntimeAnimatorController {
+			animationClips = new[] { new AnimationClip { name = "Show", length = 1f } }
+		};
 		for (int i = 0; i < update.indexUpdate.Length; i++) {
 			IndexUpdate row = update.indexUpdate[i];
 			HeroesOwn(root, row.popUpSkipUpgrade);
@@ -59,9 +64,7 @@ public static partial class Scenes
 			row.idIndexUpdate = i;
 			row.textRankUpdate.gameObject.AddComponent<Outline>();
 		}
-		foreach (PopUpUpgradeIndex popUp in root.GetComponentsInChildren<PopUpUpgradeIndex>(true)) {
-			popUp.textRank.gameObject.AddComponent<Outline>();
-		}
+		update.popUpUpgradeIndex.textRank.gameObject.AddComponent<Outline>();
 	}
 
 	// The menu's pop-up of the type (a child of the root container), in place of the blank one

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public static partial class Scenes
 {
 	const string RewardRows = "HostPrefabs/Rewards/";
+	public const string DailyRewardButton = "Container/Quest-Daily-VideoGift-TopPlayer/DailyReward";
 
 	static partial void RewardsRegister()
 	{
@@ -20,16 +21,15 @@ public static partial class Scenes
 				: name == "RewardIcon" ? new[] { typeof(ListItemIcon), typeof(AutoAudio) }
 				: new[] { typeof(BaseGameObject).Assembly.GetType(name) };
 			GameObject row = Prefabs.Build(name, new[] { typeof(RectTransform) }.Concat(parts).ToArray());
-			ListBase rewards = row.GetComponent<ListItem>() is ListDailyQuestItem ? ((ListDailyQuestItem)row.GetComponent<ListItem>()).listRewards
-				: row.GetComponent<ListItem>() is ListAchievementItem ? ((ListAchievementItem)row.GetComponent<ListItem>()).listRewards : null;
 			foreach (TweenColor tween in row.GetComponentsInChildren<TweenColor>(true)) {
 				// A color tween tints the graphic on its own object.
 				if (tween.GetComponent<Graphic>() == null) {
 					tween.gameObject.AddComponent<Image>();
 				}
 			}
-			if (rewards != null) {
-				rewards.itemPrefab = Resources.Load<GameObject>(RewardRows + "ListItemIcon").GetComponent<ListItem>();
+			// A quest's rewards are a list of icons.
+			foreach (ListBase rewards in row.GetComponentsInChildren<ListBase>(true)) {
+				SetRow(rewards, "ListItemIcon");
 			}
 			return row;
 		});
@@ -48,6 +48,18 @@ public static partial class Scenes
 		if (congratulation.itemPrefab.GetComponent<AutoAudio>() == null) {
 			SetRow(congratulation, "RewardIcon");
 		}
+		// The main menu's daily reward button opens the pop-up, as the inspector wires it.
+		Transform button = root.GetComponentsInChildren<FromMainMenu>(true)[0].transform;
+		foreach (string part in DailyRewardButton.Split('/')) {
+			Transform child = button.Find(part);
+			if (child == null) {
+				child = new GameObject(part, typeof(RectTransform)).transform;
+				child.SetParent(button, false);
+			}
+			button = child;
+		}
+		button.gameObject.AddComponent<Image>();
+		button.gameObject.AddComponent<Button>().onClick.AddListener(() => PopUpDailyRewards.instance.Open());
 		// Each day's amount is drawn with an outline.
 		foreach (ListItemIcon day in root.GetComponentsInChildren<PopUpDailyRewards>(true)[0].listDailyRewards) {
 			day.txtValue.gameObject.AddComponent<Outline>();

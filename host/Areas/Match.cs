@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using LitJson;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The match's scene data: the "Main Ingame" scene beyond the wiring pass (two AI controllers,
+// tuning values, tween callbacks, fixed HUD slots) and the prefabs the match loads by path
+// (maps, fighters' animator states, skill projectiles and bombs, effects, floating texts).
+public static partial class Scenes
+{
+	// The states the fighters' code plays; the first is the entry (idle) state. Non-looping
+	// clips return to idle once played through.
+	static readonly string[] FighterStates = { "IdleStand", "IdleFly", "Attack", "AttackT", "Block",
+		"DashUp", "DashDown", "DashForward", "DashBackward", "Knockdown", "KnockdownFly", "GetHitHeavy0", "PowerUp_channel" };
+
+	static partial void MatchRegister()
+	{
+		foreach (var kv in new (string, int)[] {
+			("CharController.skillLocks", 5), ("AnalogControl.imgHighlights", 5),
+			("AnalogControlV2Right.twnAlpha_Highlights_g", 7), ("AnalogControlV2Right.imgCooldowns", 5), ("AnalogControlV2Right.txtCooldowns", 5),
+			("CharHud.scoreMarksBG", 2), ("CharHud.scoreMarks", 2),
+			("GameManager.acWarmUps", 1), ("GameManager.bgms_normal", 1), ("GameManager.bgms_boss", 1),
+			("GameManager.skillSlotIcons", 3), ("GameManager.skillSlotProgs", 3), ("GameManager.twnAlpha_skillSlot_Highlights", 3),
+			("GameManager.hudElements", 7) }) {
+			SceneBuilder.ArraySizes[kv.Item1] = kv.Item2;
+		}
+		foreach (string f in new[] { "twnL1", "twnL2", "twnL3", "twnT1", "twnT2", "twnT3", "twnAll" }) {
+			SceneBuilder.FieldTypes["PowerMult." + f] = typeof(TweenAlpha);
+		}
+		EngineLoop.RegisterAsset("Prefabs/Environment/Maps/", MatchMap);
+		EngineLoop.RegisterAsset("Prefabs/Effects/", MatchEffect);
+		EngineLoop.RegisterAsset("Prefabs/Effects/Charges/", path => Prefabs.Build(EffectName(path), typeof(MediumCharge)));
+		EngineLoop.RegisterAsset("Prefabs/Effects/Emblem", path => Prefabs.Build("Emblem", typeof(Emblem)));
+		EngineLoop.RegisterAsset("Prefabs/Effects/VampireEffect", path => Prefabs.Build("VampireEffect", typeof(HolmingProjectile)));
+		EngineLoop.RegisterAsset("Prefabs/Effects/HellPortal", path => MatchFighter(Prefabs.Build("HellPortal", typeof(HellPortal), typeof(Animator), typeof(BoxCollider2D))));
+		Prefabs.CharacterParts = go => MatchFighter(go);
+	}
+
+	static partial void MatchScene(GameObject root)
+	{
+		GameManager gm = root.GetComponentsInChildren<GameManager>(true)[0];
+		Camera cam = Camera.main;
+		cam.orthographic = true;
+		cam.orthographicSize = GameManager.medCamSize;
+
+		// One AI controller per side: the enemy's, and the player's own for auto-play.
+		GameObject ai2 = SceneBuilder.Make("AIController2", root.transform, typeof(AIController));
+		SceneBuilder.Wire(ai2);
+		gm.aiCtrl2 = ai2.GetComponent<AIController>();
+
+		// The resume countdown sits in the HUD, not on the game manager's own object.
+		gm.twnProgResumeGame.transform.SetParent(root.transform, false);
+
+		// The double-reward video button is a button.
+		ScoreBoard sb = root.GetComponentsInChildren<ScoreBoard>(true)[0];
+		foreach (ButtonVideoReward b in root.GetComponentsInChildren<ButtonVideoReward>(true)) {
+			if (b.GetComponent<Button>() == null) {
+				b.gameObject.AddComponent<Image>();
+				b.gameObject.AddComponent<Button>();
+			}
+		}
+
+		// The warm-up countdown fades its text each second.
+		if (gm.txtWarmUpTime.GetComponent<TweenAlpha>() == null) {
+			gm.txtWarmUpTime.gameObject.AddComponent<TweenAlpha>().enabled = false;
+		}
+	}
+
+	// The component on the object of a reference, added where missing (a tween waits to be played).
+	static T MatchPart<T>(Component c) where T : Component
+	{
+		T part = c.GetComponent<T>() ?? c.gameObject.AddComponent<T>();
+		if (part is Behaviour && part is UITweener) {
+			((Behaviour)(Component)part).enabled = false;
+		}
+		return part;
+	}
+
+	// A map: the environment root with its layers and the two walls at its edges.
+	static UnityEngine.Object MatchMap(string path)
+	{
+		GameObject map = Prefabs.Build(path.Substring(path.LastIndexOf('/') + 1), typeof(EnvironmentManager));
+		EnvironmentManager env = map.GetComponent<EnvironmentManager>();
+		foreach (Wall wall in new[] { env.wallLeft, env.wallRight }) {
+			wall.gameObject.layer = LayerMask.NameToLayer("Wall");
+			BoxCollider2D box = wall.gameObject.AddComponent<BoxCollider2D>();
+			box.size = new Vector2(2, 20);
+		}
+		env.effectLeaf.loop = true;
+		return map;
+	}
+
+	static string EffectName(string path)
+	{
+		return path.Substring(path.LastIndexOf('/') + 1);
+	}
+
+	// An effect by path: a skill's projectile (a bomb for bomb skills), named after the skill id,
+	// whose trigger box reports to it; a floating text; else a particle effect.
+	static UnityEngine.Object MatchEffect(string path)
+	{
+		string id = EffectName(path);
+		JsonData skill = ConfigManager.CONFIG_SKILLS["small"].ContainsKey(id) ? ConfigManager.CONFIG_SKILLS["small"][id] : null;
+		if (skill != null) {
+			bool bomb = skill["type"].ToString() == "bomb";
+			GameObject go = Prefabs.Build(id, bomb ? typeof(SkillBomb) : typeof(SkillProjectile), typeof(Rigidbody2D));
+			SkillProjectile sp = go.GetComponent<SkillProjectile>();
+			sp.box.isTrigger = true;
+			((BoxCollider2D)sp.box).size = new Vector2(0.6f, 0.6f);
+			sp.isMelee = false;
+			sp.beamBlockLayers = 1 << LayerMask.NameToLayer("Wall");
+			sp.prefabHit = sp.prefabMuzzle = null;
+			// Saved inactive: the pool switches a copy on once its owner is known.
+			go.SetActive(false);
+			return go;
+		}
+		if (id.EndsWith("Float") || id.EndsWith("EffectUI") || id == "CritEffect" || id == "MissEffect") {
+			GameObject text = Prefabs.Build(id, typeof(RectTransform), typeof(Text), typeof(Outline), typeof(TweenAlpha), typeof(TweenScale), typeof(TweenPosition));
+			foreach (UITweener t in text.GetComponents<UITweener>()) {
+				t.enabled = false;
+				t.duration = 0.6f;
+			}
+			text.GetComponent<TweenAlpha>().to = 0;
+			return text;
+		}
+		GameObject ps = Prefabs.Build(id, typeof(ParticleSystem));
+		ps.GetComponent<ParticleSystem>().loop = false;
+		return ps;
+	}
+
+	// A fighter's animator states, its own collider as its hit box, and the effects it waits on.
+	static GameObject MatchFighter(GameObject fighter)
+	{
+		var controller = new RuntimeAnimatorController();
+		controller.animationClips = FighterStates.Select(s => new AnimationClip { name = s, length = 0.4f, isLooping = s.StartsWith("Idle") || s == "PowerUp_channel" }).ToArray();
+		foreach (Animator a in fighter.GetComponentsInChildren<Animator>(true)) {
+			a.runtimeAnimatorController = controller;
+		}
+		BaseCharacter bc = fighter.GetComponent<BaseCharacter>();
+		bc.effectDash.loop = false;
+		if (bc.hitBox != null && bc.hitBox.gameObject != fighter) {
+			UnityEngine.Object.DestroyImmediate(bc.hitBox.gameObject);
+		}
+		bc.hitBox = fighter.GetComponent<BoxCollider2D>();
+		bc.hitBox.size = bc.hitBoxStand.size = new Vector2(1, 2);
+		bc.hitBoxKnockdown.size = new Vector2(2, 1);
+		bc.hitBoxStand.enabled = bc.hitBoxKnockdown.enabled = false;
+		return fighter;
+	}
+}
