@@ -39,8 +39,8 @@ public static class SceneBuilder
 		sceneInstances.Clear();
 	}
 
-	/// A GameObject with the components, under the parent; those of a type with a static instance
-	/// become the scene's instances of their types.
+	/// A GameObject with the components, under the parent; its components become the scene's
+	/// instances of their types (a prefab's template, built outside the scene, does not).
 	public static GameObject Make(string name, Transform parent, params Type[] components)
 	{
 		var go = new GameObject(name);
@@ -49,7 +49,7 @@ public static class SceneBuilder
 		}
 		foreach (Type t in components) {
 			Component c = go.AddComponent(t);
-			if (!sceneInstances.ContainsKey(t) && IsSceneSingleton(t)) {
+			if (!sceneInstances.ContainsKey(t) && go.scene.IsValid()) {
 				sceneInstances[t] = c;
 			}
 		}

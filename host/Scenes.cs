@@ -94,7 +94,8 @@ public static partial class Scenes
 			GameObject go = SceneBuilder.Make(form.Name, gui.rootContainer.transform, typeof(RectTransform), form);
 			go.SetActive(form == typeof(FromMainMenu) || form == typeof(TopBar));
 		}
-		SceneBuilder.Make("TutorialManagerGUI", root.transform, typeof(TweenAlpha), typeof(TutorialManagerGUI)).GetComponent<TweenAlpha>().enabled = false;
+		// The tutorial's fade is a part of its own object, not the scene's tween for every field.
+		SceneBuilder.Make("TutorialManagerGUI", root.transform, typeof(TutorialManagerGUI)).AddComponent<TweenAlpha>().enabled = false;
 		SceneBuilder.Wire(root);
 		SetUpMenu(root);
 	}

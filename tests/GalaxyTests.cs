@@ -39,7 +39,7 @@ public class GalaxyTests : IDisposable
 	{
 		string folder = World.NewDataFolder();
 		World.BootToMenu(folder);
-		Save["skippedTutorialGUI"] = true;
+		Save["skippedTutorialGUI"] = Save["skippedTutorial"] = true;
 		foreach (string tut in ConfigManager.CONFIG_TutorialsGUI.Keys) {
 			Save["tutorialGUI"][tut] = JsonMapper.ToObject("{\"isDone\":true}");
 		}
@@ -360,6 +360,26 @@ public class GalaxyTests : IDisposable
 		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
 		Assert.Equal("DEFEATED", PopUpWarning.instance.type.text);
 		Assert.Equal("", Save["currentPlanet"].ToString());
+		AssertNoException();
+	}
+
+	[Fact]
+	public void ProbeFullMatch()
+	{
+		BootLanded();
+		EnterFight("Enemy");
+		FormVSGalaxy.instance.OnClickFight();
+		for (int k = 0; k < 30; k++) { World.Run(100); Console.WriteLine("PROBE gm=" + (GameManager.instance != null) + " started=" + GameManager.isGameStarted + " scene=" + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " bar=" + SceneLoadingBar.isShown); }
+		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
+		Console.WriteLine("PROBE started");
+		GameManager.instance.SetWin(GameManager.instance.char0);
+		World.RunUntil(() => GameManager.instance.scoreBoard.gameObject.activeSelf, 3000);
+		Console.WriteLine("PROBE scoreboard");
+		Assert.True(Save["currentNodeDefeated"].ToBool());
+		GameManager.instance.scoreBoard.OnClickContinue();
+		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.formCurrent == FormLanding.instance && FormLanding.instance.gameObject.activeSelf, 3000);
+		Console.WriteLine("PROBE landing");
+		Assert.Equal("Enemy", Save["playerLocation"].ToString());
 		AssertNoException();
 	}
 }

@@ -8,14 +8,6 @@ public class HeroesTests
 {
 	static JsonData Hero(string id) { return ConfigManager.DATA_GAMESAVE["bosses"][id]; }
 
-	// The menu, then the hero list (FormHero) as the main menu's hero button opens it.
-	static void OpenHeroList()
-	{
-		World.BootToMenu();
-		FromMainMenu.instance.OpenFormHero();
-		World.Run(10);
-	}
-
 	// The menu, then the upgrade screen of a hero.
 	static FormUpdate OpenUpgrade(string heroId = "Goku")
 	{
@@ -23,6 +15,7 @@ public class HeroesTests
 		return OpenUpgradeInMenu(heroId);
 	}
 
+	// The hero list as the main menu's hero button opens it, then the hero's upgrade screen.
 	static FormUpdate OpenUpgradeInMenu(string heroId = "Goku")
 	{
 		FromMainMenu.instance.OpenFormHero();
@@ -36,7 +29,9 @@ public class HeroesTests
 	[Fact]
 	public void HeroListShowsUnlockedHeroesFirstWithTheirPower()
 	{
-		OpenHeroList();
+		World.BootToMenu();
+		FromMainMenu.instance.OpenFormHero();
+		World.Run(10);
 		FormHero form = FormHero.instance;
 		Assert.Equal(GUIManager2.formCurrent, form);
 		Assert.Equal(ConfigManager.DATA_GAMESAVE["bosses"].Count, form.cardHero.Length);
@@ -59,7 +54,10 @@ public class HeroesTests
 	[Fact]
 	public void StatUpgradeSpendsGoldAndRepRunsItsTimeAndFinishes()
 	{
-		FormUpdate form = OpenUpgrade();
+		string folder = World.NewDataFolder();
+		World.BootToMenu(folder);
+		Hero("Goku")["upgrades"]["Health"] = 10; // rank C: a step of some minutes
+		FormUpdate form = OpenUpgradeInMenu();
 		IndexUpdate health = form.indexUpdate[0];
 		int gold = ConfigManager.DATA_GAMESAVE["gold"].ToInt(), rep = ConfigManager.DATA_GAMESAVE["rep"].ToInt();
 		int goldCost = health.CostGoldUpdate(), repCost = health.CostRepUpdate();
@@ -69,16 +67,22 @@ public class HeroesTests
 		Assert.Equal(gold - goldCost, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
 		Assert.Equal(rep - repCost, ConfigManager.DATA_GAMESAVE["rep"].ToInt());
 		Assert.True(ConfigManager.DATA_GAMESAVE["upgrading"]["Goku"].ContainsKey("Health"));
-		World.Run(5);
+
+		// The game restarts while the upgrade runs; the row counts it down.
+		World.BootToMenu(folder);
+		form = OpenUpgradeInMenu();
+		health = form.indexUpdate[0];
 		Assert.True(health.updateProcess.activeSelf);
 		Assert.EndsWith("s", health.textTimeUpdate.text);
-		Assert.Equal(0, Hero("Goku")["upgrades"]["Health"].ToInt());
+		Assert.Equal(10, Hero("Goku")["upgrades"]["Health"].ToInt());
 
 		// Time passes: the stored end of the upgrade is behind us.
+		health.OpenPopUpSkipUpgrade(health);
 		ConfigManager.GetUpgradingStat("Goku", "Health").endTime = DateTime.Now.AddSeconds(-1);
 		health.UpdateTimes();
 		World.Run(5);
-		Assert.Equal(1, Hero("Goku")["upgrades"]["Health"].ToInt());
+		Assert.False(form.popUpSkipUpgrade.isOpened);
+		Assert.Equal(11, Hero("Goku")["upgrades"]["Health"].ToInt());
 		Assert.Equal(1, health.levelUpdate);
 		Assert.False(health.updateProcess.activeSelf);
 		Assert.Null(ConfigManager.GetUpgradingStat("Goku", "Health"));
@@ -171,10 +175,15 @@ public class HeroesTests
 	{
 		string folder = World.NewDataFolder();
 		World.BootToMenu(folder);
+		FormUpdate form = OpenUpgradeInMenu();
+		form.TurnOnEmblem();
+		Assert.False(form.emblemActive.activeSelf);
+		Assert.True(PopUpWarning.instance.isOpened);
+
 		ConfigManager.DATA_GAMESAVE["equipped"]["emblems"]["2"] = 1; // won in a planet boss fight
 		ConfigManager.SaveGame();
 		World.BootToMenu(folder);
-		FormUpdate form = OpenUpgradeInMenu();
+		form = OpenUpgradeInMenu();
 		int power = HeroStats.GetPlayerHeroStats("Goku").powerRating;
 		form.TurnOnEmblem();
 		Assert.True(form.emblemActive.activeSelf);
@@ -190,19 +199,25 @@ public class HeroesTests
 	}
 
 	[Fact]
-	public void SkillsUnlockWhenTheirStatsAreUpgraded()
+	public void SkillUnlocksWhenTheUpgradeOfItsStatFinishes()
 	{
-		FormUpdate form = OpenUpgrade();
+		World.BootToMenu();
+		Hero("Goku")["upgrades"]["Spell"] = 1;
+		FormUpdate form = OpenUpgradeInMenu();
 		CardCube beam = form.skillList[1]; // skill_2 needs Spell 2
 		Assert.True(beam.lockObj.activeSelf);
 		Assert.Equal("Spell", beam.unlockSkill[0].nameUnlockSkill.text);
 		form.ClickToUnlock(beam);
 		Assert.True(form.indexUpdate[5].twn_AlphaEffect.enabled);
 
-		ConfigManager.ApplyUpgrade("Goku", "Spell", 2);
-		Assert.True(ConfigManager.CheckUnlockSkill("Goku", 2));
+		IndexUpdate spell = form.indexUpdate[5];
+		form.OpenPopUpUpgradeIndex(spell);
+		form.popUpUpgradeIndex.ClosePopUp();
+		ConfigManager.GetUpgradingStat("Goku", "Spell").endTime = DateTime.Now.AddSeconds(-1);
+		spell.UpdateTimes();
+		World.Run(5);
 		Assert.True(Hero("Goku")["unlockSkill"][1].ToBool());
-		form.LoadTableSkill();
+		Assert.True(PopUpWarning.instance.isOpened);
 		Assert.False(beam.lockObj.activeSelf);
 		Assert.False(ConfigManager.CheckUnlockSkill("Goku", 3));
 	}

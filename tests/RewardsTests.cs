@@ -64,6 +64,14 @@ public class RewardsTests
 			Assert.Equal("x2", row.txtQuantity.text);
 			Assert.True(inv.listMenu.items[boosters].isSelected);
 			Assert.False(inv.listMenu.items[potions].isSelected);
+
+			// Once its items are used up, a category's tab is hidden and the first shown is selected.
+			inv.Close();
+			ConfigManager.AddItemToInventory("dmg_1", -2);
+			FromMainMenu.instance.OpenPopUpInventory();
+			Assert.False(inv.listMenu.items[boosters].gameObject.activeSelf);
+			Assert.Equal(potions, inv.selectedCategoryIndex);
+			Assert.Equal(2, inv.listContent.items.Count);
 		}
 	}
 
@@ -177,6 +185,34 @@ public class RewardsTests
 	}
 
 	[Fact]
+	public void OverTheMatchAVideoThatWillNotLoadIsToldOnItsPopUpAndPausingBringsTheScreenAd()
+	{
+		World.BootToMenu();
+		GUIManager2.instance.StartGame(GameType.Training, "Map0_1");
+		World.RunUntil(() => GameManager.isGameStarted, 3000);
+		using (Log log = new Log()) {
+			for (int i = 0; i < 4; i++) {
+				AdmobManager.Instance.ShowRewardBasedVideo(null);
+			}
+			PopUpMisc misc = IngameGUIManager.instance.popUpMisc;
+			Assert.True(misc.isOpened);
+			Assert.Equal("VIDEO NOT LOADED", misc.txtTitle.text);
+			Assert.True(IngameGUIManager.instance.inputBlocker.activeSelf);
+			misc.OnClickYes();
+			Assert.False(misc.gameObject.activeSelf);
+			World.Run(200);
+			Assert.False(IngameGUIManager.instance.inputBlocker.activeSelf);
+
+			GameManager.instance.OnPauseClicked();
+			World.Run(200);
+			Assert.DoesNotContain("screen ad at position 11", log.Text);
+			World.Run(100);
+			Assert.False(AdPayCallback.pause);
+			Assert.Contains("screen ad at position 11", log.Text);
+		}
+	}
+
+	[Fact]
 	public void AnalyticsReportTheNewPlayerAndAppsFlyerTracksAPaidPurchase()
 	{
 		using (Log log = new Log()) {
@@ -248,20 +284,26 @@ public class RewardsTests
 	}
 
 	[Fact]
-	public void PaidQuestRerollCostsRisingDiamondsAndWithoutThemOffersTheStore()
+	public void QuestsAreRedrawnDailyOrForRisingDiamondsAndWithoutThemTheStoreIsOffered()
 	{
 		World.BootToMenu();
 		World.Run(5);
 		using (new Log()) {
+			// Quests drawn yesterday are drawn anew on opening, for free.
+			Save["dailyQuestRandomTime"] = DateTime.Today.AddDays(-1).Ticks;
+			int diamond = Save["diamond"].ToInt();
 			FromMainMenu.instance.OpenPopUpQuest();
 			World.Run(5);
 			PopUpAchievements popUp = PopUpAchievements.instance;
+			Assert.Equal(ConfigManager.CONFIG_DailyQuest["numQuestsPerDay"].ToInt() + 1, popUp.listDailyQuests.items.Count);
+			Assert.Equal(DateTime.Today.Ticks, Save["dailyQuestRandomTime"].ToLong());
+			Assert.Equal(diamond, Save["diamond"].ToInt());
+
 			int cost = ConfigManager.CONFIG_Game["refreshCost"]["dailyQuest"].ToInt(), step = ConfigManager.CONFIG_Game["refreshCostAdd"]["dailyQuest"].ToInt();
 			Assert.Equal(cost.ToString(), popUp.txtRefreshCost.text);
-			int diamond = Save["diamond"].ToInt();
 			popUp.OnClickRefresh();
 			Assert.Equal(diamond - cost, Save["diamond"].ToInt());
-			Assert.Equal(ConfigManager.CONFIG_DailyQuest["numQuestsPerDay"].ToInt() + 1, popUp.listDailyQuests.items.Count);
+			Assert.Equal(1, Save["refreshed"]["dailyQuest"].ToInt());
 			Assert.Equal((cost + step).ToString(), popUp.txtRefreshCost.text);
 
 			// Gold earned, potions used and stat upgrades move the quests that ask for them, and

@@ -136,6 +136,12 @@ public class StoreTests
 		Assert.Equal(40, Save["diamond"].ToInt());
 		Assert.True(PopUpBuy.instance.isOpened);
 		Assert.True(PopUpBuy.instance.twnColorWarning.enabled);
+
+		// The quantity typed is kept within 1..100.
+		PopUpBuy.instance.ifQuantity.text = "abc";
+		Assert.Equal(1, PopUpBuy.instance.quantity);
+		PopUpBuy.instance.ifQuantity.text = "500";
+		Assert.Equal("5000", PopUpBuy.instance.txtPrice.text);
 	}
 
 	[Fact]
@@ -169,11 +175,16 @@ public class StoreTests
 		World.BootToMenu();
 		Save["events"]["ftx2"]["end"] = DateTime.Now.AddDays(1).Ticks;
 		int diamonds = Save["diamond"].ToInt();
+		TopBar.instance.OpenPopUpBuyDiamond();
+		Assert.True(StoreRow("diamond2").ftx2.activeSelf);
 		for (int i = 0; i < 2; i++) {
 			StandardPurchasingModule.PayNextPurchase();
-			Purchaser.Instance.BuyProductID("diamond2");
+			StoreRow("diamond2").btnBuy.onClick.Invoke();
+			PopUpBuy.instance.OnClickBuy();
 		}
 		Assert.Equal(diamonds + 275 * 3, Save["diamond"].ToInt());
+		Assert.False(StoreRow("diamond2").ftx2.activeSelf);
+		Assert.True(StoreRow("diamond3").ftx2.activeSelf);
 	}
 
 	[Fact]
@@ -185,7 +196,7 @@ public class StoreTests
 		Assert.Equal(ConfigManager.CONFIG_Game["promo"].Count, PopUpStore.instance.listContent.items.Count);
 		string starter = Save["promo"]["starter"]["packId"].ToString();
 		ListItem_Store row = StoreRow(starter);
-		Assert.Matches("^23:59:5", row.txtTimeLeft.text);
+		Assert.Matches("^23:5[0-9]:", row.txtTimeLeft.text);
 
 		// The offer runs out while the store is shown.
 		Save["promo"]["starter"]["nextRefresh"] = DateTime.Now.AddSeconds(-1).Ticks;

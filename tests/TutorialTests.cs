@@ -55,6 +55,16 @@ public class TutorialTests : IDisposable
 		World.Run(5);
 	}
 
+	// The landed planet's first enemy, tapped twice: its pre-fight screen.
+	static FormVSGalaxy OpenFirstEnemy()
+	{
+		Node enemy = FormLanding.nodeListAll.First(n => n.name == "Enemy");
+		FormLanding.instance.ClickToNode(enemy);
+		FormLanding.instance.ClickToNode(enemy);
+		World.Run(5);
+		return FormVSGalaxy.instance;
+	}
+
 	static void Continue()
 	{
 		Tut.dialogBox.OnClickContinue();
@@ -160,11 +170,7 @@ public class TutorialTests : IDisposable
 		});
 		OpenGalaxy();
 		Save["teamHealth"][0] = 0;
-		Node enemy = FormLanding.nodeListAll.First(n => n.name == "Enemy");
-		FormLanding.instance.ClickToNode(enemy);
-		FormLanding.instance.ClickToNode(enemy);
-		World.Run(5);
-		FormVSGalaxy vs = FormVSGalaxy.instance;
+		FormVSGalaxy vs = OpenFirstEnemy();
 		vs.OnClickHeroCard(vs.heroMyTeam[0]);
 		Assert.Equal("E4", Tut.currentTutId);
 		Assert.Equal(1, ConfigManager.GetInventoryItemQuantity("revive_1"));
@@ -245,13 +251,14 @@ public class TutorialTests : IDisposable
 		AssertNoException();
 	}
 
-	// Boots a player past the menu tutorials and starts a match from the menu, up to its start.
-	static GameManager StartMatch(GameType type)
+	// A player past the menu tutorials, as the edit leaves the save, fights the first enemy of
+	// the first planet; runs up to the match's start.
+	static GameManager StartFight(Action edit)
 	{
-		Reboot(() => { });
-		GUIManager2.instance.StartGame(type, ConfigManager.baseMapIds[0]);
-		World.RunUntil(() => GameManager.instance != null && GameManager.instance.char1 != null, 3000);
-		World.RunUntil(() => GameManager.isGameStarted, 3000);
+		Reboot(edit);
+		OpenGalaxy();
+		OpenFirstEnemy().OnClickFight();
+		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
 		return GameManager.instance;
 	}
 
@@ -260,7 +267,7 @@ public class TutorialTests : IDisposable
 	[Fact]
 	public void TheFirstFightRunsTheBattleTutorialFromTheControlChoiceToItsEnd()
 	{
-		GameManager gm = StartMatch(GameType.Story);
+		GameManager gm = StartFight(() => { });
 		TutorialManager tm = TutorialManager.instance;
 		Assert.Equal("Level1", tm.currentTutId);
 		Assert.False(gm.char0.canDie || gm.char1.canDie);
@@ -300,7 +307,7 @@ public class TutorialTests : IDisposable
 	[Fact]
 	public void DebugToolsRefuseAWrongLoginAndTheMatchPanelChangesTheNextFight()
 	{
-		GameManager gm = StartMatch(GameType.Training);
+		GameManager gm = StartFight(() => Save["tutorial"]["Level1"]["isDone"] = true);
 		Assert.Equal(-1, ConfigManager.DebugLogin("Tester", "wrong"));
 		Assert.Equal(-1, ConfigManager.DebugLogin("Nobody", ""));
 		Assert.Equal(-1, ConfigManager.debugLoginId);

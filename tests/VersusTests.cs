@@ -103,7 +103,6 @@ public class VersusTests
 		FormVersus2.instance.OpenFormVSVersus();
 		World.Run(5);
 		FormVSVersus.instance.OnClickStartGame();
-		WinRound(1);
 		WinRound(0.5f);
 		GameManager gm = GameManager.instance;
 		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 1500);

@@ -53,6 +53,7 @@ public class ListItem_Store : ListItemIcon {
 
 		if (txtQuantity != null) {
 			quantityContainer.SetActive(false);
+			ftx2.SetActive(false);
 			if (_itemData.ContainsKey("quantity")) {
 				int quantity = _itemData["quantity"].ToInt();
 				if (quantity > 0) {

@@ -44,27 +44,39 @@ public static partial class Scenes
 		cam.orthographic = true;
 		cam.orthographicSize = GameManager.medCamSize;
 
+		// The round-end countdown idles (-1) until a round ends; the first round starts from Start.
+		gm.currentGameEndDelay = -1;
+
 		// One AI controller per side: the enemy's, and the player's own for auto-play.
 		GameObject ai2 = SceneBuilder.Make("AIController2", root.transform, typeof(AIController));
 		SceneBuilder.Wire(ai2);
 		gm.aiCtrl2 = ai2.GetComponent<AIController>();
 
-		// The resume countdown sits in the HUD, not on the game manager's own object.
-		gm.twnProgResumeGame.transform.SetParent(root.transform, false);
+		// The resume countdown has its own panel in the HUD, hidden until a resume.
+		GameObject resume = SceneBuilder.Make("ResumeGame", root.transform, typeof(RectTransform));
+		gm.twnProgResumeGame.transform.SetParent(resume.transform, false);
+		resume.SetActive(false);
 
 		// The double-reward video button is a button.
 		ScoreBoard sb = root.GetComponentsInChildren<ScoreBoard>(true)[0];
 		foreach (ButtonVideoReward b in root.GetComponentsInChildren<ButtonVideoReward>(true)) {
-			if (b.GetComponent<Button>() == null) {
-				b.gameObject.AddComponent<Image>();
-				b.gameObject.AddComponent<Button>();
-			}
+			MatchPart<Image>(b);
+			MatchPart<Button>(b);
 		}
 
-		// The warm-up countdown fades its text each second.
-		if (gm.txtWarmUpTime.GetComponent<TweenAlpha>() == null) {
-			gm.txtWarmUpTime.gameObject.AddComponent<TweenAlpha>().enabled = false;
+		// The parts the code finds beside a reference: the texts' and images' own tweens and
+		// outlines, the dim image, the resume fade's canvas group.
+		foreach (Component c in new Component[] { gm.imgClickTarget, gm.txtCombo, gm.imgFight, gm.txtWarmUpTime }) {
+			MatchPart<TweenAlpha>(c);
+			MatchPart<TweenScale>(c);
 		}
+		MatchPart<Outline>(gm.txtWin);
+		MatchPart<Text>(gm.twnTight0);
+		MatchPart<Image>(gm.twnAlpha_Dim);
+		MatchPart<CanvasGroup>(gm.twnAlpha_resume);
+		MatchPart<TweenAlpha>(sb.bg);
+		MatchPart<Outline>(sb.txtWin);
+		MatchPart<TweenScale>(sb.txtWin);
 	}
 
 	// The component on the object of a reference, added where missing (a tween waits to be played).

@@ -63,7 +63,10 @@ public static partial class Scenes
 		TutTween<TweenAlpha>(tm.imgMain.gameObject);
 		TutTween<TweenScale>(tm.imgMain.gameObject);
 		tm.twnControlSelector.gameObject.AddComponent<CanvasGroup>();
+		tm.twnControlSelector.from = 0;
+		tm.twnControlSelector.to = 1;
 		tm.twnControlSelector.SetOnFinished(tm.OnControlSelectorFadedOut);
+		tm.twnControlSelector.gameObject.SetActive(false);
 	}
 
 	static T TutTween<T>(GameObject go) where T : UITweener
