@@ -255,14 +255,6 @@ public class GalaxyTests : IDisposable
 		AssertNoException();
 	}
 
-	// Restarts the game on the save as it is now and comes back to the galaxy.
-	static void Restart(string folder)
-	{
-		ConfigManager.SaveGame();
-		World.BootToMenu(folder);
-		OpenGalaxy();
-	}
-
 	// Home, then back to the galaxy: the landing screen opens again on the save as it is.
 	static void ReturnToGalaxy()
 	{
@@ -279,54 +271,74 @@ public class GalaxyTests : IDisposable
 		Assert.Equal(FormVSGalaxy.instance, GUIManager2.formCurrent);
 	}
 
-	[Fact]
-	public void AFightNodeStartsAGalaxyMatchAndAWinMovesThePlayerThere()
+	// The fight on the node, won in the match (the player's fighter knocks the enemy out), then
+	// the score board's button back to the menu, which returns to the landing screen.
+	static void WinFight(string node)
 	{
-		string folder = BootLanded();
+		EnterFight(node);
+		string enemyId = MapNode(node).objNode.heroId;
+		// A moment on the screen: the menu's loading bar is done fading out.
+		World.Run(100);
+		FormVSGalaxy.instance.OnClickFight();
+		Assert.Equal(node, Save["currentNodeId"].ToString());
+		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
+		GameManager gm = GameManager.instance;
+		Assert.Equal(GameType.Galaxy, GameManager.gameType);
+		Assert.Equal(enemyId, gm.char1.name);
+		gm.SetWin(gm.char0);
+		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 3000);
+		gm.scoreBoard.OnClickContinue();
+		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.formCurrent == FormLanding.instance, 3000);
+	}
+
+	[Fact]
+	public void AFightNodeWonInAGalaxyMatchMovesThePlayerThere()
+	{
+		BootLanded();
 		Node enemy = MapNode("Enemy");
 		FormLanding.instance.ClickToNode(enemy);
 		Assert.Equal("Fight", FormLanding.instance.textButtonFight.text);
-		EnterFight("Enemy");
-		Assert.Same(enemy.objNode, FormVSGalaxy.instance.enemy);
-		FormVSGalaxy.instance.OnClickFight();
-		Assert.Equal(GameType.Galaxy, GameManager.gameType);
-		Assert.Equal(enemy.objNode.heroId, GameManager.char1stats.heroId);
-		Assert.Equal("Enemy", Save["currentNodeId"].ToString());
-
-		// The match is won: GameManager.ValidateScore marks the node defeated.
-		Save["currentNodeDefeated"] = true;
-		Terra2["currentDefeatedEnemies"].Add("Enemy");
-		Restart(folder);
-		Assert.Equal(FormLanding.instance, GUIManager2.formCurrent);
+		int gold = Save["gold"].ToInt();
+		WinFight("Enemy");
+		Assert.True(Save["gold"].ToInt() > gold);
 		Assert.Equal("Enemy", Save["playerLocation"].ToString());
 		Assert.False(Save["currentNodeDefeated"].ToBool());
 		Assert.Equal(new[] { "Landing Zone:Enemy" }, Terra2["currentPath"].ToArrayString());
-		Assert.Equal(enemy.id, FormLanding.instance.idNodeStanding);
+		Assert.Equal(new[] { "Enemy" }, Terra2["currentDefeatedEnemies"].ToArrayString());
+		Assert.Equal(MapNode("Enemy").id, FormLanding.instance.idNodeStanding);
 		Assert.Equal(MapNode("Boss").id, FormLanding.instance.idNodeSelected);
 		AssertNoException();
 	}
 
 	[Fact]
-	public void BeatingThePlanetBossConquersItUnlocksTheNextAndLeaves()
+	public void BeatingTheStarBossConquersThePlanetUnlocksTheNextStarAndAHeroSlot()
 	{
-		string folder = BootLanded();
-		Assert.Equal(2, Terra2["enemies"].Count);
-		Terra2["currentPath"].Add("Landing Zone:Enemy");
-		Terra2["currentDefeatedEnemies"].Add("Enemy");
-		Terra2["currentDefeatedEnemies"].Add("Boss");
-		Terra2["bossKills"] = 1;
-		Save["playerLocation"] = "Enemy";
-		Save["currentNodeId"] = "Boss";
-		Save["currentNodeDefeated"] = true;
-		Restart(folder);
+		// Standing next to TERRA's star boss, the enemy before it beaten.
+		BootPlayer(() => {
+			JsonData planets = Save["galaxy"]["TERRA"]["planets"];
+			planets["TERRA I"]["isUnlocked"] = true;
+			planets["TERRA II"]["bossKills"] = 1;
+			planets["TERRA II"]["isConquered"] = true;
+			planets["TERRA I"]["currentPath"].Add("Landing Zone:Enemy");
+			planets["TERRA I"]["currentDefeatedEnemies"].Add("Enemy");
+			Save["currentStarSystem"] = "TERRA";
+			Save["currentPlanet"] = "TERRA I";
+			Save["playerLocation"] = "Enemy";
+			Save["currentNodeId"] = "Enemy";
+		});
+		OpenGalaxy();
+		WinFight("Boss");
 		World.Run(120);
 		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
+		JsonData terra = Save["galaxy"]["TERRA"], terra1 = terra["planets"]["TERRA I"];
+		Assert.True(terra1["isConquered"].ToBool());
+		Assert.Equal(new[] { "Landing Zone:Enemy", "Enemy:Boss" }, terra1["pastLinks"].ToArrayString());
+		Assert.True(terra["finalBossKilled"].ToBool());
+		Assert.True(Save["galaxy"]["PYRO"]["isUnlocked"].ToBool());
+		Assert.Equal("Empty", Save["teamHeroes"][1].ToString());
 		Assert.Equal("", Save["currentPlanet"].ToString());
-		Assert.True(Terra2["isConquered"].ToBool());
-		Assert.True(Save["galaxy"]["TERRA"]["planets"]["TERRA I"]["isUnlocked"].ToBool());
-		Assert.Equal(new[] { "Landing Zone:Enemy", "Enemy:Boss" }, Terra2["pastLinks"].ToArrayString());
 		Assert.Equal("VICTORY", PopUpWarning.instance.type.text);
-		Assert.Contains("STAR BOSS", PopUpWarning.instance.info.text);
+		Assert.Contains("PYRO", PopUpWarning.instance.info.text);
 		AssertNoException();
 	}
 
@@ -360,26 +372,6 @@ public class GalaxyTests : IDisposable
 		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
 		Assert.Equal("DEFEATED", PopUpWarning.instance.type.text);
 		Assert.Equal("", Save["currentPlanet"].ToString());
-		AssertNoException();
-	}
-
-	[Fact]
-	public void ProbeFullMatch()
-	{
-		BootLanded();
-		EnterFight("Enemy");
-		FormVSGalaxy.instance.OnClickFight();
-		for (int k = 0; k < 30; k++) { World.Run(100); Console.WriteLine("PROBE gm=" + (GameManager.instance != null) + " started=" + GameManager.isGameStarted + " scene=" + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " bar=" + SceneLoadingBar.isShown); }
-		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
-		Console.WriteLine("PROBE started");
-		GameManager.instance.SetWin(GameManager.instance.char0);
-		World.RunUntil(() => GameManager.instance.scoreBoard.gameObject.activeSelf, 3000);
-		Console.WriteLine("PROBE scoreboard");
-		Assert.True(Save["currentNodeDefeated"].ToBool());
-		GameManager.instance.scoreBoard.OnClickContinue();
-		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.formCurrent == FormLanding.instance && FormLanding.instance.gameObject.activeSelf, 3000);
-		Console.WriteLine("PROBE landing");
-		Assert.Equal("Enemy", Save["playerLocation"].ToString());
 		AssertNoException();
 	}
 }

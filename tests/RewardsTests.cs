@@ -188,6 +188,7 @@ public class RewardsTests
 	public void OverTheMatchAVideoThatWillNotLoadIsToldOnItsPopUpAndPausingBringsTheScreenAd()
 	{
 		World.BootToMenu();
+		Save["skippedTutorial"] = true;
 		GUIManager2.instance.StartGame(GameType.Training, "Map0_1");
 		World.RunUntil(() => GameManager.isGameStarted, 3000);
 		using (Log log = new Log()) {

@@ -198,9 +198,12 @@ public class StoreTests
 		ListItem_Store row = StoreRow(starter);
 		Assert.Matches("^23:5[0-9]:", row.txtTimeLeft.text);
 
-		// The offer runs out while the store is shown.
-		Save["promo"]["starter"]["nextRefresh"] = DateTime.Now.AddSeconds(-1).Ticks;
-		PopUpStore.instance.RenderContent(0);
+		// An offer with a moment left runs out while the store is shown.
+		PopUpStore.instance.Close();
+		Save["promo"]["starter"]["nextRefresh"] = DateTime.Now.AddMilliseconds(300).Ticks;
+		FromMainMenu.instance.OpenPopUpStore();
+		Assert.Equal(starter, Save["promo"]["starter"]["packId"].ToString());
+		System.Threading.Thread.Sleep(400);
 		World.Run(60);
 		Assert.Equal("EXPIRED", row.txtTimeLeft.text);
 		Assert.False(row.btnBuy.interactable);

@@ -70,6 +70,10 @@ public static partial class Scenes
 			MatchPart<TweenAlpha>(c);
 			MatchPart<TweenScale>(c);
 		}
+		foreach (UITweener t in new[] { gm.uiPowerMult.twnL1, gm.uiPowerMult.twnL2, gm.uiPowerMult.twnL3, gm.uiPowerMult.twnT1, gm.uiPowerMult.twnT2, gm.uiPowerMult.twnT3 }) {
+			MatchPart<Image>(t);
+		}
+		MatchPart<CanvasGroup>(gm.uiPowerMult.twnAll);
 		MatchPart<Outline>(gm.txtWin);
 		MatchPart<Text>(gm.twnTight0);
 		MatchPart<Image>(gm.twnAlpha_Dim);
@@ -151,6 +155,8 @@ public static partial class Scenes
 		}
 		BaseCharacter bc = fighter.GetComponent<BaseCharacter>();
 		bc.effectDash.loop = false;
+		// The scatter shot's volley: straight, up and down.
+		bc.spreads = new short[] { 0, 1, -1 };
 		if (bc.hitBox != null && bc.hitBox.gameObject != fighter) {
 			UnityEngine.Object.DestroyImmediate(bc.hitBox.gameObject);
 		}
