@@ -56,8 +56,98 @@ public class MatchTests
 		World.Run(5);
 		right.OnButtonUp(3);
 		World.Run(100);
-		Debug.Log("DBGF mana " + mana + " -> " + gm.char0.mana + " hp " + enemyHealth + " -> " + gm.char1.health + " slot " + gm.char0.SelectedSkillSlot + " combo " + gm.txtCombo.text);
 		Assert.True(gm.char0.mana < mana);
 		Assert.True(gm.char1.health < enemyHealth);
+	}
+
+	// The player's shot at the enemy: scatter pressed and released.
+	static void Shoot()
+	{
+		AnalogControlV2Right right = GameManager.instance.charCtrl.actrlRightV2;
+		right.OnButtonDown(3);
+		World.Run(5);
+		right.OnButtonUp(3);
+	}
+
+	[Fact]
+	public void KillingTheEnemyScoresRewardsSavesAndTheVideoDoublesThem()
+	{
+		StartMatch(GameType.Versus, "Map0_1");
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		int frags = Save["frag_destiny"].ToInt(), wins = Save["wins"].ToInt();
+		gm.char1.health = 1;
+		Shoot();
+		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 1000);
+		Assert.True(gm.char1.isDead);
+		Assert.Equal(0, gm.gameWinner);
+		Assert.Equal(wins + 1, Save["wins"].ToInt());
+		int won = Save["frag_destiny"].ToInt() - frags;
+		Assert.True(won > 0);
+
+		gm.scoreBoard.OnClickVideoReward();
+		gm.scoreBoard.VideoCallBack_Double(); // the ad SDK's call at the end of the video
+		gm.scoreBoard.VideoCallBack_Double();
+		Assert.Equal(frags + 2 * won, Save["frag_destiny"].ToInt());
+		Assert.Equal(frags + 2 * won, ConfigManager.LoadData("GameSave")["frag_destiny"].ToInt());
+
+		gm.CloseScoreBoard(true);
+		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf, 3000);
+	}
+
+	[Fact]
+	public void PauseStopsTimeTogglesGraphicsResumesAfterTheCountdownAndQuitsToTheMenu()
+	{
+		StartMatch(GameType.Training, "Map0_1");
+		GameManager gm = GameManager.instance;
+		PauseMenu menu = IngameGUIManager.instance.pauseMenu;
+		gm.OnPauseClicked();
+		Assert.True(gm.isPaused);
+		Assert.Equal(0, Time.timeScale);
+		Assert.True(menu.gameObject.activeSelf);
+		Assert.Equal(ConfigManager.SETTING_Grass, menu.tGrass.isOn);
+		menu.tGrass.isOn = !menu.tGrass.isOn;
+		Assert.Equal(menu.tGrass.isOn, ConfigManager.SETTING_Grass);
+		Assert.Equal(menu.tGrass.isOn, EnvironmentManager.instance.grassContainer.gameObject.activeSelf);
+
+		gm.OnPauseClicked();
+		Assert.False(menu.gameObject.activeSelf);
+		Assert.True(gm.isPaused); // the resume countdown runs first
+		World.RunUntil(() => !gm.isPaused, 500);
+		Assert.Equal(1, Time.timeScale);
+
+		gm.OnPauseClicked();
+		IngameGUIManager.instance.OnClickMainMenu();
+		IngameGUIManager.instance.popUpMisc.OnClickYes();
+		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf, 3000);
+		Assert.Equal(1, Time.timeScale);
+	}
+
+	[Fact]
+	public void DialogBoxContinuesToItsCallbackThenHidesAndHoldsTheScoreboardWhileShown()
+	{
+		StartMatch(GameType.Versus, "Map0_1");
+		GameManager gm = GameManager.instance;
+		DialogBox dialog = gm.dialogBox;
+		int next = 0;
+		dialog.ShowDialog("First line", () => next++);
+		World.Run(30);
+		Assert.True(dialog.isShown && dialog.gameObject.activeSelf);
+		Assert.Equal("First line", dialog.txtDialog.text);
+		dialog.OnClickContinue();
+		Assert.Equal(1, next);
+		Assert.True(dialog.isShown);
+
+		// A round that ends under the dialog waits for it before scoring.
+		dialog.ShowDialog("Last line");
+		gm.aiCtrl.gameObject.SetActive(false);
+		gm.char1.health = 1;
+		Shoot();
+		World.Run(300);
+		Assert.True(gm.char1.isDead);
+		Assert.False(gm.scoreBoard.gameObject.activeSelf);
+		dialog.OnClickContinue();
+		Assert.False(dialog.isShown);
+		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf && !dialog.gameObject.activeSelf, 500);
 	}
 }

@@ -187,8 +187,13 @@ public class RewardsTests
 	[Fact]
 	public void OverTheMatchAVideoThatWillNotLoadIsToldOnItsPopUpAndPausingBringsTheScreenAd()
 	{
-		World.BootToMenu();
-		Save["skippedTutorial"] = true;
+		// A player past the tutorials starts a match once the loading bar has gone.
+		string folder = World.NewDataFolder();
+		World.BootToMenu(folder);
+		Save["skippedTutorialGUI"] = Save["skippedTutorial"] = true;
+		ConfigManager.SaveGame();
+		World.BootToMenu(folder);
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
 		GUIManager2.instance.StartGame(GameType.Training, "Map0_1");
 		World.RunUntil(() => GameManager.isGameStarted, 3000);
 		using (Log log = new Log()) {

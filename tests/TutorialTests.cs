@@ -42,7 +42,8 @@ public class TutorialTests : IDisposable
 		edit();
 		ConfigManager.SaveGame();
 		World.BootToMenu(folder);
-		World.Run(5);
+		// The player taps once the loading bar has faded out.
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
 		return folder;
 	}
 
@@ -287,13 +288,16 @@ public class TutorialTests : IDisposable
 		Assert.Equal(TutorialAction.MoveForward, tm.listeningTutAction);
 		gm.charCtrl.MoveBy(3.5f);
 		Assert.Equal(TutorialAction.AttackMelee, tm.listeningTutAction);
+		// The fighter dashes up to the enemy and strikes; the step ends a second later.
 		gm.charCtrl.Melee();
-		World.Run(60);
-		Assert.Equal(TutorialAction.SelectSkill1, tm.listeningTutAction);
+		World.RunUntil(() => tm.listeningTutAction == TutorialAction.SelectSkill1, 200);
 		gm.OnClickSkillSlot0();
+		Assert.Equal(TutorialAction.FireSkill1Quick, tm.listeningTutAction);
 		gm.charCtrl.StartSkill(0);
+		World.Run(2);
 		gm.charCtrl.ReleaseSkill();
-		World.Run(40);
+		World.Run(50);
+		Assert.Equal("Now defeat the enemy!", gm.dialogBox.txtDialog.text);
 		gm.dialogBox.OnClickContinue();
 		Assert.True(TutorialManager.isTutDone("Level1"));
 		Assert.True(Save["doneTutorial"].ToBool());
@@ -315,10 +319,12 @@ public class TutorialTests : IDisposable
 		ConfigManager.RefreshLoginDebug();
 		Assert.False(gm.debugContainer.activeSelf || gm.fpsDisplay.gameObject.activeSelf);
 
-		float health = gm.char1.health;
+		// Without a login the keys do nothing: F3 would knock the enemy out, F2 slow the game.
 		EngineLoop.SendKey(KeyCode.F3);
+		EngineLoop.SendKey(KeyCode.F2);
 		World.Run(2);
-		Assert.Equal(health, gm.char1.health);
+		Assert.True(gm.char1.health > 0);
+		Assert.NotEqual(0.1f, Time.timeScale);
 
 		gm.OnDebugClicked();
 		Assert.Equal("DEBUG: ON", gm.btnDebugText.text);
@@ -350,6 +356,31 @@ public class TutorialTests : IDisposable
 		Assert.Equal(ConfigManager.LoadConfig("GameSave")["gold"].ToInt(), Save["gold"].ToInt());
 		Assert.False(TutorialManagerGUI.isTutDone("T2"));
 		AssertNoException();
+	}
+
+	[Fact]
+	public void ScratchT2()
+	{
+		World.BootToMenu();
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
+		Continue();
+		FromMainMenu.instance.OpenFormFight();
+		World.Run(5);
+		FormFight.instance.OpenFormGalaxy();
+		World.Run(30);
+		for (int i = 0; i < 12 && Tut.listeningTutAction != TutorialActionGUI.ConfirmLanding; i++) {
+			System.Console.WriteLine("TUTX " + Tut.listeningTutAction + " form=" + GUIManager2.formCurrent + " pops=" + string.Join(",", GUIManager2.instance.popUpStack.Select(x => x.name)));
+			Continue();
+		}
+		Continue();
+		System.Console.WriteLine("TUTX x " + Tut.listeningTutAction);
+		World.Run(5);
+		OpenFirstEnemy();
+		System.Console.WriteLine("TUTX y " + Tut.listeningTutAction + " form=" + GUIManager2.formCurrent);
+		FormVSGalaxy.instance.OnClickFight();
+		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
+		System.Console.WriteLine("TUTX z " + TutorialManager.instance.currentTutId + " gui=" + GameManager.onGoingTutIdGUI + "/" + GameManager.onGoingTutActionGUI);
+		System.Console.WriteLine("TUTX at " + Tut.listeningTutAction + " form=" + GUIManager2.formCurrent + " pops=" + string.Join(",", GUIManager2.instance.popUpStack.Select(x => x.name)));
 	}
 
 	static void OpenPotions(FormVSGalaxy vs, int group)

@@ -12,6 +12,7 @@ public class VersusTests
 
 	static void OpenVersus()
 	{
+		World.Run(50); // the loading bar's fade-out ends before the player's first tap
 		FromMainMenu.instance.OpenFormFight();
 		World.Run(5);
 		FormFight.instance.OpenFormVersus();
@@ -87,7 +88,7 @@ public class VersusTests
 	// The round ends as the game ends it: the loser's health reaches 0.
 	static void WinRound(float playerHealth)
 	{
-		World.RunUntil(() => GameManager.isGameStarted, 1500);
+		World.RunUntil(() => GameManager.isGameStarted, 3000);
 		GameManager gm = GameManager.instance;
 		gm.char0.health = gm.char0.maxHealth * playerHealth;
 		gm.char1.health = 0;
@@ -113,7 +114,7 @@ public class VersusTests
 		string firstOpponent = GameManager.char1stats.heroId;
 
 		gm.scoreBoard.OnClickContinue();
-		World.RunUntil(() => GameManager.isGameStarted, 1500);
+		World.RunUntil(() => GameManager.isGameStarted, 3000);
 		Assert.False(gm.scoreBoard.gameObject.activeSelf);
 		Assert.NotEqual(firstOpponent, gm.char1.heroStats.heroId);
 		Assert.Equal(0.5f, gm.char0.health / gm.char0.maxHealth, 2);

@@ -1917,7 +1917,7 @@ public partial class BaseCharacter : MonoBehaviour
 
     public bool CheckSkillCoolingDown (string skillId, bool showWarning = false)
     {
-        bool cooling = skillsCooldown.ContainsKey (skillId) && skillsCooldown [skillId] > 0;
+        bool cooling = skillsCooldown != null && skillsCooldown.ContainsKey (skillId) && skillsCooldown [skillId] > 0;
         if (cooling && showWarning && isPlayer)
         {
             GameManager.instance.ShowMessageEffectAt (transform.position + Vector3.up, "COOLDOWN");

@@ -20,15 +20,22 @@ public static partial class Scenes
 			("CharController.skillLocks", 5), ("AnalogControl.imgHighlights", 5),
 			("AnalogControlV2Right.twnAlpha_Highlights_g", 7), ("AnalogControlV2Right.imgCooldowns", 5), ("AnalogControlV2Right.txtCooldowns", 5),
 			("CharHud.scoreMarksBG", 2), ("CharHud.scoreMarks", 2),
-			("GameManager.acWarmUps", 1), ("GameManager.bgms_normal", 1), ("GameManager.bgms_boss", 1),
 			("GameManager.skillSlotIcons", 3), ("GameManager.skillSlotProgs", 3), ("GameManager.twnAlpha_skillSlot_Highlights", 3),
 			("GameManager.hudElements", 7) }) {
 			SceneBuilder.ArraySizes[kv.Item1] = kv.Item2;
+		}
+		// Every sound list holds at least one clip: the code picks one at random.
+		foreach (System.Reflection.FieldInfo f in typeof(GameManager).GetFields()) {
+			if (f.FieldType == typeof(AudioClip[])) {
+				SceneBuilder.ArraySizes["GameManager." + f.Name] = 1;
+			}
 		}
 		foreach (string f in new[] { "twnL1", "twnL2", "twnL3", "twnT1", "twnT2", "twnT3", "twnAll" }) {
 			SceneBuilder.FieldTypes["PowerMult." + f] = typeof(TweenAlpha);
 		}
 		EngineLoop.RegisterAsset("Prefabs/Environment/Maps/", MatchMap);
+		EngineLoop.RegisterAsset(MatchRows + "Stat", path => MatchRow("StatRow", typeof(ListItem)));
+		EngineLoop.RegisterAsset(MatchRows + "Reward", path => MatchRow("RewardRow", typeof(ListItemIcon)));
 		EngineLoop.RegisterAsset("Prefabs/Effects/", MatchEffect);
 		EngineLoop.RegisterAsset("Prefabs/Effects/Charges/", path => Prefabs.Build(EffectName(path), typeof(MediumCharge)));
 		EngineLoop.RegisterAsset("Prefabs/Effects/Emblem", path => Prefabs.Build("Emblem", typeof(Emblem)));
@@ -43,6 +50,14 @@ public static partial class Scenes
 		Camera cam = Camera.main;
 		cam.orthographic = true;
 		cam.orthographicSize = GameManager.medCamSize;
+		// The follow camera zooms the main camera itself; the 3D effects camera (on in HD) is
+		// its own camera under it.
+		CameraFollow follow = cam.GetComponent<CameraFollow>();
+		follow.cam = cam;
+		UnityEngine.Object.DestroyImmediate(follow.twnOSize.gameObject);
+		follow.twnOSize = cam.gameObject.AddComponent<TweenOrthoSize>();
+		follow.twnOSize.enabled = false;
+		gm.cam3D = SceneBuilder.Make("Camera 3D", cam.transform, typeof(Camera)).GetComponent<Camera>();
 
 		// The round-end countdown idles (-1) until a round ends; the first round starts from Start.
 		gm.currentGameEndDelay = -1;
@@ -78,9 +93,80 @@ public static partial class Scenes
 		MatchPart<Text>(gm.twnTight0);
 		MatchPart<Image>(gm.twnAlpha_Dim);
 		MatchPart<CanvasGroup>(gm.twnAlpha_resume);
+		MatchPart<RectTransform>(sb.twnWU_container);
+		MatchPart<RectTransform>(gm.twnWU_resume);
+		MatchSetRow(sb.listStats, "Stat");
+		sb.twnAlpha_subContainer = MatchFade(sb.cg_subContainer, sb.twnAlpha_subContainer, 0, 1);
+
+		// The tween callbacks the inspector wires: the HUD fade-in, the win banner, FIGHT, the
+		// click marker, the result screen's opening, and the resume sequence (the bar, then the
+		// panel's fade-out, then the countdown).
+		gm.twnAlpha_cgAllHud = MatchFade(gm.cgAllHud, gm.twnAlpha_cgAllHud, 0, 1);
+		gm.twnAlpha_cgAllHud.SetOnFinished(gm.OnTwnAlpha_cgAllHud_finish);
+		gm.twnAlpha_txtWin.SetOnFinished(gm.OnShowTxtWinFinish);
+		gm.imgFight.GetComponent<TweenAlpha>().SetOnFinished(gm.OnWarmUpComplete);
+		gm.imgClickTarget.GetComponent<TweenAlpha>().SetOnFinished(gm.OnFinish_twnAlpha_imgClickTarget);
+		sb.twnWU_container.SetOnFinished(sb.OnTwnWUFinished);
+		gm.twnWU_resume.SetOnFinished(gm.OnFinishResume);
+		gm.twnAlpha_resume.from = 1;
+		gm.twnAlpha_resume.to = 0;
+		gm.twnAlpha_resume.SetOnFinished(gm.OnFinishHideResume);
+		MatchPart<Image>(gm.twnProgResumeGame);
+
+		// The pause menu's graphics toggles call the game manager's settings handlers.
+		PauseMenu pause = root.GetComponentsInChildren<PauseMenu>(true)[0];
+		pause.tGrass.onValueChanged.AddListener(gm.OnChange_SettingGrass);
+		pause.tLeaf.onValueChanged.AddListener(gm.OnChange_SettingLeaf);
+		pause.tDistortion.onValueChanged.AddListener(gm.OnChange_SettingDistortion);
+		pause.tLightshaft.onValueChanged.AddListener(gm.OnChange_SettingLightshaft);
+		pause.tLockfps.onValueChanged.AddListener(gm.OnChange_SettingLockfps);
+
+		// The dialog box fades as a whole (hidden once faded out) and its text container.
+		DialogBox dialog = gm.dialogBox;
+		dialog.twnAlpha_all = MatchFade(dialog.cgAll, dialog.twnAlpha_all, 0, 1);
+		dialog.twnAlpha_all.SetOnFinished(dialog.OnFinishTwnAlphaAll);
+		dialog.twnAlpha_container = MatchFade(dialog.cgDialog, dialog.twnAlpha_container, 0, 1);
+		dialog.cgAll.alpha = 0;
+		dialog.gameObject.SetActive(false);
+		MatchSetRow(sb.listRewards, "Reward");
 		MatchPart<TweenAlpha>(sb.bg);
 		MatchPart<Outline>(sb.txtWin);
 		MatchPart<TweenScale>(sb.txtWin);
+	}
+
+	// A fade of a canvas group: the tween on the group's own object, in place of a blank one.
+	static TweenAlpha MatchFade(CanvasGroup group, TweenAlpha blank, float from, float to)
+	{
+		if (blank != null && blank.gameObject != group.gameObject) {
+			UnityEngine.Object.DestroyImmediate(blank.gameObject);
+		}
+		TweenAlpha fade = MatchPart<TweenAlpha>(group);
+		fade.from = from;
+		fade.to = to;
+		return fade;
+	}
+
+	const string MatchRows = "Host/Match/ScoreBoardRow";
+
+	// A result row: its value drawn with an outline, and the "Plus" mark a doubled reward shows.
+	static GameObject MatchRow(string name, Type type)
+	{
+		GameObject row = Prefabs.Build(name, typeof(RectTransform), type);
+		ListItem item = row.GetComponent<ListItem>();
+		item.txtValue.gameObject.AddComponent<Outline>();
+		GameObject text = new GameObject("Text", typeof(RectTransform));
+		text.transform.SetParent(row.transform, false);
+		new GameObject("Plus", typeof(RectTransform), typeof(Image)).transform.SetParent(text.transform, false);
+		text.transform.GetChild(0).gameObject.SetActive(false);
+		return row;
+	}
+
+	static void MatchSetRow(ListBase list, string row)
+	{
+		if (list.itemPrefab != null) {
+			UnityEngine.Object.DestroyImmediate(list.itemPrefab.gameObject);
+		}
+		list.itemPrefab = Resources.Load<GameObject>(MatchRows + row).GetComponent<ListItem>();
 	}
 
 	// The component on the object of a reference, added where missing (a tween waits to be played).
@@ -125,6 +211,8 @@ public static partial class Scenes
 			sp.box.isTrigger = true;
 			((BoxCollider2D)sp.box).size = new Vector2(0.6f, 0.6f);
 			sp.isMelee = false;
+			// A shot stays armed while it crosses the stage.
+			sp.attackLifeTime = 2;
 			sp.beamBlockLayers = 1 << LayerMask.NameToLayer("Wall");
 			sp.prefabHit = sp.prefabMuzzle = null;
 			// Saved inactive: the pool switches a copy on once its owner is known.

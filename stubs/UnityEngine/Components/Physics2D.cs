@@ -254,6 +254,10 @@ namespace UnityEngine
 			}
 			touching = now;
 			foreach (var pair in entered) {
+				// As in Unity, a collider switched off by an earlier callback of the step gets no more.
+				if (!pair.Item1.isLive || !pair.Item2.isLive) {
+					continue;
+				}
 				SendTriggerEnter(pair.Item1, pair.Item2);
 				SendTriggerEnter(pair.Item2, pair.Item1);
 			}
