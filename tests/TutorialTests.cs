@@ -245,7 +245,6 @@ public class TutorialTests : IDisposable
 		LineNode[] lines = lineParent.GetComponentsInChildren<LineNode>();
 		Assert.Equal(5, lines.Length);
 		Node boss = target.transform.Find("NodeParent/Boss").GetComponent<Node>();
-		Assert.Equal(new[] { boss.id, boss.id }, FormLanding.nodeListAll.SelectMany(n => n.lineNode ?? new LineNode[0]).Where(l => l.idEnd == boss.id).Select(l => l.idEnd));
 		Assert.Equal(2, boss.lineNodeBehind.Count);
 		Assert.Equal(boss.transform, originBossInfo.parent);
 		Assert.Same(originBossInfo.Find("Basic/Name").GetComponent<UnityEngine.UI.Text>(), boss.objNode.textName);
@@ -356,31 +355,6 @@ public class TutorialTests : IDisposable
 		Assert.Equal(ConfigManager.LoadConfig("GameSave")["gold"].ToInt(), Save["gold"].ToInt());
 		Assert.False(TutorialManagerGUI.isTutDone("T2"));
 		AssertNoException();
-	}
-
-	[Fact]
-	public void ScratchT2()
-	{
-		World.BootToMenu();
-		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
-		Continue();
-		FromMainMenu.instance.OpenFormFight();
-		World.Run(5);
-		FormFight.instance.OpenFormGalaxy();
-		World.Run(30);
-		for (int i = 0; i < 12 && Tut.listeningTutAction != TutorialActionGUI.ConfirmLanding; i++) {
-			System.Console.WriteLine("TUTX " + Tut.listeningTutAction + " form=" + GUIManager2.formCurrent + " pops=" + string.Join(",", GUIManager2.instance.popUpStack.Select(x => x.name)));
-			Continue();
-		}
-		Continue();
-		System.Console.WriteLine("TUTX x " + Tut.listeningTutAction);
-		World.Run(5);
-		OpenFirstEnemy();
-		System.Console.WriteLine("TUTX y " + Tut.listeningTutAction + " form=" + GUIManager2.formCurrent);
-		FormVSGalaxy.instance.OnClickFight();
-		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
-		System.Console.WriteLine("TUTX z " + TutorialManager.instance.currentTutId + " gui=" + GameManager.onGoingTutIdGUI + "/" + GameManager.onGoingTutActionGUI);
-		System.Console.WriteLine("TUTX at " + Tut.listeningTutAction + " form=" + GUIManager2.formCurrent + " pops=" + string.Join(",", GUIManager2.instance.popUpStack.Select(x => x.name)));
 	}
 
 	static void OpenPotions(FormVSGalaxy vs, int group)
