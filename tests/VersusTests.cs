@@ -100,6 +100,7 @@ public class VersusTests
 	{
 		World.BootToMenu();
 		Save["galaxy"]["PYRO"]["isUnlocked"] = true;
+		Save["skippedTutorial"] = true; // no battle tutorial in the way
 		OpenVersus();
 		FormVersus2.instance.OpenFormVSVersus();
 		World.Run(5);
