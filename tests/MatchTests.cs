@@ -1,4 +1,3 @@
-using System.Linq;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -21,13 +20,14 @@ public class MatchTests
 		World.BootToMenu(folder);
 	}
 
-	// Boots to the menu and starts a match as the fight screens do, up to the end of the warm-up.
+	// Boots to the menu and starts a match against Hulk (a fighter who never dodges) as the
+	// fight screens do, up to the end of the warm-up.
 	static void StartMatch(GameType type, string mapId)
 	{
 		BootPlayer();
 		// The player taps once the loading bar has faded out.
 		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
-		GUIManager2.instance.StartGame(type, mapId);
+		GUIManager2.instance.StartGame(type, mapId, null, HeroStats.GetEnemyHeroStats("Hulk", type, Save["character"].ToString(), null, 1));
 		World.RunUntil(() => GameManager.instance != null && GameManager.instance.char1 != null, 3000);
 		World.RunUntil(() => GameManager.isGameStarted, 3000);
 	}
@@ -37,10 +37,17 @@ public class MatchTests
 	{
 		StartMatch(GameType.Training, "Map0_1");
 		GameManager gm = GameManager.instance;
-		Assert.Equal(ConfigManager.DATA_GAMESAVE["character"].ToString(), gm.char0.name);
+		Assert.Equal(Save["character"].ToString(), gm.char0.name);
+		Assert.Equal("Hulk", gm.char1.name);
 		Assert.Equal(gm.char1, gm.char0.bcEnemy);
+		Assert.Equal("Map0_1", EnvironmentManager.instance.name);
+		Assert.Equal(gm.char0.maxHealth, gm.char0.health);
 		Assert.True(gm.charCtrl.enabled);
-		Assert.True(gm.char0.health > 0 && gm.char0.health == gm.char0.maxHealth);
+		// The enemy's AI runs; the player's own (auto-play) is off.
+		Assert.True(gm.aiCtrl.gameObject.activeSelf && gm.aiCtrl.targetBC == gm.char1);
+		Assert.False(gm.aiCtrl2.gameObject.activeSelf);
+		World.Run(100);
+		Assert.InRange(gm.remainingGameTime, 1, ConfigManager.CONFIG_Game["gameTimeNormal"].ToFloat() - 1);
 	}
 
 	[Fact]
@@ -51,13 +58,11 @@ public class MatchTests
 		gm.aiCtrl.gameObject.SetActive(false);
 		World.Run(20);
 		float mana = gm.char0.mana, enemyHealth = gm.char1.health;
-		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
-		right.OnButtonDown(3);
-		World.Run(5);
-		right.OnButtonUp(3);
+		Shoot();
 		World.Run(100);
 		Assert.True(gm.char0.mana < mana);
 		Assert.True(gm.char1.health < enemyHealth);
+		Assert.StartsWith("3 HITS", gm.txtCombo.text);
 	}
 
 	// The player's shot at the enemy: scatter pressed and released.
@@ -149,5 +154,42 @@ public class MatchTests
 		dialog.OnClickContinue();
 		Assert.False(dialog.isShown);
 		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf && !dialog.gameObject.activeSelf, 500);
+	}
+
+	[Fact]
+	public void AShotWithoutManaIsRefusedAndTheUltimateWaitsForAFullCharge()
+	{
+		StartMatch(GameType.Training, "Training");
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		BaseCharacter player = gm.char0;
+		player.mana = 1;
+		Shoot();
+		World.Run(60);
+		Assert.Empty(player.myProjectiles);
+		Assert.Equal(gm.char1.maxHealth, gm.char1.health);
+
+		player.AddUltiCharge(0.5f);
+		gm.charCtrl.actrlRightV2.OnButtonDown(5);
+		Assert.False(player.isOnTrans);
+		player.AddUltiCharge(1);
+		gm.charCtrl.actrlRightV2.OnButtonDown(5);
+		Assert.True(player.isOnTrans);
+	}
+
+	[Fact]
+	public void AtTimeOutTheHigherHealthShareWins()
+	{
+		StartMatch(GameType.Versus, "Map0_1");
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		int wins = Save["wins"].ToInt();
+		Shoot();
+		World.RunUntil(() => gm.char1.health < gm.char1.maxHealth, 200);
+		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 4000);
+		Assert.False(gm.char1.isDead);
+		Assert.Equal("00", gm.textTimer.text);
+		Assert.Equal(0, gm.gameWinner);
+		Assert.Equal(wins + 1, Save["wins"].ToInt());
 	}
 }

@@ -115,6 +115,7 @@ public class VersusTests
 		string firstOpponent = GameManager.char1stats.heroId;
 
 		gm.scoreBoard.OnClickContinue();
+		World.RunUntil(() => !GameManager.isGameStarted, 100);
 		World.RunUntil(() => GameManager.isGameStarted, 3000);
 		Assert.False(gm.scoreBoard.gameObject.activeSelf);
 		Assert.NotEqual(firstOpponent, gm.char1.heroStats.heroId);

@@ -91,11 +91,17 @@ public static partial class Scenes
 		MatchPart<CanvasGroup>(gm.uiPowerMult.twnAll);
 		MatchPart<Outline>(gm.txtWin);
 		MatchPart<Text>(gm.twnTight0);
+		MatchPart<Text>(gm.twnTight2);
 		MatchPart<Image>(gm.twnAlpha_Dim);
 		MatchPart<CanvasGroup>(gm.twnAlpha_resume);
 		MatchPart<RectTransform>(sb.twnWU_container);
 		MatchPart<RectTransform>(gm.twnWU_resume);
+		MatchPart<TweenAlpha>(sb.bg);
+		MatchPart<Outline>(sb.txtWin);
+		MatchPart<TweenScale>(sb.txtWin);
+		// The result screen's rows: the stats and the rewards.
 		MatchSetRow(sb.listStats, "Stat");
+		MatchSetRow(sb.listRewards, "Reward");
 		sb.twnAlpha_subContainer = MatchFade(sb.cg_subContainer, sb.twnAlpha_subContainer, 0, 1);
 
 		// The tween callbacks the inspector wires: the HUD fade-in, the win banner, FIGHT, the
@@ -128,10 +134,6 @@ public static partial class Scenes
 		dialog.twnAlpha_container = MatchFade(dialog.cgDialog, dialog.twnAlpha_container, 0, 1);
 		dialog.cgAll.alpha = 0;
 		dialog.gameObject.SetActive(false);
-		MatchSetRow(sb.listRewards, "Reward");
-		MatchPart<TweenAlpha>(sb.bg);
-		MatchPart<Outline>(sb.txtWin);
-		MatchPart<TweenScale>(sb.txtWin);
 	}
 
 	// A fade of a canvas group: the tween on the group's own object, in place of a blank one.
