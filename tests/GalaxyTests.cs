@@ -5,23 +5,8 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class GalaxyTests : IDisposable
+public class GalaxyTests : GameTest
 {
-	// The game's errors and exceptions, as the engine logs them, for this test.
-	readonly TextWriter stderr = Console.Error;
-	readonly StringWriter errors = new StringWriter();
-
-	public GalaxyTests()
-	{
-		Console.SetError(errors);
-	}
-
-	public void Dispose()
-	{
-		Console.SetError(stderr);
-		stderr.Write(errors.ToString());
-	}
-
 	static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
 	static JsonData Terra2 { get { return Save["galaxy"]["TERRA"]["planets"]["TERRA II"]; } }
 
@@ -63,11 +48,6 @@ public class GalaxyTests : IDisposable
 	static Node MapNode(string name)
 	{
 		return FormLanding.nodeListAll.First(n => n.name == name);
-	}
-
-	void AssertNoException()
-	{
-		Assert.DoesNotContain("Exception:", errors.ToString());
 	}
 
 	[Fact]

@@ -5,28 +5,8 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class TutorialTests : IDisposable
+public class TutorialTests : GameTest
 {
-	// The game's errors and exceptions, as the engine logs them, for this test.
-	readonly TextWriter stderr = Console.Error;
-	readonly StringWriter errors = new StringWriter();
-
-	public TutorialTests()
-	{
-		Console.SetError(errors);
-	}
-
-	public void Dispose()
-	{
-		Console.SetError(stderr);
-		stderr.Write(errors.ToString());
-	}
-
-	void AssertNoException()
-	{
-		Assert.DoesNotContain("Exception:", errors.ToString());
-	}
-
 	static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
 	static TutorialManagerGUI Tut { get { return TutorialManagerGUI.instance; } }
 

@@ -89,3 +89,29 @@ public static class World
 		}
 	}
 }
+
+/// <summary>
+/// A test class whose tests can check that the game logged no exception: the engine logs them on
+/// the error stream, as Unity's console shows them.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	readonly TextWriter stderr = Console.Error;
+	readonly StringWriter errors = new StringWriter();
+
+	protected GameTest()
+	{
+		Console.SetError(errors);
+	}
+
+	protected void AssertNoException()
+	{
+		Assert.DoesNotContain("Exception:", errors.ToString());
+	}
+
+	public void Dispose()
+	{
+		Console.SetError(stderr);
+		stderr.Write(errors.ToString());
+	}
+}
