@@ -192,4 +192,34 @@ public class MatchTests
 		Assert.Equal(0, gm.gameWinner);
 		Assert.Equal(wins + 1, Save["wins"].ToInt());
 	}
+
+	[Fact]
+	public void TheBeamAndTheBombHitTheEnemyAndTheBombCoolsDownBeforeTheNextOne()
+	{
+		StartMatch(GameType.Training, "Map0_1");
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		float health = gm.char1.health;
+		right.OnButtonDown(4);
+		World.Run(10);
+		right.OnButtonUp(4);
+		World.RunUntil(() => gm.char1.health < health, 200);
+		Assert.Equal(1, gm.char0.SelectedSkillSlot);
+
+		health = gm.char1.health;
+		right.OnButtonDown(1);
+		World.Run(10);
+		right.OnButtonUp(1);
+		World.RunUntil(() => gm.char1.health < health, 200);
+		Assert.Equal(2, gm.char0.SelectedSkillSlot);
+		Assert.True(gm.char0.CheckSkillCoolingDown(gm.char0.skillDataSmall.id));
+
+		float mana = gm.char0.mana;
+		right.OnButtonDown(1);
+		World.Run(10);
+		right.OnButtonUp(1);
+		Assert.False(gm.char0.isChargingMedium);
+		Assert.True(gm.char0.mana >= mana);
+	}
 }

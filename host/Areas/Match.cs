@@ -59,6 +59,10 @@ public static partial class Scenes
 		follow.twnOSize.enabled = false;
 		gm.cam3D = SceneBuilder.Make("Camera 3D", cam.transform, typeof(Camera)).GetComponent<Camera>();
 
+		// The scene holds no map: each match loads its map prefab (LoadMap loads one only while
+		// no map is up).
+		UnityEngine.Object.DestroyImmediate(root.GetComponentsInChildren<EnvironmentManager>(true)[0].gameObject);
+
 		// The round-end countdown idles (-1) until a round ends; the first round starts from Start.
 		gm.currentGameEndDelay = -1;
 
@@ -119,8 +123,10 @@ public static partial class Scenes
 		gm.twnAlpha_resume.SetOnFinished(gm.OnFinishHideResume);
 		MatchPart<Image>(gm.twnProgResumeGame);
 
-		// The pause menu's graphics toggles call the game manager's settings handlers.
+		// The pause menu (hidden until a pause): its graphics toggles call the game manager's
+		// settings handlers.
 		PauseMenu pause = root.GetComponentsInChildren<PauseMenu>(true)[0];
+		pause.gameObject.SetActive(false);
 		pause.tGrass.onValueChanged.AddListener(gm.OnChange_SettingGrass);
 		pause.tLeaf.onValueChanged.AddListener(gm.OnChange_SettingLeaf);
 		pause.tDistortion.onValueChanged.AddListener(gm.OnChange_SettingDistortion);
@@ -216,6 +222,8 @@ public static partial class Scenes
 			// A shot stays armed while it crosses the stage.
 			sp.attackLifeTime = 2;
 			sp.beamBlockLayers = 1 << LayerMask.NameToLayer("Wall");
+			// A beam hits what its ray crosses.
+			sp.useRayCast = skill["type"].ToString() == "kame";
 			sp.prefabHit = sp.prefabMuzzle = null;
 			// Saved inactive: the pool switches a copy on once its owner is known.
 			go.SetActive(false);
