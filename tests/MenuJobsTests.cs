@@ -39,6 +39,18 @@ public class MenuJobsTests
 	}
 
 	[Fact]
+	public void LoadingBarShownAgainDuringItsFadeOutStaysUp()
+	{
+		World.BootToMenu();
+		Assert.True(SceneLoadingBar.instance.twnAlpha.enabled);
+		SceneLoadingBar.Show(true);
+		World.Run(100);
+		Assert.True(SceneLoadingBar.isShown);
+		Assert.True(SceneLoadingBar.instance.gameObject.activeSelf);
+		Assert.Equal(1f, SceneLoadingBar.instance.cg.alpha);
+	}
+
+	[Fact]
 	public void LeavingAScreenClosesEveryPopUpAndBackClosesThePopUpFirst()
 	{
 		World.BootToMenu();

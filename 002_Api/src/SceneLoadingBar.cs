@@ -62,6 +62,7 @@ public class SceneLoadingBar : MonoBehaviour
 
 		if (_isShown) {
 			instance.gameObject.SetActive (true);
+			instance.twnAlpha.enabled = false;
 			instance.cg.alpha = 1;
 			// A tip is picked only on a fresh show, so a scene chain keeps the same tip and timer.
 			if (!isShown) { // not show from previous scene 
