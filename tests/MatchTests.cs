@@ -65,6 +65,28 @@ public class MatchTests
 		Assert.StartsWith("3 HITS", gm.txtCombo.text);
 	}
 
+	[Fact]
+	public void HeavyAttackChargesIntoTheEnemyAndAMeleeTapSwingsAtIt()
+	{
+		StartMatch(GameType.Training, "Map0_1");
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		// Held, the melee button charges a heavy attack across the stage.
+		float health = gm.char1.health;
+		right.OnButtonDown(0);
+		World.RunUntil(() => gm.char0.isUsingHeavyAttack, 100);
+		right.OnButtonUp(0);
+		World.RunUntil(() => gm.char1.health < health, 200);
+
+		// Tapped, it closes in on the enemy (knocked back by the charge) and swings its first box.
+		health = gm.char1.health;
+		right.OnButtonDown(0);
+		right.OnButtonUp(0);
+		World.RunUntil(() => gm.char0.attackBoxes[0].isHitAlready, 100);
+		Assert.True(gm.char1.health < health);
+	}
+
 	// The player's shot at the enemy: scatter pressed and released.
 	static void Shoot()
 	{

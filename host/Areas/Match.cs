@@ -21,7 +21,7 @@ public static partial class Scenes
 			("AnalogControlV2Right.twnAlpha_Highlights_g", 7), ("AnalogControlV2Right.imgCooldowns", 5), ("AnalogControlV2Right.txtCooldowns", 5),
 			("CharHud.scoreMarksBG", 2), ("CharHud.scoreMarks", 2),
 			("GameManager.skillSlotIcons", 3), ("GameManager.skillSlotProgs", 3), ("GameManager.twnAlpha_skillSlot_Highlights", 3),
-			("GameManager.hudElements", 7) }) {
+			("GameManager.hudElements", 7), ("BaseCharacter.attackBoxes", 5) }) {
 			SceneBuilder.ArraySizes[kv.Item1] = kv.Item2;
 		}
 		// Every sound list holds at least one clip: the code picks one at random.
@@ -243,15 +243,40 @@ public static partial class Scenes
 		return ps;
 	}
 
-	// A fighter's animator states, its own collider as its hit box, and the effects it waits on.
+	// A fighter's animator states, its melee boxes, its own collider as its hit box, and the effects it waits on.
 	static GameObject MatchFighter(GameObject fighter)
 	{
+		BaseCharacter bc = fighter.GetComponent<BaseCharacter>();
 		var controller = new RuntimeAnimatorController();
 		controller.animationClips = FighterStates.Select(s => new AnimationClip { name = s, length = 0.4f, isLooping = s.StartsWith("Idle") || s == "PowerUp_channel" }).ToArray();
 		foreach (Animator a in fighter.GetComponentsInChildren<Animator>(true)) {
 			a.runtimeAnimatorController = controller;
 		}
-		BaseCharacter bc = fighter.GetComponent<BaseCharacter>();
+		// The melee boxes sit in front of the fighter (a positive x scale faces left) under its
+		// animator, inactive until a swing: the attack clips switch a box on for the blow, which
+		// arms itself as it comes on. The plain swing uses the first box, the transformed swing the
+		// last (rage, a transformation effect, readies attackBoxes[4] for a crit). The heavy
+		// attack's box, under the name the code knows, is switched on by the code for the charge.
+		foreach (AttackBox ab in bc.attackBoxes.Concat(new[] { bc.abHeavyAttack })) {
+			bool heavy = ab == bc.abHeavyAttack;
+			if (heavy) {
+				ab.name = "ABHeavyAttack";
+				ab.attackLifeTime = 2;
+			} else {
+				ab.transform.SetParent(bc.animator.transform, false);
+			}
+			ab.owner = bc;
+			ab.alwaysAttack = true;
+			ab.transform.localPosition = new Vector3(-0.8f, 0, 0);
+			// The box's trigger is on its own object, which gets the trigger messages.
+			UnityEngine.Object.DestroyImmediate(ab.box.gameObject);
+			ab.box = ab.gameObject.AddComponent<BoxCollider2D>();
+			ab.box.isTrigger = true;
+			((BoxCollider2D)ab.box).size = heavy ? new Vector2(1.5f, 2) : Vector2.one;
+			ab.gameObject.SetActive(false);
+		}
+		MatchSwing(controller, "Attack", bc.attackBoxes[0]);
+		MatchSwing(controller, "AttackT", bc.attackBoxes[4]);
 		bc.effectDash.loop = false;
 		// The scatter shot's volley: straight, up and down.
 		bc.spreads = new short[] { 0, 1, -1 };
@@ -263,5 +288,13 @@ public static partial class Scenes
 		bc.hitBoxKnockdown.size = new Vector2(2, 1);
 		bc.hitBoxStand.enabled = bc.hitBoxKnockdown.enabled = false;
 		return fighter;
+	}
+
+	// The blow of a swing: the box is on from 0.1 s to 0.3 s of the clip (stepped keys).
+	static void MatchSwing(RuntimeAnimatorController controller, string clip, AttackBox box)
+	{
+		float step = float.PositiveInfinity;
+		controller.animationClips.First(c => c.name == clip).SetCurve(box.name, typeof(GameObject), "m_IsActive",
+			new AnimationCurve(new Keyframe(0, 0, step, step), new Keyframe(0.1f, 1, step, step), new Keyframe(0.3f, 0, step, step)));
 	}
 }

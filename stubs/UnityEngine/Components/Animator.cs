@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine's Animator (not the real engine): parameters kept in dictionaries, layer weights, and the current state of layer 0 with its time; no transitions.
+// Clips may animate the active flag of objects under the animator (AnimationClip.SetCurve with "m_IsActive").
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,6 +9,22 @@ namespace UnityEngine
 	{
 		public float length = 1f;
 		public bool isLooping;
+
+		// The clip's curves by object path: only the GameObject active flag ("m_IsActive") in this stand-in.
+		internal readonly Dictionary<string, AnimationCurve> activeCurves = new Dictionary<string, AnimationCurve>();
+
+		/// A null curve removes the property's curve.
+		public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve)
+		{
+			if (type != typeof(GameObject) || propertyName != "m_IsActive") {
+				throw new System.NotSupportedException("AnimationClip.SetCurve: only GameObject m_IsActive is animated in this stand-in");
+			}
+			if (curve == null) {
+				activeCurves.Remove(relativePath);
+			} else {
+				activeCurves[relativePath] = curve;
+			}
+		}
 	}
 
 	/// The controller's clips name its states; the first one is the entry (default) state.
@@ -43,6 +60,15 @@ namespace UnityEngine
 		[System.NonSerialized] AnimationClip state;
 		[System.NonSerialized] float stateStartTime;
 		[System.NonSerialized] bool started;
+
+		// Every animator made, for the animation step of each frame; and each animated object's value from when the animator bound it (Write Defaults).
+		static readonly List<Animator> all = new List<Animator>();
+		readonly Dictionary<string, bool> activeDefaults = new Dictionary<string, bool>();
+
+		public Animator()
+		{
+			all.Add(this);
+		}
 
 		public void SetTrigger(string name) { bools[name] = true; }
 		public void ResetTrigger(string name) { bools[name] = false; }
@@ -115,6 +141,50 @@ namespace UnityEngine
 				state = entry;
 			}
 			return state;
+		}
+
+		/// The animation step of a frame (after Update, before LateUpdate): each active animator writes its current state's curves at the state's time;
+		/// what the state does not animate goes back to its default, as with Unity's Write Defaults.
+		internal static void UpdateAll()
+		{
+			all.RemoveAll(a => a.destroyed || a.m_GameObject == null || a.m_GameObject.isAsset);
+			foreach (Animator a in all.ToArray()) {
+				if (!a.destroyed && a.isActiveAndEnabled) {
+					a.WriteCurves();
+				}
+			}
+		}
+
+		void WriteCurves()
+		{
+			AnimationClip current = CurrentState();
+			if (current == null) {
+				return;
+			}
+			float time = (Time.time - stateStartTime) * speed;
+			if (current.isLooping && current.length > 0f) {
+				time %= current.length;
+			}
+			foreach (AnimationClip clip in runtimeAnimatorController.animationClips) {
+				if (clip == null) {
+					continue;
+				}
+				foreach (string path in clip.activeCurves.Keys) {
+					Transform t = path == "" ? transform : transform.Find(path);
+					if (t == null) {
+						continue;
+					}
+					bool byDefault;
+					if (!activeDefaults.TryGetValue(path, out byDefault)) {
+						byDefault = activeDefaults[path] = t.gameObject.activeSelf;
+					}
+					AnimationCurve curve;
+					bool active = current.activeCurves.TryGetValue(path, out curve) ? curve.Evaluate(time) > 0.5f : byDefault;
+					if (t.gameObject.activeSelf != active) {
+						t.gameObject.SetActive(active);
+					}
+				}
+			}
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -42,7 +42,7 @@ namespace UnityEngine
 		// ---- host API ----
 
 		/// One frame: fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Start for new scripts, Update, coroutines,
-		/// Invokes, LateUpdate, end-of-frame coroutines, then the destroys and scene loads that wait for the frame's end.
+		/// Invokes, the animators, LateUpdate, end-of-frame coroutines, then the destroys and scene loads that wait for the frame's end.
 		public static void RunFrame(float deltaTime)
 		{
 			inFrame = true;
@@ -63,6 +63,7 @@ namespace UnityEngine
 				CallAll("Update");
 				Coroutines.Resume(Coroutines.Phase.Update);
 				RunInvokes();
+				Animator.UpdateAll();
 				CallAll("LateUpdate");
 				Coroutines.Resume(Coroutines.Phase.EndOfFrame);
 				RunDestroys();
