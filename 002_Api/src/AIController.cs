@@ -219,6 +219,10 @@ public class AIController : MonoBehaviour
 		float dir = Mathf.Sign(enemy.transform.position.x - targetBC.transform.position.x);
 		float wantedDistance = enableMelee ? targetBC.meleeReach : keepRange;
 		float move = Mathf.Clamp(distance - wantedDistance, -ConfigManager.maxDashRange, ConfigManager.maxDashRange);
+		if (enableMelee && move > 0) {
+			// Out of reach it closes in by at least a dash, so it never holds just outside its reach.
+			move = Mathf.Max(move, ConfigManager.minDashRange);
+		}
 		if (Mathf.Abs(move) >= ConfigManager.minDashRange) {
 			Vector3 pos = targetBC.transform.position;
 			currentDecision = move > 0 ? "approach" : "retreat";
