@@ -22,18 +22,12 @@ public class GalaxyTests : GameTest
 	// A player past the menu tutorials, with the save as the edit leaves it, after a restart.
 	static string BootPlayer(Action edit = null)
 	{
-		string folder = World.NewDataFolder();
-		World.BootToMenu(folder);
-		Save["skippedTutorialGUI"] = Save["skippedTutorial"] = true;
-		foreach (string tut in ConfigManager.CONFIG_TutorialsGUI.Keys) {
-			Save["tutorialGUI"][tut] = JsonMapper.ToObject("{\"isDone\":true}");
-		}
-		if (edit != null) {
-			edit();
-		}
-		ConfigManager.SaveGame();
-		World.BootToMenu(folder);
-		return folder;
+		return World.Restart(() => {
+			World.SkipTutorials();
+			if (edit != null) {
+				edit();
+			}
+		});
 	}
 
 	// The first galaxy visit lands on TERRA II by itself.

@@ -9,15 +9,10 @@ public class MatchTests
 	// A player past the tutorials, after a restart.
 	static void BootPlayer()
 	{
-		string folder = World.NewDataFolder();
-		World.BootToMenu(folder);
-		Save["skippedTutorialGUI"] = Save["skippedTutorial"] = true;
-		Save["isFirstTime"] = false;
-		foreach (string tut in ConfigManager.CONFIG_TutorialsGUI.Keys) {
-			Save["tutorialGUI"][tut] = JsonMapper.ToObject("{\"isDone\":true}");
-		}
-		ConfigManager.SaveGame();
-		World.BootToMenu(folder);
+		World.Restart(() => {
+			World.SkipTutorials();
+			Save["isFirstTime"] = false;
+		});
 	}
 
 	// Boots to the menu and starts a match against Hulk (a fighter who never dodges) as the

@@ -188,11 +188,7 @@ public class RewardsTests
 	public void OverTheMatchAVideoThatWillNotLoadIsToldOnItsPopUpAndPausingBringsTheScreenAd()
 	{
 		// A player past the tutorials starts a match once the loading bar has gone.
-		string folder = World.NewDataFolder();
-		World.BootToMenu(folder);
-		Save["skippedTutorialGUI"] = Save["skippedTutorial"] = true;
-		ConfigManager.SaveGame();
-		World.BootToMenu(folder);
+		World.Restart(() => Save["skippedTutorialGUI"] = Save["skippedTutorial"] = true);
 		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
 		GUIManager2.instance.StartGame(GameType.Training, "Map0_1");
 		World.RunUntil(() => GameManager.isGameStarted, 3000);

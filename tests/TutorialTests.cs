@@ -14,14 +14,12 @@ public class TutorialTests : GameTest
 	// unless told otherwise.
 	static string Reboot(Action edit, bool pastMenuTutorials = true)
 	{
-		string folder = World.NewDataFolder();
-		World.BootToMenu(folder);
-		foreach (string tut in new[] { "T1", "T2", "T3" }) {
-			Save["tutorialGUI"][tut]["isDone"] = pastMenuTutorials;
-		}
-		edit();
-		ConfigManager.SaveGame();
-		World.BootToMenu(folder);
+		string folder = World.Restart(() => {
+			foreach (string tut in new[] { "T1", "T2", "T3" }) {
+				Save["tutorialGUI"][tut]["isDone"] = pastMenuTutorials;
+			}
+			edit();
+		});
 		// The player taps once the loading bar has faded out.
 		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
 		return folder;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -41,6 +42,28 @@ public static class World
 	{
 		Boot(dataFolder);
 		RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf);
+	}
+
+	/// A returning player: boots on a new data folder, lets the edit change the save, saves and
+	/// boots again on that folder.
+	public static string Restart(Action edit)
+	{
+		string folder = NewDataFolder();
+		BootToMenu(folder);
+		edit();
+		ConfigManager.SaveGame();
+		BootToMenu(folder);
+		return folder;
+	}
+
+	/// In the save: every tutorial of the menu and the match is behind the player.
+	public static void SkipTutorials()
+	{
+		JsonData save = ConfigManager.DATA_GAMESAVE;
+		save["skippedTutorialGUI"] = save["skippedTutorial"] = true;
+		foreach (string tut in ConfigManager.CONFIG_TutorialsGUI.Keys) {
+			save["tutorialGUI"][tut] = JsonMapper.ToObject("{\"isDone\":true}");
+		}
 	}
 
 	public static void Run(int frames)
