@@ -229,6 +229,27 @@ public class GalaxyTests : GameTest
 		AssertNoException();
 	}
 
+	[Fact]
+	public void TwoFingersPutDownTogetherZoomByHowFarTheyMoveApart()
+	{
+		BootLanded();
+		FormLanding f = FormLanding.instance;
+		PitchZoom zoom = f.listMap[FormLanding.idListMap].GetComponent<PitchZoom>();
+		World.Run(200);
+		float before = zoom.value;
+		// Both fingers down in one frame, held still: no zoom, and the map stops dragging.
+		EngineLoop.SendTouches(new Vector2(500, 360), new Vector2(700, 360));
+		World.Run(60);
+		Assert.Equal(before, zoom.value, 3);
+		Assert.False(f.scrollView.horizontal);
+		// Moved apart from 200 to 300 pixels: half as large again.
+		EngineLoop.SendTouches(new Vector2(450, 360), new Vector2(750, 360));
+		World.Run(200);
+		Assert.Equal(Mathf.Clamp(before * 1.5f, zoom.minValue, zoom.maxValue), zoom.value, 3);
+		EngineLoop.SendTouches();
+		AssertNoException();
+	}
+
 	// Home, then back to the galaxy: the landing screen opens again on the save as it is.
 	static void ReturnToGalaxy()
 	{

@@ -28,9 +28,9 @@ public class PitchZoom : MonoBehaviour
 		if (Input.touchCount == 2) {
 			var newDistance = (Input.GetTouch (1).position - Input.GetTouch (0).position).magnitude;
 
-			// A pinch starts only when a second finger joins one already down. Baseline distance
-			// and value are captured at that moment.
-			if (touchCount == 1) {
+			// A pinch starts in the first frame with two fingers down. Baseline distance and value
+			// are captured at that moment.
+			if (touchCount != 2) {
 				startDistance = newDistance;
 				startValue = value;
 				if (onZoomStart != null)

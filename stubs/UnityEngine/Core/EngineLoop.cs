@@ -121,6 +121,13 @@ namespace UnityEngine
 			Input.QueueKey(key);
 		}
 
+		/// The fingers on the screen, at these positions, until the next send (none lifts them all):
+		/// Input.touchCount and Input.GetTouch read them.
+		public static void SendTouches(params Vector2[] positions)
+		{
+			Input.SetTouches(positions);
+		}
+
 		/// OnApplicationFocus(focus) and OnApplicationPause(!focus) on every script of an active object.
 		public static void SendFocus(bool focus)
 		{

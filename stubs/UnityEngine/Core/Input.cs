@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Input (not the real engine): there is no device; keys are what the host sent for this frame, and there is no mouse or touch.
+// Stand-in for the Unity engine's Input (not the real engine): there is no device; keys are what the host sent for this frame, touches the fingers the host holds down, and there is no mouse.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,7 +32,16 @@ namespace UnityEngine
 			down = new List<KeyCode>();
 			upNext = new List<KeyCode>();
 			up = new List<KeyCode>();
+			touches.Clear();
 			m_Gyro.enabled = false;
+		}
+
+		internal static void SetTouches(Vector2[] positions)
+		{
+			touches.Clear();
+			foreach (Vector2 position in positions) {
+				touches.Add(new Touch { position = position });
+			}
 		}
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
