@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using LitJson;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class GalaxyTests : GameTest
@@ -120,7 +121,7 @@ public class GalaxyTests : GameTest
 
 		pop.OpenEditTeam();
 		pop.ClickToSlotHero(pop.heroMyTeam[1]);
-		pop.ClickToCardHero(pop.listAllHero.First(c => c.idHero == "Hulk"));
+		pop.listAllHero.First(c => c.idHero == "Hulk" && c.gameObject.activeInHierarchy).GetComponent<Toggle>().isOn = true;
 		Assert.Equal("Hulk", Save["teamHeroes"][1].ToString());
 		pop.CloseEditTeam();
 		pop.LandingPlanet();

@@ -19,6 +19,13 @@ public static partial class Scenes
 		// A planet or star boss fight plays boss music.
 		SceneBuilder.ArraySizes["GameManager.bgms_boss"] = 1;
 		EngineLoop.RegisterAsset("Prefabs/GUI/Galaxy/MapTest/", PlanetMapPrefab);
+		// The land-confirm pop-up's hero card template, its lock and highlight off.
+		EngineLoop.RegisterAsset("HostPrefabs/Galaxy/CardHero", path => {
+			CardHero template = Prefabs.Build("CardHero", typeof(RectTransform), typeof(Image), typeof(Toggle), typeof(CardHero)).GetComponent<CardHero>();
+			template.lockObject.SetActive(false);
+			template.activeObj.SetActive(false);
+			return template.gameObject;
+		});
 	}
 
 	static partial void GalaxyScene(GameObject root)
@@ -64,13 +71,7 @@ public static partial class Scenes
 
 		// Land-confirm pop-up: hero cards made from a card template; the edit and done buttons
 		// fade, the panels slide.
-		GameObject card = Part("CardHero", land.factoryCard.transform, typeof(RectTransform), typeof(Image), typeof(Toggle), typeof(CardHero));
-		card.SetActive(false);
-		SceneBuilder.Wire(card);
-		CardHero template = card.GetComponent<CardHero>();
-		template.lockObject.SetActive(false);
-		template.activeObj.SetActive(false);
-		land.factoryCard.componentBase = card;
+		land.factoryCard.componentBase = Resources.Load<GameObject>("HostPrefabs/Galaxy/CardHero");
 		land.cardNone.idCard = -1;
 		Tween<TweenAlpha>(land.buttonEditTeam.gameObject);
 		Tween<TweenAlpha>(land.buttonDone.gameObject);
