@@ -283,8 +283,60 @@ public class GalaxyTests : GameTest
 		Assert.Equal(enemyId, gm.char1.name);
 		gm.SetWin(gm.char0);
 		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 3000);
-		gm.scoreBoard.OnClickContinue();
+		Button next = gm.scoreBoard.txtBtnMainMenu.GetComponent<Button>();
+		Assert.True(next.gameObject.activeInHierarchy && next.interactable);
+		next.onClick.Invoke();
 		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.formCurrent == FormLanding.instance, 3000);
+	}
+
+	[Fact]
+	public void TwoFightsOnAPlanetWithARestartBetweenMeetItsRolledEnemiesAndConquerIt()
+	{
+		// TERRA I conquered; back on TERRA II, whose boss fell before but not its other enemy.
+		string folder = BootPlayer(() => {
+			JsonData planets = Save["galaxy"]["TERRA"]["planets"];
+			Save["bosses"]["Hulk"]["unlocked"] = true;
+			Save["teamHeroes"][0] = "Hulk";
+			Save["galaxy"]["TERRA"]["finalBossKilled"] = true;
+			Save["galaxy"]["PYRO"]["isUnlocked"] = true;
+			planets["TERRA I"]["isUnlocked"] = true;
+			planets["TERRA I"]["bossKills"] = 1;
+			planets["TERRA I"]["isConquered"] = true;
+			Terra2["bossKills"] = 1;
+		});
+		OpenGalaxy();
+		FormGalaxys g = FormGalaxys.instance;
+		g.ClickToStar(g.starObj[0]);
+		g.ClickToStar(g.starObj[0]);
+		g.ClickToPlanet(g.planetObj[1]);
+		g.ClickToPlanet(g.planetObj[1]);
+		World.Run(5);
+		PopUpQuestionLand.instance.LandingPlanet();
+		World.Run(20);
+		Assert.Equal("TERRA II", Save["currentPlanet"].ToString());
+		string rolled = Terra2["enemies"]["Enemy"]["enemyId"].ToString();
+		string boss = ConfigManager.CONFIG_GALAXY["TERRA"]["planets"]["TERRA II"]["boss"].ToString();
+		Assert.Equal(rolled, MapNode("Enemy").objNode.heroId);
+		int enemyPower = MapNode("Enemy").objNode.powerRating, bossPower = MapNode("Boss").objNode.powerRating;
+		Assert.True(enemyPower > 0 && bossPower > 0);
+
+		WinFight("Enemy");
+		Assert.Equal(rolled, MapNode("Enemy").objNode.heroId);
+		World.BootToMenu(folder);
+		OpenGalaxy();
+		Assert.Equal(FormLanding.instance, GUIManager2.formCurrent);
+		Assert.Equal(rolled, MapNode("Enemy").objNode.heroId);
+		Assert.Equal(enemyPower.ToString(), MapNode("Enemy").objNode.textPower.text);
+		Assert.Equal(bossPower.ToString(), MapNode("Boss").objNode.textPower.text);
+		Assert.Equal(2, Terra2["totalEnemies"].ToInt());
+
+		Assert.Equal(boss, MapNode("Boss").objNode.heroId);
+		WinFight("Boss");
+		World.Run(120);
+		Assert.Equal(FormGalaxys.instance, GUIManager2.formCurrent);
+		Assert.True(Terra2["isConquered"].ToBool());
+		Assert.Equal(1, Save["galaxy"]["TERRA"]["conquers"].ToInt());
+		AssertNoException();
 	}
 
 	[Fact]

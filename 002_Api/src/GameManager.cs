@@ -1790,7 +1790,7 @@ public class GameManager : BaseGameObject
 
                     int totalEnemies = planetNode["totalEnemies"].ToInt();
 
-                    if ((planetNode["defeatedEnemies"].Count >= totalEnemies) && !planetNode["isConquered"].ToBool())
+                    if ((planetNode["currentDefeatedEnemies"].Count >= totalEnemies) && !planetNode["isConquered"].ToBool())
                     {
                         isPlanetConquered = true;
                         planetNode["isConquered"] = true;

@@ -64,7 +64,7 @@ public class PlanetMap : MonoBehaviour {
 		get {
 			// An empty cached array is looked up again. Each node is linked back to this planet.
 			if (_nodes == null || _nodes.Length == 0) {
-				_nodes = GetComponentsInChildren<GalaxyEnemyNode>();
+				_nodes = GetComponentsInChildren<GalaxyEnemyNode>(true);
 				foreach (GalaxyEnemyNode node in _nodes) {
 					node.planet = this;
 				}

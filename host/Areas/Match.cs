@@ -103,6 +103,8 @@ public static partial class Scenes
 		MatchPart<TweenAlpha>(sb.bg);
 		MatchPart<Outline>(sb.txtWin);
 		MatchPart<TweenScale>(sb.txtWin);
+		// The result screen's CONTINUE button.
+		MatchPart<Button>(sb.txtBtnMainMenu).onClick.AddListener(sb.OnClickContinue);
 		// The result screen's rows: the stats and the rewards.
 		MatchSetRow(sb.listStats, "Stat");
 		MatchSetRow(sb.listRewards, "Reward");
