@@ -107,9 +107,12 @@ public class MatchTests
 		int won = Save["frag_destiny"].ToInt() - frags;
 		Assert.True(won > 0);
 
-		gm.scoreBoard.OnClickVideoReward();
-		gm.scoreBoard.VideoCallBack_Double(); // the ad SDK's call at the end of the video
-		gm.scoreBoard.VideoCallBack_Double();
+		UnityEngine.UI.Button video = gm.scoreBoard.btnVideoReward.GetComponent<UnityEngine.UI.Button>();
+		Assert.True(video.gameObject.activeInHierarchy && video.interactable);
+		video.onClick.Invoke();
+		AdVedioCallBack.FinishVideo();
+		AdVedioCallBack.FinishVideo(); // the end of the video reported twice doubles once
+		Assert.False(video.interactable);
 		Assert.Equal(frags + 2 * won, Save["frag_destiny"].ToInt());
 		Assert.Equal(frags + 2 * won, ConfigManager.LoadData("GameSave")["frag_destiny"].ToInt());
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class MenuJobsTests
@@ -48,6 +49,32 @@ public class MenuJobsTests
 		Assert.True(SceneLoadingBar.isShown);
 		Assert.True(SceneLoadingBar.instance.gameObject.activeSelf);
 		Assert.Equal(1f, SceneLoadingBar.instance.cg.alpha);
+	}
+
+	[Fact]
+	public void LoadingBarHiddenWithAMinimumRetriesWithThatMinimum()
+	{
+		World.BootToMenu();
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
+		// A minimum longer than the configured one.
+		float minimum = ConfigManager.CONFIG_Tips["config"]["minLoadTime"].ToFloat() + 1.5f;
+		SceneLoadingBar.Show(true);
+		float shownAt = Time.time;
+		SceneLoadingBar.Show(false, minimum);
+		World.RunUntil(() => !SceneLoadingBar.isShown, 500);
+		Assert.InRange(Time.time - shownAt, minimum - 0.05f, minimum + 0.1f);
+	}
+
+	[Fact]
+	public void APopUpOpenOnTheMainMenuLeavesTheNextScreenWithItsHomeButton()
+	{
+		World.Restart(World.SkipTutorials);
+		TopBar.instance.OpenPopUpUserInfo();
+		FromMainMenu.instance.OpenFormHero();
+		World.Run(2);
+		Assert.Equal(FormHero.instance, GUIManager2.formCurrent);
+		Assert.True(GUIManager2.instance.buttonBackHome.activeSelf);
+		Assert.False(GUIManager2.instance.buttonUserInfo.activeSelf);
 	}
 
 	[Fact]
@@ -157,24 +184,23 @@ public class MenuJobsTests
 	}
 
 	[Fact]
-	public void VideoGiftGivesRandomRewardsThenWaitsForItsCooldown()
+	public void VideoGiftGivesRandomRewardsAfterEveryVideo()
 	{
 		World.BootToMenu();
 		Func<string> wealth = () => Save["gold"] + "/" + Save["diamond"] + "/" + ConfigManager.GetInventoryItemQuantity("heal_1");
-		string before = wealth();
-		FromMainMenu.instance.OnClickVideoReward();
-		// The ad SDK calls the game back at the end of the video.
-		FromMainMenu.instance.VideoCallBack();
-		Assert.NotEqual(before, wealth());
-		Assert.Equal(PopUpCongratulation.instance, Stack[Stack.Count - 1]);
-		Assert.True(new DateTime(Save["videoReward"]["Random"].ToLong()) > DateTime.Now.AddMinutes(ConfigManager.CONFIG_Game["videoRewardCooldowns"]["Random"].ToInt() - 1));
-
-		PopUpCongratulation.instance.Close();
-		string after = wealth();
-		FromMainMenu.instance.OnClickVideoReward();
-		FromMainMenu.instance.VideoCallBack();
-		Assert.Equal(after, wealth());
-		Assert.DoesNotContain(PopUpCongratulation.instance, Stack);
+		Button gift = FromMainMenu.instance.btnVideoReward;
+		for (int video = 0; video < 2; video++) {
+			// The gift button invites the tap every time.
+			Assert.True(gift.gameObject.activeInHierarchy && gift.interactable);
+			Assert.True(FromMainMenu.instance.icon_AttentionVideoGift.activeSelf);
+			string before = wealth();
+			gift.onClick.Invoke();
+			AdVedioCallBack.FinishVideo();
+			Assert.NotEqual(before, wealth());
+			Assert.Equal(PopUpCongratulation.instance, Stack[Stack.Count - 1]);
+			PopUpCongratulation.instance.Close();
+			World.Run(2);
+		}
 	}
 
 	static float Volume(string name)

@@ -93,6 +93,7 @@ public class FormBase2 : BaseGameObject
         {
             TopBar.backFormSpec = null;
             TopBar.backTab = 0;
+            GUIManager2.instance.ClearPopUpStack();
             if (GUIManager2.formCurrent.gameObject == FromMainMenu.instance.gameObject)
             {
                 GUIManager2.instance.buttonBackHome.SetActive(true);
@@ -103,7 +104,6 @@ public class FormBase2 : BaseGameObject
                 GUIManager2.instance.buttonBackHome.SetActive(false);
                 GUIManager2.instance.buttonUserInfo.SetActive(true);
             }
-            GUIManager2.instance.ClearPopUpStack();
             GUIManager2.formCurrent.Close();
             GUIManager2.formCurrent = formNext;
             formNext.tabOpen = tabOpening;

@@ -228,7 +228,7 @@ public class FromMainMenu : FormBase2 {
 	}
 
     public void VideoCallBack() {
-        isQueuedVideoReward = ConfigManager.ClaimVideoReward(VideoReward.Random);
+        isQueuedVideoReward = true;
         OnApplicationFocus(true);
     }
 

@@ -37,7 +37,7 @@ public class SceneLoadingBar : MonoBehaviour
 			
 		// A queued hide is retried every frame until the minimum time has passed.
 		if (isQueuedHide) {
-			Show (false);
+			Show (false, curMinLoadTime);
 		}
 	}
 

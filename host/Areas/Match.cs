@@ -76,12 +76,13 @@ public static partial class Scenes
 		gm.twnProgResumeGame.transform.SetParent(resume.transform, false);
 		resume.SetActive(false);
 
-		// The double-reward video button is a button.
+		// The double-reward video button is a button that asks for the video.
 		ScoreBoard sb = root.GetComponentsInChildren<ScoreBoard>(true)[0];
 		foreach (ButtonVideoReward b in root.GetComponentsInChildren<ButtonVideoReward>(true)) {
 			MatchPart<Image>(b);
 			MatchPart<Button>(b);
 		}
+		sb.btnVideoReward.GetComponent<Button>().onClick.AddListener(sb.OnClickVideoReward);
 
 		// The parts the code finds beside a reference: the texts' and images' own tweens and
 		// outlines, the dim image, the resume fade's canvas group.

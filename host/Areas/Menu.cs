@@ -37,6 +37,8 @@ public static partial class Scenes
 		MenuFind<FormCubeSpin>(root).backForm = MenuFind<FormCube>(root);
 		MenuFind<FormVersus2>(root).backForm = MenuFind<FormFight>(root);
 		MenuFind<FormVSVersus>(root).backForm = MenuFind<FormVersus2>(root);
+		// The video gift button asks for the video, as the inspector wires it.
+		home.btnVideoReward.onClick.AddListener(home.OnClickVideoReward);
 
 		// The settings switches stand alone (no toggle group) and call the pop-up's handlers, as
 		// the inspector wires them.

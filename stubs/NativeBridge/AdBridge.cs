@@ -1,4 +1,5 @@
-// Stand-in for the native ad/pay SDK bridge (not the real one): there is no ad network, so no ad shows and no video completes.
+// Stand-in for the native ad/pay SDK bridge (not the real one): there is no ad network, so no ad shows and no video completes
+// unless a test calls AdVedioCallBack.FinishVideo().
 using System;
 using UnityEngine;
 
@@ -15,7 +16,7 @@ public class Adunion4Unity
 		Debug.Log("Ad bridge: no ad network, no banner to close");
 	}
 
-	// A video's end would reach AdVedioCallBack's callback; with no network none plays, so the callback is not called.
+	// A video's end reaches AdVedioCallBack's callback; with no network none plays, so only a test's FinishVideo calls it.
 	public void ShowVideoAd(string adPosition)
 	{
 		Debug.Log("Ad bridge: no ad network, video ad at position " + adPosition + " not shown");
@@ -40,10 +41,18 @@ public class AdVedioCallBack
 
 	public static AdVedioCallBack Instance { get { return s_Instance ?? (s_Instance = new AdVedioCallBack()); } }
 
-	// Kept for the end of the next video, which never comes without an ad network.
+	// Kept for the end of the next video, which without an ad network comes only from FinishVideo.
 	public void SetCallback(Action callback)
 	{
 		m_Callback = callback;
+	}
+
+	// Test hook (not the SDK's API): the video the game asked for ends, and the callback the game handed on is called.
+	public static void FinishVideo()
+	{
+		if (Instance.m_Callback != null) {
+			Instance.m_Callback();
+		}
 	}
 
 	public void DoDelay(string adPosition)
