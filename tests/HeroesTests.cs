@@ -38,7 +38,12 @@ public class HeroesTests
 		Assert.Equal("Goku", form.cardHero[0].idHero);
 		Assert.True(form.cardHero[0].openObject.activeSelf);
 		Assert.True(form.cardHero[1].lockObject.activeSelf);
-		Assert.Equal(HeroStats.GetPlayerHeroStats("Goku", GameType.Versus).powerRating + "", form.cardHero[0].powerUp.text);
+		// Power: the six stats weighted (Health and Mana 1 each) over six; the new hero has level 0, no
+		// upgrades and no Armor, Resist, Melee or Spell of its own.
+		JsonData goku = ConfigManager.CONFIG_CHARACTERS["Goku"];
+		float health = ConfigManager.CONFIG_Game["baseHealth"].ToFloat() * goku["healthBonus"].ToFloat();
+		float mana = ConfigManager.CONFIG_Game["baseMana"].ToFloat() * goku["manaBonus"].ToFloat();
+		Assert.Equal(Mathf.RoundToInt((health + mana) / 6) + "", form.cardHero[0].powerUp.text);
 		Assert.Equal("Goku", form.idHeroActive);
 		Assert.True(form.buttonUpgrade.interactable);
 
@@ -60,7 +65,9 @@ public class HeroesTests
 		FormUpdate form = OpenUpgradeInMenu();
 		IndexUpdate health = form.indexUpdate[0];
 		int gold = ConfigManager.DATA_GAMESAVE["gold"].ToInt(), rep = ConfigManager.DATA_GAMESAVE["rep"].ToInt();
-		int goldCost = health.CostGoldUpdate(), repCost = health.CostRepUpdate();
+		// Level 10 costs upgradePriceBase * upgradePriceRate^10 gold, and the row asks 5% of it in rep.
+		int goldCost = Mathf.RoundToInt(ConfigManager.CONFIG_Game["upgradePriceBase"].ToFloat() * Mathf.Pow(ConfigManager.CONFIG_Game["upgradePriceRate"].ToFloat(), 10));
+		int repCost = Mathf.RoundToInt(goldCost * 0.05f);
 		form.OpenPopUpUpgradeIndex(health);
 		Assert.True(form.popUpUpgradeIndex.buttonUpgrade.interactable);
 		form.popUpUpgradeIndex.ClosePopUp();
@@ -125,7 +132,7 @@ public class HeroesTests
 		PopUpSkipUpgrade skip = form.popUpSkipUpgrade;
 		Assert.True(skip.isOpened);
 		skip.OnClickVideo();
-		skip.VideoCallBack(); // the SDK's call at the end of the video
+		AdVedioCallBack.FinishVideo();
 		Assert.Equal(end.AddMinutes(-5), ConfigManager.GetUpgradingStat("Goku", "Mana").endTime);
 		World.Run(2);
 
@@ -220,5 +227,97 @@ public class HeroesTests
 		Assert.True(PopUpWarning.instance.isOpened);
 		Assert.False(beam.lockObj.activeSelf);
 		Assert.False(ConfigManager.CheckUnlockSkill("Goku", 3));
+	}
+
+	// A player past the tutorials who owns Goku, with the save as the edit leaves it, after a restart.
+	static string BootOwner(Action edit = null)
+	{
+		return World.Restart(() => {
+			World.SkipTutorials();
+			Hero("Goku")["unlocked"] = true;
+			if (edit != null) {
+				edit();
+			}
+		});
+	}
+
+	[Fact]
+	public void AFinishedUpgradeIsAppliedOnceThoughTheGameIsLeftWithoutQuitting()
+	{
+		// Health 1 was being raised when the game was quit; the upgrade ended while it was away.
+		string folder = BootOwner(() => {
+			Hero("Goku")["upgrades"]["Health"] = 1;
+			ConfigManager.DATA_GAMESAVE["upgrading"]["Goku"] = JsonMapper.ToObject("{}");
+			ConfigManager.DATA_GAMESAVE["upgrading"]["Goku"]["Health"] = DateTime.Now.AddMinutes(-2) + "|" + DateTime.Now.AddMinutes(-1);
+		});
+		World.Run(5);
+		Assert.Equal(2, Hero("Goku")["upgrades"]["Health"].ToInt());
+
+		// The game is left without quitting and started again.
+		World.BootToMenu(folder);
+		World.Run(5);
+		Assert.Equal(2, Hero("Goku")["upgrades"]["Health"].ToInt());
+	}
+
+	[Fact]
+	public void AnUpgradeEndingOnTheUpgradeScreenShowsItsNewLevelThere()
+	{
+		BootOwner();
+		FormUpdate form = OpenUpgradeInMenu();
+		IndexUpdate health = form.indexUpdate[0];
+		form.OpenPopUpUpgradeIndex(health);
+		form.popUpUpgradeIndex.ClosePopUp();
+		World.Run(2);
+		Assert.True(health.updateProcess.activeSelf);
+
+		// The upgrade's time runs out; the screen's next frame comes before the next fixed step.
+		DateTime end = ConfigManager.GetUpgradingStat("Goku", "Health").endTime;
+		while (DateTime.Now < end) {
+			System.Threading.Thread.Sleep(50);
+		}
+		EngineLoop.RunFrame(Time.fixedDeltaTime / 2);
+		Assert.False(health.updateProcess.activeSelf);
+		Assert.Equal(1, Hero("Goku")["upgrades"]["Health"].ToInt());
+		Assert.Equal("1", health.textLevelUpdate.text);
+	}
+
+	// A stat's gain from hero level 2 to 3 (upgrade amounts at 20 and 30) from the Upgrades and Game
+	// configs, on the upgrade screen's scale: Armor and Resist in percent, Melee and Spell times 100.
+	static string RankUpGain(string stat)
+	{
+		JsonData game = ConfigManager.CONFIG_Game;
+		bool percent = stat == "Armor" || stat == "Resist", absolute = stat == "Health" || stat == "Mana";
+		Func<int, double> amount = level => {
+			if (percent) {
+				double factor = game["armorInitFactor"].ToFloat() + game["armorTensIncr"].ToFloat() * (level / 10);
+				return Math.Round(1000 * factor * level / (1 + factor * level)) / 1000;
+			}
+			double incr = ConfigManager.CONFIG_Upgrades[stat]["incr"][level / 10].ToFloat();
+			return absolute ? incr * level : Math.Round(10 * incr * level) / 1000;
+		};
+		double gain = amount(30) - amount(20);
+		return "+" + (percent ? Math.Round(gain * 1000) / 10 + "%" : Math.Round(absolute ? gain : gain * 100) + "");
+	}
+
+	[Fact]
+	public void AHeroWhoseExpReachedTheCapIsOfferedTheRankUpWithItsGainsOnTheUpgradeScale()
+	{
+		JsonData expLevels = null;
+		BootOwner(() => {
+			expLevels = ConfigManager.CONFIG_Game["expLevels"];
+			Hero("Goku")["level"] = 2;
+			Hero("Goku")["exp"] = expLevels[expLevels.Count - 1].ToInt();
+		});
+		FormUpdate form = OpenUpgradeInMenu();
+		Assert.True(form.btnRankUp.gameObject.activeInHierarchy && form.btnRankUp.interactable);
+		form.btnRankUp.onClick.Invoke();
+		PopUpRankUp rankUp = form.popUpRankUp;
+		Assert.True(rankUp.isOpened);
+		Assert.Equal(new[] { "Health", "Mana", "Armor", "Resist", "Melee", "Spell" }, rankUp.listIndex.Select(r => r.nameCube.text));
+		Assert.Equal(rankUp.listIndex.Select(r => RankUpGain(r.nameCube.text)), rankUp.listIndex.Select(r => r.info.text));
+
+		rankUp.OnClickRankUp();
+		Assert.Equal(3, Hero("Goku")["level"].ToInt());
+		Assert.Equal(rankUp.listIndex.Select(r => RankUpGain(r.nameCube.text)), PopUpCongratulationRankUp.instance.listIndex.Select(r => r.info.text));
 	}
 }

@@ -991,12 +991,14 @@ public class ConfigManager : MonoBehaviour
                 if (upgradingList[i].stats[j].endTime <= now )
                 {
                     DebugManager.Log("UPGRADE FINISHED: " + upgradingList[i].stats[j].endTime);
-                    ApplyUpgrade(upgradingList[i].heroId, upgradingList[i].stats[j].statId, 1);
+                    string statId = upgradingList[i].stats[j].statId;
+                    upgradingList[i].stats.RemoveAt(j);
+                    SaveUpgrading();
+                    ApplyUpgrade(upgradingList[i].heroId, statId, 1);
                     for (int sk = 1; sk <= maxHeroLevel; sk++)
                     {
                         CheckUnlockSkill(upgradingList[i].heroId, sk);
                     }
-                    upgradingList[i].stats.Remove(upgradingList[i].stats[j]);
                     TutorialManagerGUI.OnFinishAction(TutorialActionGUI.WaitUpgrading);
                 }
             }

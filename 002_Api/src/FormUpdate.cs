@@ -117,9 +117,9 @@ public class FormUpdate : FormBase2 {
 		int levelHeroNow = ConfigManager.GetHeroLevel(idHeroActive);
 		btnRankUp.gameObject.SetActive(false);
 		expHeroImageFull.gameObject.SetActive(false);
-		// Below level 5 the bar shows progress toward the next threshold; at 5 or more it stays
-		// full and the text repeats the size of the last step.
-		if(levelHeroBefore < 5){
+		// Below level 5, or with a rank-up waiting, the bar shows progress toward the next threshold;
+		// otherwise it stays full and the text repeats the size of the last step.
+		if(levelHeroBefore < 5 || levelHeroBefore - levelHeroNow >= 1){
 			// The level computed from raw exp being at least one above the stored rank means the
 			// bar is full and the hero is waiting on a manual rank-up, so the bar is pinned full
 			// and the rank-up button is shown.

@@ -95,6 +95,7 @@ public class IndexUpdate : MonoBehaviour
         }
         else if (updateProcess.activeSelf)
         {
+            ConfigManager.UpdateUpgradingStatus();
             FormUpdate.instance.LoadDataUpgrade();
             SetTextValue(0);
             valueAddedNextUpdate = ConfigManager.GetAddedUpgradeAmount(FormUpdate.idHeroActive, nameKey, rankUpdate * 10 + levelUpdate);

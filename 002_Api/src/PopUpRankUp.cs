@@ -24,7 +24,13 @@ public class PopUpRankUp : PopUpBase2
 			string statId = HeroStats.UpgradableHeroStats[i].ToString();
 			float gain = ConfigManager.GetUpgradeAmount(statId, 10 * (level + 1)) - ConfigManager.GetUpgradeAmount(statId, 10 * level);
 			listIndex[i].nameCube.text = statId;
-			listIndex[i].info.text = "+" + Mathf.RoundToInt(gain);
+			// On the upgrade screen's scale: Armor and Resist in percent with one decimal, Melee and
+			// Spell times 100, Health and Mana as they are.
+			if (statId == "Armor" || statId == "Resist") {
+				listIndex[i].info.text = "+" + Mathf.RoundToInt(gain * 1000f) / 10f + "%";
+			} else {
+				listIndex[i].info.text = "+" + Mathf.RoundToInt(HeroStats.absoluteStats.Contains(HeroStats.UpgradableHeroStats[i]) ? gain : gain * 100);
+			}
 		}
 		Open();
 	}

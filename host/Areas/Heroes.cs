@@ -64,6 +64,8 @@ public static partial class Scenes
 			row.textRankUpdate.gameObject.AddComponent<Outline>();
 		}
 		update.popUpUpgradeIndex.textRank.gameObject.AddComponent<Outline>();
+		// The rank-up button opens its pop-up, as the inspector wires it.
+		update.btnRankUp.onClick.AddListener(update.OpenPopUpRankUp);
 	}
 
 	// The menu's pop-up of the type (a child of the root container), in place of the blank one
