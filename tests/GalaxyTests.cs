@@ -266,6 +266,41 @@ public class GalaxyTests : GameTest
 	}
 
 	[Fact]
+	public void AFireHeroFightsWithTheBoostersFlatGainsAndTheFireCrit()
+	{
+		// Goku (FIRE) with Melee and Armor raised, and a power and a guard booster.
+		BootPlayer(() => {
+			Save["bosses"]["Goku"]["unlocked"] = true;
+			Save["teamHeroes"][0] = "Goku";
+			Save["bosses"]["Goku"]["upgrades"]["Melee"] = 10;
+			Save["bosses"]["Goku"]["upgrades"]["Armor"] = 10;
+			ConfigManager.AddItemToInventory("dmg_1", 1);
+			ConfigManager.AddItemToInventory("def_1", 1);
+		});
+		OpenGalaxy();
+		EnterFight("Enemy");
+		FormVSGalaxy vs = FormVSGalaxy.instance;
+		ListItemChild boosters = vs.itemGeneral[2];
+		boosters.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+		vs.OnToggleItemGeneral(2);
+		vs.OnClickItem(boosters.itemChild.First(i => i.nameKey == "dmg_1"));
+		vs.OnClickItem(boosters.itemChild.First(i => i.nameKey == "def_1"));
+		World.Run(100);
+		vs.OnClickFight();
+		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
+
+		BaseCharacter hero = GameManager.instance.char0;
+		Assert.Equal("Goku", hero.name);
+		JsonData booster = ConfigManager.CONFIG_Equips["booster"];
+		Assert.Equal(booster["dmg_1"]["statBoost"]["Melee"].ToFloat(), hero.heroStats.addedStats_consumable[HeroStatId.Melee], 4);
+		Assert.Equal(booster["def_1"]["statBoost"]["Armor"].ToFloat(), hero.heroStats.addedStats_consumable[HeroStatId.Armor], 4);
+		JsonData goku = ConfigManager.CONFIG_CHARACTERS["Goku"];
+		Assert.Equal(goku["CritRate"].ToFloat() + ConfigManager.CONFIG_Game["fireCritRateAdd"].ToFloat(), hero.critRate, 4);
+		Assert.Equal(goku["CritMult"].ToFloat() + ConfigManager.CONFIG_Game["fireCritMultAdd"].ToFloat(), hero.critMult, 4);
+		AssertNoException();
+	}
+
+	[Fact]
 	public void AFightNodeWonInAGalaxyMatchMovesThePlayerThere()
 	{
 		BootLanded();

@@ -59,7 +59,7 @@ using LitJson;
       /// Flat addition; throws if the stat has no entry or if rates is null.
       /// </summary>
       public float GetAddedValue(HeroStatId statId, float oriValue) {
-        return _rates[statId] + oriValue;
+        return _rates[statId];
       }
 
       /// <summary>

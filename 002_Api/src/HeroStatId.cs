@@ -8,8 +8,6 @@ public enum HeroStatId
 	Spell,
 	CritRate,
 	CritMult,
-	Crit,
-	Accu,
 	BaseMeleeDamage,
 	GenHPPerSec,
 	GenMPPerSec,

@@ -311,8 +311,8 @@ public class HeroStats
 		ApplyVersusLevel();
 		if (heroClass == HeroClass.FIRE)
 		{
-			finalStats[HeroStatId.Crit] += ConfigManager.CONFIG_Game["fireCritRateAdd"].ToFloat();
-			finalStats[HeroStatId.Accu] += ConfigManager.CONFIG_Game["fireCritMultAdd"].ToFloat();
+			finalStats[HeroStatId.CritRate] += ConfigManager.CONFIG_Game["fireCritRateAdd"].ToFloat();
+			finalStats[HeroStatId.CritMult] += ConfigManager.CONFIG_Game["fireCritMultAdd"].ToFloat();
 		}		
 		ApplyClassOpposition();
 		ApplyStamina();

@@ -77,9 +77,9 @@ public static partial class Scenes
 		Tween<TweenPosition>(land.mainPopup.gameObject);
 		Tween<TweenPosition>(land.objEditTeam_Done.gameObject);
 
-		// Pre-fight screen: heal potions, then revive potions.
+		// Pre-fight screen: heal potions, revive potions, then boosters.
 		vsGalaxy.backForm = landing;
-		vsGalaxy.itemGeneral = new[] { PotionGroup(vsGalaxy, "Heal", "heal_1", "heal_2"), PotionGroup(vsGalaxy, "Revive", "revive_1") };
+		vsGalaxy.itemGeneral = new[] { PotionGroup(vsGalaxy, "Heal", "heal_1", "heal_2"), PotionGroup(vsGalaxy, "Revive", "revive_1"), PotionGroup(vsGalaxy, "Booster", "dmg_1", "tf_1", "def_1") };
 	}
 
 	// A GameObject with the components under the parent. Unlike SceneBuilder.Make it does not
