@@ -92,6 +92,41 @@ public class StoreTests
 		}
 	}
 
+	// J15: each destiny cube paid in fragments takes its fragments and no cube; every new Rare or
+	// Epic hero is offered the rating, also after a duplicate hero came out of an earlier open.
+	[Fact]
+	public void DestinyCubesPaidInFragmentsLeaveTheCubeCountAndOfferTheRatingForEachNewRareHero()
+	{
+		int price = 0;
+		World.Restart(() => {
+			World.SkipTutorials();
+			foreach (string hero in new[] { "Goku", "Hulk", "Ironman", "Blood1", "Ice1", "Zeus" }) {
+				Save["bosses"][hero]["unlocked"] = true;
+			}
+			price = ConfigManager.CONFIG_Equips["gacha_pack"]["gacha_destiny"]["price"].ToInt();
+			Save["frag_destiny"] = 12 * price;
+		});
+		World.Run(50);
+		for (int open = 0; open < 12; open++) {
+			JsonData before = JsonMapper.ToObject(Save.ToJson());
+			OpenCubeScreenOn("gacha_destiny");
+			Assert.True(FormCube.instance.openButton.interactable);
+			SpinToTheEnd();
+
+			Assert.Equal(before["frag_destiny"].ToInt() - price, Save["frag_destiny"].ToInt());
+			Assert.Equal(0, Save["gacha"]["gacha_destiny"].ToInt());
+			Assert.Equal("x0", FormCubeSpin.instance.amountCube.text);
+			string hero = PopUpCongratulation.instance.listRewards.listData[0]["icon"].ToString();
+			bool isNew = !before["bosses"][hero]["unlocked"].ToBool();
+			Assert.Equal(isNew && ConfigManager.CONFIG_CHARACTERS[hero]["rare"].ToString() != "Common", PopUpRateUs.instance.isOpened);
+			if (PopUpRateUs.instance.isOpened) {
+				PopUpRateUs.instance.OnClickLater();
+			}
+			PopUpCongratulation.instance.Close();
+			World.Run(20);
+		}
+	}
+
 	static ListItem_Store StoreRow(string itemId)
 	{
 		return PopUpStore.instance.listContent.items.ConvertAll(i => (ListItem_Store)i).Find(r => r.itemData["id"].ToString() == itemId);

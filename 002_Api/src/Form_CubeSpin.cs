@@ -150,20 +150,25 @@ public class FormCubeSpin : FormBase2
 
 	private bool compensatedHero;
 	/// <summary>
-	/// Consumes one box and grants the reward picked for the card at INDEX_CARD_REWARD.
+	/// Consumes one box (or, for a fragment-priced box, its fragments) and grants the reward picked
+	/// for the card at INDEX_CARD_REWARD.
 	/// </summary>
 	public void SaveDataReward()
 	{
-		amount--;
-		amountCube.text = "x" + amount;
-		ConfigManager.DATA_GAMESAVE["gacha"][idCube] = amount;
 		if (ConfigManager.CONFIG_Equips["gacha_pack"][idCube].ContainsKey("currencyType") && ConfigManager.CONFIG_Equips["gacha_pack"][idCube]["currencyType"].ToString() == "frag_destiny")
 		{
-			// Fragment-priced boxes also cost 2500 fragments on each open.
+			// Fragment-priced boxes cost 2500 fragments on each open, not a box.
 			ConfigManager.DATA_GAMESAVE["frag_destiny"] = ConfigManager.DATA_GAMESAVE["frag_destiny"].ToInt() - 2500;
+		}
+		else
+		{
+			amount--;
+			amountCube.text = "x" + amount;
+			ConfigManager.DATA_GAMESAVE["gacha"][idCube] = amount;
 		}
 		int _index = cubeComponentSpin[INDEX_CARD_REWARD].indexReward;
 		cubeComponentInfoList[_index].expDuplicated = 0;
+		compensatedHero = false;
 		switch (cubeComponentInfoList[_index].type)
 		{
 			case "potion":
@@ -212,8 +217,7 @@ public class FormCubeSpin : FormBase2
 							TopBar.instance.RefreshResource();
 							break;
 					}
-					// Set only for duplicates and never reset here, so it stays true for later
-					// spins while this form instance lives.
+					// Set only for a duplicate; cleared above for each reward.
 					compensatedHero = true;
 				}
 				break;
