@@ -124,11 +124,58 @@ public class RewardsTests
 			row.OnClickClaim();
 			row.OnClickClaim();
 			World.Run(5);
-			JsonData rewards = Save["dailyQuests"][id]["rewards"];
+			JsonData rewards = row.itemData["rewards"]; // the claim drew a new set
 			Assert.Equal(gold + rewards["gold"].ToInt(), Save["gold"].ToInt());
 			Assert.Equal(diamond + rewards["diamond"].ToInt(), Save["diamond"].ToInt());
-			Assert.True(Save["dailyQuests"][id]["isClaimed"].ToBool());
+			Assert.True(row.itemData["isClaimed"].ToBool());
 			Assert.Equal("CLAIMED", row.txtClaim.text);
+		}
+	}
+
+	// J21: claiming the new player's tutorial quest draws the day's normal set; claiming a normal
+	// quest of that set leaves the others as they are.
+	[Fact]
+	public void TheTutorialQuestGivesWayToADailySetAndANormalClaimKeepsTheSet()
+	{
+		World.Restart(() => {
+			World.SkipTutorials();
+			Save["diamond"] = 1000;
+		});
+		World.Run(50);
+		using (new Log()) {
+			FromMainMenu.instance.OpenPopUpQuest();
+			World.Run(5);
+			PopUpAchievements popUp = PopUpAchievements.instance;
+			ListDailyQuestItem row = (ListDailyQuestItem)Assert.Single(popUp.listDailyQuests.items);
+			Assert.Equal("tutorialQuest1", row.itemData["id"].ToString());
+			ConfigManager.AdvanceDailyQuest("tutorialQuest1");
+			popUp.TurnOnDailyQuest();
+			row = (ListDailyQuestItem)popUp.listDailyQuests.items[0];
+			Assert.True(row.btnClaim.gameObject.activeInHierarchy && row.btnClaim.interactable);
+			row.OnClickClaim();
+			World.Run(5);
+			JsonData normal = ConfigManager.CONFIG_DailyQuest["quests"];
+			Assert.Equal(ConfigManager.CONFIG_DailyQuest["numQuestsPerDay"].ToInt() + 1, Save["dailyQuests"].Count);
+			Assert.All(Save["dailyQuests"].Keys.Where(k => k != "bonus"), id => Assert.True(normal.ContainsKey(id)));
+			Assert.Equal(DateTime.Today.Ticks, Save["dailyQuestRandomTime"].ToLong());
+
+			// A set holding the stat upgrade quest, redrawn for diamonds; the quest is done and claimed.
+			PopUpCongratulation.instance.Close();
+			World.Run(20);
+			popUp.TurnOnDailyQuest();
+			while (!Save["dailyQuests"].ContainsKey("upgradeStat")) {
+				popUp.OnClickRefresh();
+				Assert.False(PopUpYesNo.instance.isOpened);
+			}
+			ConfigManager.UpdateDailyQuests_UpgradeStat("Health", Save["dailyQuests"]["upgradeStat"]["vars"]["times"].ToInt());
+			string[] set = Save["dailyQuests"].Keys.OrderBy(k => k).ToArray();
+			popUp.TurnOnDailyQuest();
+			row = popUp.listDailyQuests.items.Cast<ListDailyQuestItem>().First(r => r.itemData["id"].ToString() == "upgradeStat");
+			Assert.True(row.btnClaim.gameObject.activeInHierarchy && row.btnClaim.interactable);
+			row.OnClickClaim();
+			World.Run(5);
+			Assert.Equal(set, Save["dailyQuests"].Keys.OrderBy(k => k));
+			Assert.True(Save["dailyQuests"]["upgradeStat"]["isClaimed"].ToBool());
 		}
 	}
 
