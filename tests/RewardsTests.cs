@@ -92,6 +92,7 @@ public class RewardsTests
 			Assert.Equal(1, Save["dailyReward"]["dayAmount"].ToInt());
 			Assert.Equal(DateTime.Now.Day, Save["dailyReward"]["day"].ToInt());
 			Assert.True(PopUpDailyRewards.instance.listDailyRewards[0].imgClaimed.gameObject.activeSelf);
+			Assert.False(PopUpDailyRewards.instance.listDailyRewards[1].imgClaimed.gameObject.activeSelf);
 			Assert.True(PopUpCongratulation.instance.gameObject.activeSelf);
 
 			PopUpDailyRewards.instance.Close();
@@ -129,6 +130,34 @@ public class RewardsTests
 			Assert.Equal(diamond + rewards["diamond"].ToInt(), Save["diamond"].ToInt());
 			Assert.True(row.itemData["isClaimed"].ToBool());
 			Assert.Equal("CLAIMED", row.txtClaim.text);
+		}
+	}
+
+	// J19, J20: a mark shows only where the code switches it on: the highlight on the selected tab
+	// alone, the claimed mark on claimed days alone, no duplicate badge on a reward that is none.
+	[Fact]
+	public void TabsDaysAndRewardIconsShowTheirMarksOnlyWhereTheyApply()
+	{
+		World.BootToMenu();
+		World.Run(5);
+		using (new Log()) {
+			ConfigManager.AddItemToInventory("dmg_1", 1);
+			FromMainMenu.instance.OpenPopUpInventory();
+			World.Run(5);
+			PopUpInventory inv = PopUpInventory.instance;
+			Assert.Equal(2, inv.listMenu.items.Count(tab => tab.gameObject.activeInHierarchy));
+			Assert.Equal(new[] { inv.listMenu.items[inv.selectedCategoryIndex] }, inv.listMenu.items.Where(tab => tab.objSelected.activeInHierarchy));
+			inv.Close();
+			World.Run(20);
+
+			FromMainMenu.instance.transform.Find(Scenes.DailyRewardButton).GetComponent<Button>().onClick.Invoke();
+			World.Run(5);
+			ListItemIcon[] days = PopUpDailyRewards.instance.listDailyRewards;
+			Assert.Equal(new[] { 0 }, Enumerable.Range(0, days.Length).Where(i => days[i].imgClaimed.gameObject.activeInHierarchy));
+			Assert.DoesNotContain(days, day => day.duplicatedObj.activeInHierarchy);
+			ListItemIcon reward = (ListItemIcon)Assert.Single(PopUpCongratulation.instance.listRewards.items);
+			Assert.True(reward.gameObject.activeInHierarchy);
+			Assert.False(reward.duplicatedObj.activeInHierarchy);
 		}
 	}
 

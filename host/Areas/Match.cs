@@ -35,7 +35,7 @@ public static partial class Scenes
 		}
 		EngineLoop.RegisterAsset("Prefabs/Environment/Maps/", MatchMap);
 		EngineLoop.RegisterAsset(MatchRows + "Stat", path => MatchRow("StatRow", typeof(ListItem)));
-		EngineLoop.RegisterAsset(MatchRows + "Reward", path => MatchRow("RewardRow", typeof(ListItemIcon)));
+		EngineLoop.RegisterAsset(MatchRows + "Reward", path => HideMarks(MatchRow("RewardRow", typeof(ListItemIcon))));
 		EngineLoop.RegisterAsset("Prefabs/Effects/", MatchEffect);
 		EngineLoop.RegisterAsset("Prefabs/Effects/Charges/", path => Prefabs.Build(EffectName(path), typeof(MediumCharge)));
 		EngineLoop.RegisterAsset("Prefabs/Effects/Emblem", path => Prefabs.Build("Emblem", typeof(Emblem)));

@@ -31,7 +31,7 @@ public static partial class Scenes
 			foreach (ListBase rewards in row.GetComponentsInChildren<ListBase>(true)) {
 				SetRow(rewards, "ListItemIcon");
 			}
-			return row;
+			return HideMarks(row);
 		});
 	}
 
@@ -63,7 +63,23 @@ public static partial class Scenes
 		// Each day's amount is drawn with an outline.
 		foreach (ListItemIcon day in root.GetComponentsInChildren<PopUpDailyRewards>(true)[0].listDailyRewards) {
 			day.txtValue.gameObject.AddComponent<Outline>();
+			HideMarks(day.gameObject);
 		}
+	}
+
+	// The marks a row shows only when the code switches them on (a selected tab's highlight, a
+	// duplicate's badge, a day's claimed mark) are saved hidden in the prefab and the scene.
+	static GameObject HideMarks(GameObject row)
+	{
+		foreach (ListItem item in row.GetComponentsInChildren<ListItem>(true)) {
+			item.objSelected.SetActive(false);
+			ListItemIcon icon = item as ListItemIcon;
+			if (icon != null) {
+				icon.duplicatedObj.SetActive(false);
+				icon.imgClaimed.gameObject.SetActive(false);
+			}
+		}
+		return row;
 	}
 
 	// The list's row prefab in place of the blank row the wiring pass made.

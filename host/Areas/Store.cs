@@ -18,9 +18,9 @@ public static partial class Scenes
 			case "CardCube":
 				return Prefabs.Build(name, typeof(RectTransform), typeof(Image), typeof(Button), typeof(CardCube));
 			case "MenuTab":
-				return Prefabs.Build(name, typeof(RectTransform), typeof(Image), typeof(Button), typeof(ListItem));
+				return HideMarks(Prefabs.Build(name, typeof(RectTransform), typeof(Image), typeof(Button), typeof(ListItem)));
 			case "ListItemIcon":
-				return Prefabs.Build(name, typeof(RectTransform), typeof(ListItemIcon));
+				return HideMarks(Prefabs.Build(name, typeof(RectTransform), typeof(ListItemIcon)));
 			case "ListItem_Store":
 				GameObject row = Prefabs.Build(name, typeof(RectTransform), typeof(ListItem_Store));
 				ListItem_Store store = row.GetComponent<ListItem_Store>();
