@@ -123,6 +123,28 @@ public class VersusTests
 		Assert.Equal(BufferManager.GAME_SCENE, SceneManager.GetActiveScene().name);
 	}
 
+	// J29: a new player's hero still rests after the game restarts on the save of its versus win.
+	[Fact]
+	public void ANewPlayersVersusCooldownOutlastsARestart()
+	{
+		string folder = World.Restart(() => {
+			Save["galaxy"]["PYRO"]["isUnlocked"] = true;
+			Save["skippedTutorial"] = true; // no battle tutorial in the way
+			Save["bosses"]["Thor"]["unlocked"] = true;
+		});
+		OpenVersus();
+		FormVersus2.instance.OpenFormVSVersus();
+		World.Run(5);
+		FormVSVersus.instance.OnClickStartGame();
+		WinRound(1);
+		string hero = GameManager.char0stats.heroId;
+		double minutes = ConfigManager.GetVersusCooldown(hero).TotalMinutes;
+		Assert.InRange(minutes, ConfigManager.CONFIG_Game["versusCooldown"].ToInt() - 1, ConfigManager.CONFIG_Game["versusCooldown"].ToInt());
+
+		World.BootToMenu(folder);
+		Assert.InRange(ConfigManager.GetVersusCooldown(hero).TotalMinutes, minutes - 1, minutes);
+	}
+
 	static Dictionary<string, object> Board(string name)
 	{
 		FirebaseDB db = FirebaseDB.Instance;
