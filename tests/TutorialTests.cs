@@ -168,6 +168,40 @@ public class TutorialTests : GameTest
 		AssertNoException();
 	}
 
+	// J10, J38: a player with just the gold and rep the config asks for a first upgrade is led
+	// through it by the upgrade tutorial, and the upgrade takes that gold and rep.
+	[Fact]
+	public void TheUpgradeTutorialLeadsAPlayerWithJustTheCostThroughTheUpgradeThatTakesIt()
+	{
+		int gold = 0, rep = 0;
+		Reboot(() => {
+			Save["bosses"]["Hulk"]["unlocked"] = true;
+			gold = ConfigManager.CONFIG_Game["upgradePriceBase"].ToInt();
+			rep = Mathf.RoundToInt(gold * ConfigManager.CONFIG_Game["upgradeRepPerGold"].ToFloat());
+			Save["gold"] = gold;
+			Save["rep"] = rep;
+		});
+		FromMainMenu.instance.OpenFormHero();
+		World.Run(10);
+		FormHero.instance.ShowHeroActive(FormHero.instance.cardHero.First(c => c.idHero == "Hulk"));
+		FormHero.instance.OpenFormPowerUp();
+		World.Run(10);
+		Assert.Equal("E3a", Tut.currentTutId);
+		Assert.Equal(TutorialActionGUI.SelectUpgradeSpell, Tut.listeningTutAction);
+
+		// The row of the stat that unlocks the second skill, which the tutorial points at.
+		string stat = ConfigManager.CONFIG_CHARACTERS["Hulk"]["skill_2"]["unlock"].GetKeyByIndex(0);
+		FormUpdate form = FormUpdate.instance;
+		form.OpenPopUpUpgradeIndex(form.indexUpdate.First(row => row.nameKey == stat));
+		Assert.Equal(TutorialActionGUI.StartUpgrading, Tut.listeningTutAction);
+		Assert.True(form.popUpUpgradeIndex.buttonUpgrade.interactable);
+		form.popUpUpgradeIndex.ClosePopUp();
+		Assert.Equal(0, Save["gold"].ToInt());
+		Assert.Equal(0, Save["rep"].ToInt());
+		Assert.True(Save["upgrading"]["Hulk"].ContainsKey(stat));
+		AssertNoException();
+	}
+
 	// J38: a call to finish another tutorial than the one on screen is ignored; finishing the
 	// last configured one completes the menu tutorials: achievement, rate-us pop-up, game event.
 	[Fact]
