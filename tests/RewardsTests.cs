@@ -92,6 +92,7 @@ public class RewardsTests
 			Assert.Equal(1, Save["dailyReward"]["dayAmount"].ToInt());
 			Assert.Equal(DateTime.Now.Day, Save["dailyReward"]["day"].ToInt());
 			Assert.True(PopUpDailyRewards.instance.listDailyRewards[0].imgClaimed.gameObject.activeSelf);
+			Assert.False(PopUpDailyRewards.instance.listDailyRewards[1].imgClaimed.gameObject.activeSelf);
 			Assert.True(PopUpCongratulation.instance.gameObject.activeSelf);
 
 			PopUpDailyRewards.instance.Close();
@@ -124,11 +125,86 @@ public class RewardsTests
 			row.OnClickClaim();
 			row.OnClickClaim();
 			World.Run(5);
-			JsonData rewards = Save["dailyQuests"][id]["rewards"];
+			JsonData rewards = row.itemData["rewards"]; // the claim drew a new set
 			Assert.Equal(gold + rewards["gold"].ToInt(), Save["gold"].ToInt());
 			Assert.Equal(diamond + rewards["diamond"].ToInt(), Save["diamond"].ToInt());
-			Assert.True(Save["dailyQuests"][id]["isClaimed"].ToBool());
+			Assert.True(row.itemData["isClaimed"].ToBool());
 			Assert.Equal("CLAIMED", row.txtClaim.text);
+		}
+	}
+
+	// J19, J20: a mark shows only where the code switches it on: the highlight on the selected tab
+	// alone, the claimed mark on claimed days alone, no duplicate badge on a reward that is none.
+	[Fact]
+	public void TabsDaysAndRewardIconsShowTheirMarksOnlyWhereTheyApply()
+	{
+		World.BootToMenu();
+		World.Run(5);
+		using (new Log()) {
+			ConfigManager.AddItemToInventory("dmg_1", 1);
+			FromMainMenu.instance.OpenPopUpInventory();
+			World.Run(5);
+			PopUpInventory inv = PopUpInventory.instance;
+			Assert.Equal(2, inv.listMenu.items.Count(tab => tab.gameObject.activeInHierarchy));
+			Assert.Equal(new[] { inv.listMenu.items[inv.selectedCategoryIndex] }, inv.listMenu.items.Where(tab => tab.objSelected.activeInHierarchy));
+			inv.Close();
+			World.Run(20);
+
+			FromMainMenu.instance.transform.Find(Scenes.DailyRewardButton).GetComponent<Button>().onClick.Invoke();
+			World.Run(5);
+			ListItemIcon[] days = PopUpDailyRewards.instance.listDailyRewards;
+			Assert.Equal(new[] { 0 }, Enumerable.Range(0, days.Length).Where(i => days[i].imgClaimed.gameObject.activeInHierarchy));
+			Assert.DoesNotContain(days, day => day.duplicatedObj.activeInHierarchy);
+			ListItemIcon reward = (ListItemIcon)Assert.Single(PopUpCongratulation.instance.listRewards.items);
+			Assert.True(reward.gameObject.activeInHierarchy);
+			Assert.False(reward.duplicatedObj.activeInHierarchy);
+		}
+	}
+
+	// J21: claiming the new player's tutorial quest draws the day's normal set; claiming a normal
+	// quest of that set leaves the others as they are.
+	[Fact]
+	public void TheTutorialQuestGivesWayToADailySetAndANormalClaimKeepsTheSet()
+	{
+		World.Restart(() => {
+			World.SkipTutorials();
+			Save["diamond"] = 1000;
+		});
+		World.Run(50);
+		using (new Log()) {
+			FromMainMenu.instance.OpenPopUpQuest();
+			World.Run(5);
+			PopUpAchievements popUp = PopUpAchievements.instance;
+			ListDailyQuestItem row = (ListDailyQuestItem)Assert.Single(popUp.listDailyQuests.items);
+			Assert.Equal("tutorialQuest1", row.itemData["id"].ToString());
+			ConfigManager.AdvanceDailyQuest("tutorialQuest1");
+			popUp.TurnOnDailyQuest();
+			row = (ListDailyQuestItem)popUp.listDailyQuests.items[0];
+			Assert.True(row.btnClaim.gameObject.activeInHierarchy && row.btnClaim.interactable);
+			row.OnClickClaim();
+			World.Run(5);
+			JsonData normal = ConfigManager.CONFIG_DailyQuest["quests"];
+			Assert.Equal(ConfigManager.CONFIG_DailyQuest["numQuestsPerDay"].ToInt() + 1, Save["dailyQuests"].Count);
+			Assert.All(Save["dailyQuests"].Keys.Where(k => k != "bonus"), id => Assert.True(normal.ContainsKey(id)));
+			Assert.Equal(DateTime.Today.Ticks, Save["dailyQuestRandomTime"].ToLong());
+
+			// A set holding the stat upgrade quest, redrawn for diamonds; the quest is done and claimed.
+			PopUpCongratulation.instance.Close();
+			World.Run(20);
+			popUp.TurnOnDailyQuest();
+			while (!Save["dailyQuests"].ContainsKey("upgradeStat")) {
+				popUp.OnClickRefresh();
+				Assert.False(PopUpYesNo.instance.isOpened);
+			}
+			ConfigManager.UpdateDailyQuests_UpgradeStat("Health", Save["dailyQuests"]["upgradeStat"]["vars"]["times"].ToInt());
+			string[] set = Save["dailyQuests"].Keys.OrderBy(k => k).ToArray();
+			popUp.TurnOnDailyQuest();
+			row = popUp.listDailyQuests.items.Cast<ListDailyQuestItem>().First(r => r.itemData["id"].ToString() == "upgradeStat");
+			Assert.True(row.btnClaim.gameObject.activeInHierarchy && row.btnClaim.interactable);
+			row.OnClickClaim();
+			World.Run(5);
+			Assert.Equal(set, Save["dailyQuests"].Keys.OrderBy(k => k));
+			Assert.True(Save["dailyQuests"]["upgradeStat"]["isClaimed"].ToBool());
 		}
 	}
 
