@@ -1,28 +1,33 @@
+using System;
+using System.Linq;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class MatchTests
+public class MatchTests : GameTest
 {
 	static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
 
-	// A player past the tutorials, after a restart.
-	static void BootPlayer()
+	// A player past the tutorials, after a restart; the edit changes the save further.
+	static void BootPlayer(Action edit = null)
 	{
 		World.Restart(() => {
 			World.SkipTutorials();
 			Save["isFirstTime"] = false;
+			if (edit != null) {
+				edit();
+			}
 		});
 	}
 
-	// Boots to the menu and starts a match against Hulk (a fighter who never dodges) as the
-	// fight screens do, up to the end of the warm-up.
-	static void StartMatch(GameType type, string mapId)
+	// Boots to the menu and starts a match against Hulk (a fighter who never dodges) or the given
+	// enemy as the fight screens do, up to the end of the warm-up.
+	static void StartMatch(GameType type, string mapId, Action edit = null, string enemy = "Hulk")
 	{
-		BootPlayer();
+		BootPlayer(edit);
 		// The player taps once the loading bar has faded out.
 		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
-		GUIManager2.instance.StartGame(type, mapId, null, HeroStats.GetEnemyHeroStats("Hulk", type, Save["character"].ToString(), null, 1));
+		GUIManager2.instance.StartGame(type, mapId, null, HeroStats.GetEnemyHeroStats(enemy, type, Save["character"].ToString(), null, 1));
 		World.RunUntil(() => GameManager.instance != null && GameManager.instance.char1 != null, 3000);
 		World.RunUntil(() => GameManager.isGameStarted, 3000);
 	}
@@ -43,6 +48,7 @@ public class MatchTests
 		Assert.False(gm.aiCtrl2.gameObject.activeSelf);
 		World.Run(100);
 		Assert.InRange(gm.remainingGameTime, 1, ConfigManager.CONFIG_Game["gameTimeNormal"].ToFloat() - 1);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -58,6 +64,7 @@ public class MatchTests
 		Assert.True(gm.char0.mana < mana);
 		Assert.True(gm.char1.health < enemyHealth);
 		Assert.StartsWith("3 HITS", gm.txtCombo.text);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -80,6 +87,73 @@ public class MatchTests
 		right.OnButtonUp(0);
 		World.RunUntil(() => gm.char0.attackBoxes[0].isHitAlready, 100);
 		Assert.True(gm.char1.health < health);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void AHeavyWithinReachLandsAndEndsSoTheNextShotFires()
+	{
+		StartMatch(GameType.Training, "Map0_1");
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		// A melee tap closes in and swings: the fighters then stand side by side.
+		float health = gm.char1.health;
+		right.OnButtonDown(AnalogControlV2Right.MELEE);
+		right.OnButtonUp(AnalogControlV2Right.MELEE);
+		World.RunUntil(() => gm.char1.health < health, 200);
+		World.Run(50);
+
+		// Held there, the melee button's heavy lands.
+		health = gm.char1.health;
+		right.OnButtonDown(AnalogControlV2Right.MELEE);
+		World.RunUntil(() => gm.char0.isUsingHeavyAttack, 100);
+		right.OnButtonUp(AnalogControlV2Right.MELEE);
+		World.RunUntil(() => gm.char1.health < health, 100);
+
+		// The heavy is over: the next shot fires.
+		World.Run(20);
+		Assert.False(gm.char0.isUsingHeavyAttack);
+		float mana = gm.char0.mana;
+		Shoot();
+		World.Run(20);
+		Assert.True(gm.char0.mana < mana);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void TheShieldIsUpWhileItsButtonIsHeldAndTheNextShotFiresAfter()
+	{
+		StartMatch(GameType.Training, "Map0_1");
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		right.OnButtonDown(AnalogControlV2Right.SHIELD);
+		World.Run(20);
+		Assert.True(gm.char0.isBlocking);
+		right.OnButtonUp(AnalogControlV2Right.SHIELD);
+		World.Run(5);
+		Assert.False(gm.char0.isBlocking);
+		float mana = gm.char0.mana;
+		Shoot();
+		World.Run(20);
+		Assert.True(gm.char0.mana < mana);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void TheEnemyShieldsAgainstAChargeAndLowersItOnceTheShotIsGone()
+	{
+		StartMatch(GameType.Training, "Map0_1");
+		GameManager gm = GameManager.instance;
+		// An enemy that always answers a charge with its shield.
+		gm.aiCtrl.shieldChance = 1;
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		right.OnButtonDown(AnalogControlV2Right.SCATTER);
+		World.RunUntil(() => gm.char1.isUsingMiniShield, 150);
+		right.OnButtonUp(AnalogControlV2Right.SCATTER);
+		World.RunUntil(() => !gm.char1.isUsingMiniShield, 200);
+		AssertNoException();
 	}
 
 	// The player's shot at the enemy: scatter pressed and released.
@@ -115,6 +189,7 @@ public class MatchTests
 
 		gm.CloseScoreBoard(true);
 		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf, 3000);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -143,6 +218,7 @@ public class MatchTests
 		IngameGUIManager.instance.popUpMisc.OnClickYes();
 		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf, 3000);
 		Assert.Equal(1, Time.timeScale);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -171,6 +247,7 @@ public class MatchTests
 		dialog.OnClickContinue();
 		Assert.False(dialog.isShown);
 		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf && !dialog.gameObject.activeSelf, 500);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -192,6 +269,7 @@ public class MatchTests
 		player.AddUltiCharge(1);
 		gm.charCtrl.actrlRightV2.OnButtonDown(5);
 		Assert.True(player.isOnTrans);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -208,6 +286,7 @@ public class MatchTests
 		Assert.Equal("00", gm.textTimer.text);
 		Assert.Equal(0, gm.gameWinner);
 		Assert.Equal(wins + 1, Save["wins"].ToInt());
+		AssertNoException();
 	}
 
 	[Fact]
@@ -238,5 +317,6 @@ public class MatchTests
 		right.OnButtonUp(1);
 		Assert.False(gm.char0.isChargingMedium);
 		Assert.True(gm.char0.mana >= mana);
+		AssertNoException();
 	}
 }

@@ -183,6 +183,10 @@ public class AIController : MonoBehaviour
 			targetBC.DoTransformation();
 			return;
 		}
+		// The shield raised against a charge comes down once that charge is over.
+		if (targetBC.isUsingMiniShield && !enemy.isChargingMedium && !enemy.isReleasingMedium) {
+			targetBC.StopUsingMiniShield();
+		}
 		if (!isScripted && enemy.isChargingMedium && Random.value < shieldChance) {
 			currentDecision = "shield";
 			targetBC.UseMiniShield();

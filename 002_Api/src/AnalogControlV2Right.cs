@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// The right-hand buttons of the analog scheme, wired to OnButtonDown/OnButtonUp with the ids
 /// below (also the indices of twnAlpha_Highlights_g; 2 is the heavy highlight on the melee
 /// button). Melee strikes on release, or turns into the heavy attack when held heavyHoldTime;
-/// skills charge while held and fire on release; shield and ultimate act on press.
+/// skills charge while held and fire on release; the shield is up while held; ultimate acts on press.
 /// Cooldown slots (SetCooldown): 0 bomb, 1 break, 2 throw, 3 kame, 4 shield.
 /// </summary>
 public class AnalogControlV2Right : MonoBehaviour
@@ -101,6 +101,8 @@ public class AnalogControlV2Right : MonoBehaviour
 			ctrl.Melee();
 		} else if (SlotOf(id) >= 0) {
 			ctrl.ReleaseSkill();
+		} else if (id == SHIELD && ctrl.targetBC.isUsingMiniShield) {
+			ctrl.targetBC.StopUsingMiniShield();
 		}
 		ctrl.isAutoTrack = false;
 	}

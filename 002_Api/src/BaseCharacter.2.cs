@@ -353,6 +353,11 @@ public partial class BaseCharacter : MonoBehaviour {
 				if (isAttackQueued) {
 					isAttackQueued = false;
 				}
+				// A heavy ends once its charge is over (at the dash end or snapped by its hit) and
+				// its box has struck or is gone.
+				if (isUsingHeavyAttack && (abHeavyAttack.currentAttackLifeTime > 0 || !abHeavyAttack.gameObject.activeSelf)) {
+					StopHeavyAttack ();
+				}
 			}
 
 			if (currentClipName.In (idleClipNames)) {
@@ -419,9 +424,6 @@ public partial class BaseCharacter : MonoBehaviour {
 					twnAlpha_Landing.ResetToBeginning ();
 					twnAlpha_Landing.PlayForward ();
 				}
-
-				StopHeavyAttack ();
-
 
 				if (isPlayer){
 					if (Mathf.Abs (transform.position.x - bcEnemy.transform.position.x) >= ConfigManager.minHeavyAttackRange) {

@@ -1938,7 +1938,8 @@ public partial class BaseCharacter : MonoBehaviour
         ResetAnimatorTrigger ("AttackHeavyEnd");
         SetAnimatorTrigger ("AttackHeavy");
         abHeavyAttack.gameObject.SetActive (true);
-        // The charge runs along the own lane to the melee spot beside the enemy; the dash end stops it.
+        // The charge runs along the own lane to the melee spot beside the enemy; after it, the
+        // heavy ends once its box has struck.
         Vector3 pos = GetMeleeApproachPos ();
         pos.y = transform.position.y;
         FaceEnemy ();
