@@ -25,7 +25,8 @@ public static class Prefabs
 		return icon;
 	}
 
-	// A fighter of the hero's own class, named after the hero id.
+	// A fighter of the hero's own class, named after the hero id; a pet ("<hero>Pet") of its
+	// pet class, moved by a pet AI.
 	static UnityEngine.Object Character(string path)
 	{
 		string heroId = path.Substring(path.LastIndexOf('/') + 1);
@@ -34,6 +35,9 @@ public static class Prefabs
 			type = typeof(BaseCharacter);
 		}
 		GameObject go = Build(heroId, type, typeof(Animator), typeof(BoxCollider2D));
+		if (typeof(BasePet).IsAssignableFrom(type)) {
+			go.AddComponent<PetAI>();
+		}
 		if (CharacterParts != null) {
 			CharacterParts(go);
 		}

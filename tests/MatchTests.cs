@@ -273,6 +273,66 @@ public class MatchTests : GameTest
 	}
 
 	[Fact]
+	public void InTheTrueFormTheBombButtonFiresTheHerosUltimate()
+	{
+		// A hero whose ultimate is a ring of its own shots, its true form unlocked.
+		const string hero = "Nappa";
+		StartMatch(GameType.Training, "Map0_1", () => {
+			Save["character"] = hero;
+			Save["bosses"][hero]["unlocked"] = true;
+			Save["bosses"][hero]["isTransUnlocked"] = true;
+		});
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		BaseCharacter player = gm.char0;
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		player.AddUltiCharge(1);
+		World.Run(1);
+		Assert.True(right.btnUlti.activeSelf);
+		right.OnButtonDown(AnalogControlV2Right.ULTI);
+		World.RunUntil(() => player.isOnTrans && !player.isPlayingTrueFormAnim, 200);
+
+		right.OnButtonDown(AnalogControlV2Right.BOMB);
+		World.Run(10);
+		string ulti = ConfigManager.CONFIG_CHARACTERS[hero]["ulti"].ToString();
+		Assert.Equal(ulti, player.skillDataSmall.id);
+		right.OnButtonUp(AnalogControlV2Right.BOMB);
+		// The ultimate calls in its ring of the first slot's shots.
+		string shot = ConfigManager.CONFIG_CHARACTERS[hero]["small"][0].ToString();
+		World.RunUntil(() => player.myProjectiles.Count(p => p.skillData.id == shot) >= 2, 200);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void EveryFighterClassIsSomeHerosAndIronmansPetFollowsHim()
+	{
+		const string hero = "Ironman";
+		StartMatch(GameType.Training, "Map0_1", () => {
+			Save["character"] = hero;
+			Save["bosses"][hero]["unlocked"] = true;
+		}, "Ice0");
+		GameManager gm = GameManager.instance;
+		Assert.IsType<Ice0>(gm.char1);
+		// Each hero class of the game is run by the hero of its id.
+		foreach (Type type in new[] { typeof(Vegeta), typeof(Nappa), typeof(Zeus), typeof(Reaper), typeof(Ice0) }) {
+			Assert.Contains(type.Name, ConfigManager.CONFIG_CHARACTERS.Keys);
+		}
+		gm.aiCtrl.gameObject.SetActive(false);
+		// The pet comes with its owner and keeps beside him as he closes in on the enemy.
+		BasePet pet = gm.char0.myPet;
+		Assert.IsType<IronmanPet>(pet);
+		Assert.Equal(gm.char0, pet.petOwner);
+		float health = gm.char1.health;
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		right.OnButtonDown(AnalogControlV2Right.MELEE);
+		right.OnButtonUp(AnalogControlV2Right.MELEE);
+		World.RunUntil(() => gm.char1.health < health, 200);
+		World.Run(100);
+		Assert.InRange(Mathf.Abs(pet.transform.position.x - gm.char0.transform.position.x), 0, 1);
+		AssertNoException();
+	}
+
+	[Fact]
 	public void AtTimeOutTheHigherHealthShareWins()
 	{
 		StartMatch(GameType.Versus, "Map0_1");

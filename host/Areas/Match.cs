@@ -206,15 +206,20 @@ public static partial class Scenes
 		return path.Substring(path.LastIndexOf('/') + 1);
 	}
 
-	// An effect by path: a skill's projectile (a bomb for bomb skills), named after the skill id,
-	// whose trigger box reports to it; a floating text; else a particle effect.
+	// The ultimates that are shots of their own kind.
+	static readonly System.Collections.Generic.Dictionary<string, Type> UltiShots = new System.Collections.Generic.Dictionary<string, Type> {
+		{ "Dark Ultimate", typeof(Ulti_Dark1) }, { "Blood Ultimate", typeof(Ulti_Blood1) } };
+
+	// An effect by path: a skill's projectile (a bomb for bomb skills, its own kind for the
+	// ultimates above), named after the skill id, whose trigger box reports to it; a floating
+	// text; else a particle effect.
 	static UnityEngine.Object MatchEffect(string path)
 	{
 		string id = EffectName(path);
 		JsonData skill = ConfigManager.CONFIG_SKILLS["small"].ContainsKey(id) ? ConfigManager.CONFIG_SKILLS["small"][id] : null;
 		if (skill != null) {
 			bool bomb = skill["type"].ToString() == "bomb";
-			GameObject go = Prefabs.Build(id, bomb ? typeof(SkillBomb) : typeof(SkillProjectile), typeof(Rigidbody2D));
+			GameObject go = Prefabs.Build(id, UltiShots.ContainsKey(id) ? UltiShots[id] : bomb ? typeof(SkillBomb) : typeof(SkillProjectile), typeof(Rigidbody2D));
 			SkillProjectile sp = go.GetComponent<SkillProjectile>();
 			sp.box.isTrigger = true;
 			((BoxCollider2D)sp.box).size = new Vector2(0.6f, 0.6f);
@@ -280,6 +285,8 @@ public static partial class Scenes
 		bc.effectDash.loop = false;
 		// The scatter shot's volley: straight, up and down.
 		bc.spreads = new short[] { 0, 1, -1 };
+		// In the true form the bomb slot fires the hero's ultimate, where its config has one.
+		bc.transSkillSlots[2] = ConfigManager.CONFIG_CHARACTERS.ContainsKey(fighter.name) && ConfigManager.CONFIG_CHARACTERS[fighter.name].ContainsKey("ulti");
 		if (bc.hitBox != null && bc.hitBox.gameObject != fighter) {
 			UnityEngine.Object.DestroyImmediate(bc.hitBox.gameObject);
 		}
