@@ -203,9 +203,14 @@ public class MatchTests : GameTest
 		Assert.Equal(0, Time.timeScale);
 		Assert.True(menu.gameObject.activeSelf);
 		Assert.Equal(ConfigManager.SETTING_Grass, menu.tGrass.isOn);
-		menu.tGrass.isOn = !menu.tGrass.isOn;
-		Assert.Equal(menu.tGrass.isOn, ConfigManager.SETTING_Grass);
-		Assert.Equal(menu.tGrass.isOn, EnvironmentManager.instance.grassContainer.gameObject.activeSelf);
+		// A graphics toggle switches either way.
+		bool grass = menu.tGrass.isOn;
+		foreach (bool on in new[] { !grass, grass }) {
+			menu.tGrass.isOn = on;
+			Assert.Equal(on, menu.tGrass.isOn);
+			Assert.Equal(on, ConfigManager.SETTING_Grass);
+			Assert.Equal(on, EnvironmentManager.instance.grassContainer.gameObject.activeSelf);
+		}
 
 		gm.OnPauseClicked();
 		Assert.False(menu.gameObject.activeSelf);
@@ -339,6 +344,8 @@ public class MatchTests : GameTest
 		GameManager gm = GameManager.instance;
 		gm.aiCtrl.gameObject.SetActive(false);
 		int wins = Save["wins"].ToInt();
+		string hero = Save["character"].ToString();
+		float heroExp = Save["bosses"][hero]["exp"].ToFloat(), accountExp = Save["accountExp"].ToFloat();
 		Shoot();
 		World.RunUntil(() => gm.char1.health < gm.char1.maxHealth, 200);
 		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 4000);
@@ -346,6 +353,12 @@ public class MatchTests : GameTest
 		Assert.Equal("00", gm.textTimer.text);
 		Assert.Equal(0, gm.gameWinner);
 		Assert.Equal(wins + 1, Save["wins"].ToInt());
+		// The win's exp, the base reward moved by the power gap (less than double, more than
+		// half here), goes to the hero and the account alike.
+		float baseWin = ConfigManager.CONFIG_Game["reward"]["baseWin"].ToFloat();
+		float gained = Save["bosses"][hero]["exp"].ToFloat() - heroExp;
+		Assert.InRange(gained, baseWin / 2, baseWin * 2);
+		Assert.Equal(gained, Save["accountExp"].ToFloat() - accountExp, 3);
 		AssertNoException();
 	}
 

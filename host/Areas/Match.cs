@@ -65,6 +65,8 @@ public static partial class Scenes
 
 		// The round-end countdown idles (-1) until a round ends; the first round starts from Start.
 		gm.currentGameEndDelay = -1;
+		// The reward exp is given in full.
+		gm.expMult = 1;
 
 		// One AI controller per side: the enemy's, and the player's own for auto-play.
 		GameObject ai2 = SceneBuilder.Make("AIController2", root.transform, typeof(AIController));
@@ -123,10 +125,14 @@ public static partial class Scenes
 		gm.twnAlpha_resume.SetOnFinished(gm.OnFinishHideResume);
 		MatchPart<Image>(gm.twnProgResumeGame);
 
-		// The pause menu (hidden until a pause): its graphics toggles call the game manager's
-		// settings handlers.
+		// The pause menu (hidden until a pause): its graphics toggles stand alone (no toggle group)
+		// and call the game manager's settings handlers.
 		PauseMenu pause = root.GetComponentsInChildren<PauseMenu>(true)[0];
 		pause.gameObject.SetActive(false);
+		foreach (Toggle toggle in new[] { pause.tGrass, pause.tLeaf, pause.tDistortion, pause.tLightshaft, pause.tLockfps }) {
+			UnityEngine.Object.DestroyImmediate(toggle.group.gameObject);
+			toggle.group = null;
+		}
 		pause.tGrass.onValueChanged.AddListener(gm.OnChange_SettingGrass);
 		pause.tLeaf.onValueChanged.AddListener(gm.OnChange_SettingLeaf);
 		pause.tDistortion.onValueChanged.AddListener(gm.OnChange_SettingDistortion);
