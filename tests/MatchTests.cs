@@ -1,28 +1,33 @@
+using System;
+using System.Linq;
 using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class MatchTests
+public class MatchTests : GameTest
 {
 	static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
 
-	// A player past the tutorials, after a restart.
-	static void BootPlayer()
+	// A player past the tutorials, after a restart; the edit changes the save further.
+	static void BootPlayer(Action edit = null)
 	{
 		World.Restart(() => {
 			World.SkipTutorials();
 			Save["isFirstTime"] = false;
+			if (edit != null) {
+				edit();
+			}
 		});
 	}
 
-	// Boots to the menu and starts a match against Hulk (a fighter who never dodges) as the
-	// fight screens do, up to the end of the warm-up.
-	static void StartMatch(GameType type, string mapId)
+	// Boots to the menu and starts a match against Hulk (a fighter who never dodges) or the given
+	// enemy as the fight screens do, up to the end of the warm-up.
+	static void StartMatch(GameType type, string mapId, Action edit = null, string enemy = "Hulk")
 	{
-		BootPlayer();
+		BootPlayer(edit);
 		// The player taps once the loading bar has faded out.
 		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
-		GUIManager2.instance.StartGame(type, mapId, null, HeroStats.GetEnemyHeroStats("Hulk", type, Save["character"].ToString(), null, 1));
+		GUIManager2.instance.StartGame(type, mapId, null, HeroStats.GetEnemyHeroStats(enemy, type, Save["character"].ToString(), null, 1));
 		World.RunUntil(() => GameManager.instance != null && GameManager.instance.char1 != null, 3000);
 		World.RunUntil(() => GameManager.isGameStarted, 3000);
 	}
@@ -43,6 +48,7 @@ public class MatchTests
 		Assert.False(gm.aiCtrl2.gameObject.activeSelf);
 		World.Run(100);
 		Assert.InRange(gm.remainingGameTime, 1, ConfigManager.CONFIG_Game["gameTimeNormal"].ToFloat() - 1);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -58,6 +64,7 @@ public class MatchTests
 		Assert.True(gm.char0.mana < mana);
 		Assert.True(gm.char1.health < enemyHealth);
 		Assert.StartsWith("3 HITS", gm.txtCombo.text);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -80,6 +87,73 @@ public class MatchTests
 		right.OnButtonUp(0);
 		World.RunUntil(() => gm.char0.attackBoxes[0].isHitAlready, 100);
 		Assert.True(gm.char1.health < health);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void AHeavyWithinReachLandsAndEndsSoTheNextShotFires()
+	{
+		StartMatch(GameType.Training, "Map0_1");
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		// A melee tap closes in and swings: the fighters then stand side by side.
+		float health = gm.char1.health;
+		right.OnButtonDown(AnalogControlV2Right.MELEE);
+		right.OnButtonUp(AnalogControlV2Right.MELEE);
+		World.RunUntil(() => gm.char1.health < health, 200);
+		World.Run(50);
+
+		// Held there, the melee button's heavy lands.
+		health = gm.char1.health;
+		right.OnButtonDown(AnalogControlV2Right.MELEE);
+		World.RunUntil(() => gm.char0.isUsingHeavyAttack, 100);
+		right.OnButtonUp(AnalogControlV2Right.MELEE);
+		World.RunUntil(() => gm.char1.health < health, 100);
+
+		// The heavy is over: the next shot fires.
+		World.Run(20);
+		Assert.False(gm.char0.isUsingHeavyAttack);
+		float mana = gm.char0.mana;
+		Shoot();
+		World.Run(20);
+		Assert.True(gm.char0.mana < mana);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void TheShieldIsUpWhileItsButtonIsHeldAndTheNextShotFiresAfter()
+	{
+		StartMatch(GameType.Training, "Map0_1");
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		right.OnButtonDown(AnalogControlV2Right.SHIELD);
+		World.Run(20);
+		Assert.True(gm.char0.isBlocking);
+		right.OnButtonUp(AnalogControlV2Right.SHIELD);
+		World.Run(5);
+		Assert.False(gm.char0.isBlocking);
+		float mana = gm.char0.mana;
+		Shoot();
+		World.Run(20);
+		Assert.True(gm.char0.mana < mana);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void TheEnemyShieldsAgainstAChargeAndLowersItOnceTheShotIsGone()
+	{
+		StartMatch(GameType.Training, "Map0_1");
+		GameManager gm = GameManager.instance;
+		// An enemy that always answers a charge with its shield.
+		gm.aiCtrl.shieldChance = 1;
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		right.OnButtonDown(AnalogControlV2Right.SCATTER);
+		World.RunUntil(() => gm.char1.isUsingMiniShield, 150);
+		right.OnButtonUp(AnalogControlV2Right.SCATTER);
+		World.RunUntil(() => !gm.char1.isUsingMiniShield, 200);
+		AssertNoException();
 	}
 
 	// The player's shot at the enemy: scatter pressed and released.
@@ -118,6 +192,7 @@ public class MatchTests
 
 		gm.CloseScoreBoard(true);
 		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf, 3000);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -131,9 +206,14 @@ public class MatchTests
 		Assert.Equal(0, Time.timeScale);
 		Assert.True(menu.gameObject.activeSelf);
 		Assert.Equal(ConfigManager.SETTING_Grass, menu.tGrass.isOn);
-		menu.tGrass.isOn = !menu.tGrass.isOn;
-		Assert.Equal(menu.tGrass.isOn, ConfigManager.SETTING_Grass);
-		Assert.Equal(menu.tGrass.isOn, EnvironmentManager.instance.grassContainer.gameObject.activeSelf);
+		// A graphics toggle switches either way.
+		bool grass = menu.tGrass.isOn;
+		foreach (bool on in new[] { !grass, grass }) {
+			menu.tGrass.isOn = on;
+			Assert.Equal(on, menu.tGrass.isOn);
+			Assert.Equal(on, ConfigManager.SETTING_Grass);
+			Assert.Equal(on, EnvironmentManager.instance.grassContainer.gameObject.activeSelf);
+		}
 
 		gm.OnPauseClicked();
 		Assert.False(menu.gameObject.activeSelf);
@@ -146,6 +226,7 @@ public class MatchTests
 		IngameGUIManager.instance.popUpMisc.OnClickYes();
 		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf, 3000);
 		Assert.Equal(1, Time.timeScale);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -174,6 +255,7 @@ public class MatchTests
 		dialog.OnClickContinue();
 		Assert.False(dialog.isShown);
 		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf && !dialog.gameObject.activeSelf, 500);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -195,6 +277,67 @@ public class MatchTests
 		player.AddUltiCharge(1);
 		gm.charCtrl.actrlRightV2.OnButtonDown(5);
 		Assert.True(player.isOnTrans);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void InTheTrueFormTheBombButtonFiresTheHerosUltimate()
+	{
+		// A hero whose ultimate is a ring of its own shots, its true form unlocked.
+		const string hero = "Nappa";
+		StartMatch(GameType.Training, "Map0_1", () => {
+			Save["character"] = hero;
+			Save["bosses"][hero]["unlocked"] = true;
+			Save["bosses"][hero]["isTransUnlocked"] = true;
+		});
+		GameManager gm = GameManager.instance;
+		gm.aiCtrl.gameObject.SetActive(false);
+		BaseCharacter player = gm.char0;
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		player.AddUltiCharge(1);
+		World.Run(1);
+		Assert.True(right.btnUlti.activeSelf);
+		right.OnButtonDown(AnalogControlV2Right.ULTI);
+		World.RunUntil(() => player.isOnTrans && !player.isPlayingTrueFormAnim, 200);
+
+		right.OnButtonDown(AnalogControlV2Right.BOMB);
+		World.Run(10);
+		string ulti = ConfigManager.CONFIG_CHARACTERS[hero]["ulti"].ToString();
+		Assert.Equal(ulti, player.skillDataSmall.id);
+		right.OnButtonUp(AnalogControlV2Right.BOMB);
+		// The ultimate calls in its ring of the first slot's shots.
+		string shot = ConfigManager.CONFIG_CHARACTERS[hero]["small"][0].ToString();
+		World.RunUntil(() => player.myProjectiles.Count(p => p.skillData.id == shot) >= 2, 200);
+		AssertNoException();
+	}
+
+	[Fact]
+	public void EveryFighterClassIsSomeHerosAndIronmansPetFollowsHim()
+	{
+		const string hero = "Ironman";
+		StartMatch(GameType.Training, "Map0_1", () => {
+			Save["character"] = hero;
+			Save["bosses"][hero]["unlocked"] = true;
+		}, "Ice0");
+		GameManager gm = GameManager.instance;
+		Assert.IsType<Ice0>(gm.char1);
+		// Each hero class of the game is run by the hero of its id.
+		foreach (Type type in new[] { typeof(Vegeta), typeof(Nappa), typeof(Zeus), typeof(Reaper), typeof(Ice0) }) {
+			Assert.Contains(type.Name, ConfigManager.CONFIG_CHARACTERS.Keys);
+		}
+		gm.aiCtrl.gameObject.SetActive(false);
+		// The pet comes with its owner and keeps beside him as he closes in on the enemy.
+		BasePet pet = gm.char0.myPet;
+		Assert.IsType<IronmanPet>(pet);
+		Assert.Equal(gm.char0, pet.petOwner);
+		float health = gm.char1.health;
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		right.OnButtonDown(AnalogControlV2Right.MELEE);
+		right.OnButtonUp(AnalogControlV2Right.MELEE);
+		World.RunUntil(() => gm.char1.health < health, 200);
+		World.Run(100);
+		Assert.InRange(Mathf.Abs(pet.transform.position.x - gm.char0.transform.position.x), 0, 1);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -204,6 +347,8 @@ public class MatchTests
 		GameManager gm = GameManager.instance;
 		gm.aiCtrl.gameObject.SetActive(false);
 		int wins = Save["wins"].ToInt();
+		string hero = Save["character"].ToString();
+		float heroExp = Save["bosses"][hero]["exp"].ToFloat(), accountExp = Save["accountExp"].ToFloat();
 		Shoot();
 		World.RunUntil(() => gm.char1.health < gm.char1.maxHealth, 200);
 		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 4000);
@@ -211,6 +356,13 @@ public class MatchTests
 		Assert.Equal("00", gm.textTimer.text);
 		Assert.Equal(0, gm.gameWinner);
 		Assert.Equal(wins + 1, Save["wins"].ToInt());
+		// The win's exp, the base reward moved by the power gap (less than double, more than
+		// half here), goes to the hero and the account alike.
+		float baseWin = ConfigManager.CONFIG_Game["reward"]["baseWin"].ToFloat();
+		float gained = Save["bosses"][hero]["exp"].ToFloat() - heroExp;
+		Assert.InRange(gained, baseWin / 2, baseWin * 2);
+		Assert.Equal(gained, Save["accountExp"].ToFloat() - accountExp, 3);
+		AssertNoException();
 	}
 
 	[Fact]
@@ -241,5 +393,6 @@ public class MatchTests
 		right.OnButtonUp(1);
 		Assert.False(gm.char0.isChargingMedium);
 		Assert.True(gm.char0.mana >= mana);
+		AssertNoException();
 	}
 }
