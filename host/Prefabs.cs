@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -25,12 +26,17 @@ public static class Prefabs
 		return icon;
 	}
 
+	// The class a hero's fighter carries where it is not named after the hero id.
+	static readonly Dictionary<string, string> HeroClasses = new Dictionary<string, string> {
+		{ "Frieza", "Vegeta" }, { "Dark1", "Nappa" }, { "Krobelus", "Reaper" }, { "Ice1", "Ice0" } };
+
 	// A fighter of the hero's own class, named after the hero id; a pet ("<hero>Pet") of its
 	// pet class, moved by a pet AI.
 	static UnityEngine.Object Character(string path)
 	{
 		string heroId = path.Substring(path.LastIndexOf('/') + 1);
-		Type type = typeof(BaseCharacter).Assembly.GetType(heroId);
+		string className;
+		Type type = typeof(BaseCharacter).Assembly.GetType(HeroClasses.TryGetValue(heroId, out className) ? className : heroId);
 		if (type == null || !typeof(BaseCharacter).IsAssignableFrom(type)) {
 			type = typeof(BaseCharacter);
 		}

@@ -284,7 +284,7 @@ public class MatchTests : GameTest
 	public void InTheTrueFormTheBombButtonFiresTheHerosUltimate()
 	{
 		// A hero whose ultimate is a ring of its own shots, its true form unlocked.
-		const string hero = "Nappa";
+		const string hero = "Dark1";
 		StartMatch(GameType.Training, "Map0_1", () => {
 			Save["character"] = hero;
 			Save["bosses"][hero]["unlocked"] = true;
@@ -318,12 +318,13 @@ public class MatchTests : GameTest
 		StartMatch(GameType.Training, "Map0_1", () => {
 			Save["character"] = hero;
 			Save["bosses"][hero]["unlocked"] = true;
-		}, "Ice0");
+		}, "Ice1");
 		GameManager gm = GameManager.instance;
 		Assert.IsType<Ice0>(gm.char1);
-		// Each hero class of the game is run by the hero of its id.
+		// Each hero class of the game is the class of some hero's fighter.
+		var classes = ConfigManager.baseHeroIds.Select(id => Resources.Load<GameObject>("Prefabs/Characters/" + id).GetComponent<BaseCharacter>().GetType());
 		foreach (Type type in new[] { typeof(Vegeta), typeof(Nappa), typeof(Zeus), typeof(Reaper), typeof(Ice0) }) {
-			Assert.Contains(type.Name, ConfigManager.CONFIG_CHARACTERS.Keys);
+			Assert.Contains(type, classes);
 		}
 		gm.aiCtrl.gameObject.SetActive(false);
 		// The pet comes with its owner and keeps beside him as he closes in on the enemy.

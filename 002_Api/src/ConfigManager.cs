@@ -254,7 +254,7 @@ public class ConfigManager : MonoBehaviour
     public static float minHeavyAttackRange = 0.5f;
     public static string[] baseHeroIds = new string[]
     {
-        "Goku", "Hulk", "Ironman", "Vegeta", "GreenArrow", "Thor", "Vivi", "Reaper", "Nappa", "Blood1", "Ice0", "Zeus"
+        "Goku", "Hulk", "Ironman", "Frieza", "GreenArrow", "Thor", "Vivi", "Krobelus", "Dark1", "Blood1", "Ice1", "Zeus"
     };
     public static List<string> baseHeroIdsList = new List<string>(baseHeroIds);
     public static string[] baseMapIds = new string[]
