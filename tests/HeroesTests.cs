@@ -29,7 +29,7 @@ public class HeroesTests
 	[Fact]
 	public void HeroListShowsUnlockedHeroesFirstWithTheirPower()
 	{
-		World.BootToMenu();
+		World.Restart(World.GiveTutorialHero);
 		FromMainMenu.instance.OpenFormHero();
 		World.Run(10);
 		FormHero form = FormHero.instance;
@@ -151,7 +151,7 @@ public class HeroesTests
 	[Fact]
 	public void ExpFillsTheBarAndRankUpRaisesTheHeroLevel()
 	{
-		World.BootToMenu();
+		World.Restart(World.GiveTutorialHero);
 		ConfigManager.AddExp("Goku", 150);
 		Assert.Equal(1.25f, ConfigManager.GetHeroLevelByExp("Goku"));
 		FormUpdate form = OpenUpgradeInMenu();

@@ -53,7 +53,7 @@ public class MenuJobsTests
 	[Fact]
 	public void LeavingAScreenClosesEveryPopUpAndBackClosesThePopUpFirst()
 	{
-		World.BootToMenu();
+		World.Restart(World.GiveTutorialHero);
 		TopBar.instance.OpenPopUpSetting();
 		TopBar.instance.OpenPopUpUserInfo();
 		FromMainMenu.instance.OpenFormFight();
@@ -119,8 +119,8 @@ public class MenuJobsTests
 		Assert.True(FromMainMenu.instance.icon_AttentionCube.activeSelf);
 		Assert.True(FromMainMenu.instance.icon_AttentionDailyReward.activeSelf);
 
-		// The cube is opened; a second start the same day gives no other.
-		Save["gacha"]["gacha_daily"] = 0;
+		// The cubes are opened; a second start the same day gives no other daily one.
+		Save["gacha"]["gacha_daily"] = Save["gacha"]["gacha_tutorial"] = 0;
 		ConfigManager.SaveGame();
 		World.BootToMenu(folder);
 		World.Run(2);

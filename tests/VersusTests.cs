@@ -24,7 +24,7 @@ public class VersusTests
 	[Fact]
 	public void PickingAHeroInTheCarouselStartsAVersusMatchWithIt()
 	{
-		World.BootToMenu();
+		World.Restart(World.GiveTutorialHero);
 		Save["galaxy"]["PYRO"]["isUnlocked"] = true;
 		Save["bosses"]["Thor"]["unlocked"] = true;
 		OpenVersus();
@@ -51,7 +51,7 @@ public class VersusTests
 	[Fact]
 	public void VersusIsLockedUntilPyroAndAHeroOnCooldownCostsRisingDiamondsToFree()
 	{
-		World.BootToMenu();
+		World.Restart(World.GiveTutorialHero);
 		OpenVersus();
 		Assert.Equal(FormFight.instance, GUIManager2.formCurrent);
 		Assert.True(PopUpWarning.instance.gameObject.activeSelf);
@@ -98,7 +98,7 @@ public class VersusTests
 	[Fact]
 	public void WinningAVersusMatchGoesOnToANewOpponentWithTheHealthLeft()
 	{
-		World.BootToMenu();
+		World.Restart(World.GiveTutorialHero);
 		Save["galaxy"]["PYRO"]["isUnlocked"] = true;
 		Save["skippedTutorial"] = true; // no battle tutorial in the way
 		OpenVersus();

@@ -56,14 +56,24 @@ public static class World
 		return folder;
 	}
 
-	/// In the save: every tutorial of the menu and the match is behind the player.
+	/// In the save: every tutorial of the menu and the match is behind the player, who owns the
+	/// tutorial hero.
 	public static void SkipTutorials()
 	{
+		GiveTutorialHero();
 		JsonData save = ConfigManager.DATA_GAMESAVE;
 		save["skippedTutorialGUI"] = save["skippedTutorial"] = true;
 		foreach (string tut in ConfigManager.CONFIG_TutorialsGUI.Keys) {
 			save["tutorialGUI"][tut] = JsonMapper.ToObject("{\"isDone\":true}");
 		}
+	}
+
+	/// In the save: the tutorial hero owned and in the team, its cube opened, as the intro
+	/// tutorial leaves a new player.
+	public static void GiveTutorialHero()
+	{
+		ConfigManager.UnlockHero(ConfigManager.CONFIG_Game["tutorialHero"].ToString());
+		ConfigManager.DATA_GAMESAVE["gacha"]["gacha_tutorial"] = 0;
 	}
 
 	public static void Run(int frames)
