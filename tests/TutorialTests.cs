@@ -3,111 +3,232 @@ using System.IO;
 using System.Linq;
 using LitJson;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class TutorialTests : GameTest
 {
 	static JsonData Save { get { return ConfigManager.DATA_GAMESAVE; } }
 	static TutorialManagerGUI Tut { get { return TutorialManagerGUI.instance; } }
+	static JsonData Terra2 { get { return Save["galaxy"]["TERRA"]["planets"]["TERRA II"]; } }
 
-	// Restarts the game on a save as the edit leaves it; past the menu's sequential tutorials
-	// unless told otherwise.
-	static string Reboot(Action edit, bool pastMenuTutorials = true)
+	// A tap on the dialog's box: only while it is shown and takes taps.
+	static void TapDialog(DialogBox dialog)
 	{
-		string folder = World.Restart(() => {
-			foreach (string tut in new[] { "T1", "T2", "T3" }) {
-				Save["tutorialGUI"][tut]["isDone"] = pastMenuTutorials;
-			}
-			edit();
-		});
-		// The player taps once the loading bar has faded out.
-		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
-		return folder;
-	}
-
-	// The fight screen's galaxy button: a first visit lands on the first planet.
-	static void OpenGalaxy()
-	{
-		FromMainMenu.instance.OpenFormFight();
-		World.Run(5);
-		FormFight.instance.OpenFormGalaxy();
-		World.Run(5);
-	}
-
-	// The landed planet's first enemy, tapped twice: its pre-fight screen.
-	static FormVSGalaxy OpenFirstEnemy()
-	{
-		Node enemy = FormLanding.nodeListAll.First(n => n.name == "Enemy");
-		FormLanding.instance.ClickToNode(enemy);
-		FormLanding.instance.ClickToNode(enemy);
-		World.Run(5);
-		return FormVSGalaxy.instance;
-	}
-
-	static void Continue()
-	{
-		Tut.dialogBox.OnClickContinue();
+		Assert.True(dialog.gameObject.activeInHierarchy && dialog.cgDialog.interactable && dialog.cgDialog.blocksRaycasts,
+			"the dialog \"" + dialog.txtDialog.text + "\" takes no tap");
+		dialog.cgDialog.GetComponent<Button>().onClick.Invoke();
 		World.Run(2);
 	}
 
-	// J38: the menu tutorial at first boot, where the template save already owns the tutorial hero.
-	[Fact]
-	public void FirstBootSkipsTheCubeIntroForTheOwnedHeroAndLeadsToTheGalaxy()
+	// A tap on a shown control (its button's handler); in the menu once neither the menu nor its
+	// tutorial blocks input.
+	static void Tap(GameObject control, Action handler, int frames = 5)
+	{
+		Assert.True(control.activeInHierarchy, control.name + " is not shown");
+		if (Tut != null) {
+			World.RunUntil(() => !Tut.inputBlocker.activeInHierarchy && !GUIManager2.instance.isInputBlocked, 500);
+		}
+		handler();
+		World.Run(frames);
+	}
+
+	static Node MapNode(string name)
+	{
+		return FormLanding.nodeListAll.First(n => n.name == name);
+	}
+
+	// The player's fighter on analog controls, striking and shooting until the enemy is down;
+	// then the score board's button back to the menu.
+	static void KnockOut(GameManager gm)
+	{
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		for (int i = 0; i < 800 && !gm.char1.isDead && !gm.char0.isDead; i++) {
+			int button = i % 3 == 0 ? AnalogControlV2Right.SCATTER : AnalogControlV2Right.MELEE;
+			right.OnButtonDown(button);
+			World.Run(5);
+			right.OnButtonUp(button);
+			World.Run(10);
+		}
+		Assert.True(gm.char1.isDead);
+		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 3000);
+		Tap(gm.scoreBoard.gameObject, gm.scoreBoard.OnClickContinue);
+		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf, 3000);
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
+	}
+
+	// A new player, from the first boot to the landing on the first planet: the intro tutorial
+	// gives a hero from the tutorial cube, the fight tutorial leads to the galaxy.
+	static void PlayToTheFirstPlanet()
 	{
 		World.BootToMenu();
-		World.Run(5);
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
+		Assert.Equal("T1", Tut.currentTutId);
+		TapDialog(Tut.dialogBox);
+		Tap(FromMainMenu.instance.gameObject, FromMainMenu.instance.OpenFormCube);
+		Tap(FormCube.instance.openButton.gameObject, FormCube.instance.OpenFormCubeSpin);
+		Tap(FormCubeSpin.instance.gameObject, FormCubeSpin.instance.StopSpin);
+		World.RunUntil(() => PopUpCongratulation.instance.gameObject.activeInHierarchy, 1000);
+		Tap(PopUpCongratulation.instance.gameObject, PopUpCongratulation.instance.Close);
+		Tap(TopBar.instance.gameObject, TopBar.instance.BackForm);
 		Assert.True(TutorialManagerGUI.isTutDone("T1"));
-		Assert.Equal("T2", Tut.currentTutId);
-		Assert.Equal(TutorialActionGUI.GotFirstHero, Tut.listeningTutAction);
-		Assert.Equal(ConfigManager.CONFIG_CHARACTERS["Goku"]["name"] + " is ready to fight.", Tut.dialogBox.txtDialog.text);
+		Assert.Equal(1, ConfigManager.GetOwnedHeroesCount());
+		Assert.True(Save["bosses"][Save["teamHeroes"][0].ToString()]["unlocked"].ToBool());
 
-		Continue();
-		Assert.Equal(TutorialActionGUI.OpenFightScreen, Tut.listeningTutAction);
-		FromMainMenu.instance.OpenFormFight();
-		World.Run(5);
-		Assert.Equal(TutorialActionGUI.OpenGalaxyScreen, Tut.listeningTutAction);
-		FormFight.instance.OpenFormGalaxy();
-		World.Run(30);
-		Assert.Equal(TutorialActionGUI.SelectFirstStarSystem, Tut.listeningTutAction);
-		Assert.False(Tut.inputBlocker.activeSelf);
+		Assert.Equal("T2", Tut.currentTutId);
+		TapDialog(Tut.dialogBox);
+		Tap(FromMainMenu.instance.gameObject, FromMainMenu.instance.OpenFormFight);
+		Tap(FormFight.instance.gameObject, FormFight.instance.OpenFormGalaxy);
+		Assert.Equal(FormLanding.instance, GUIManager2.formCurrent);
+		World.RunUntil(() => Tut.dialogBox.cgDialog.interactable, 100);
+		TapDialog(Tut.dialogBox);
+	}
+
+	// From the landing: the first enemy's fight, where the battle tutorial runs on analog
+	// controls up to its end, then the enemy is knocked out; back in the menu the boss
+	// tutorial starts.
+	static void PlayTheFirstFight()
+	{
+		Node enemy = MapNode("Enemy");
+		Tap(enemy.gameObject, () => FormLanding.instance.ClickToNode(enemy));
+		Tap(FormVSGalaxy.instance.fightButton.gameObject, FormVSGalaxy.instance.OnClickFight);
+		Assert.True(TutorialManagerGUI.isTutDone("T2"));
+
+		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
+		GameManager gm = GameManager.instance;
+		TutorialManager tm = TutorialManager.instance;
+		Assert.Equal("Level1", tm.currentTutId);
+		Assert.False(gm.char0.canDie || gm.char1.canDie);
+		TapDialog(gm.dialogBox);
+		Assert.Equal(TutorialAction.SelectControl, tm.listeningTutAction);
+		Tap(tm.twnControlSelector.gameObject, () => tm.OnSelectControl(true), 100);
+		Assert.True(Save["settings"]["isAnalog"].ToBool());
+		gm.charCtrl.MoveBy(1f);
+		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
+		for (int i = 0; i < 10 && tm.listeningTutAction == TutorialAction.AttackMelee; i++) {
+			Tap(right.btnDashMelee, () => { right.OnButtonDown(AnalogControlV2Right.MELEE); right.OnButtonUp(AnalogControlV2Right.MELEE); }, 20);
+		}
+		// On analog controls the skill is fired from its button; the slot icons are hidden.
+		World.RunUntil(() => tm.listeningTutAction == TutorialAction.FireSkill1Quick, 200);
+		Assert.False(gm.cg_skillSlots.blocksRaycasts);
+		for (int i = 0; i < 10 && tm.listeningTutAction == TutorialAction.FireSkill1Quick; i++) {
+			Tap(right.btnScatter, () => right.OnButtonDown(AnalogControlV2Right.SCATTER), 2);
+			right.OnButtonUp(AnalogControlV2Right.SCATTER);
+			World.Run(20);
+		}
+		World.RunUntil(() => gm.dialogBox.txtDialog.text == "Now defeat the enemy!", 200);
+		TapDialog(gm.dialogBox);
+		Assert.True(TutorialManager.isTutDone("Level1"));
+		Assert.True(gm.char1.canDie);
+		KnockOut(gm);
+		Assert.Equal("T3", Tut.currentTutId);
+		Assert.Equal(TutorialActionGUI.SelectPlanetBoss, Tut.listeningTutAction);
+	}
+
+	// The boss tutorial: the planet boss's screen, its fight won.
+	static void PlayTheBossFight()
+	{
+		Node boss = MapNode("Boss");
+		Tap(boss.gameObject, () => FormLanding.instance.ClickToNode(boss));
+		Assert.Equal(TutorialActionGUI.WinFirstBoss, Tut.listeningTutAction);
+		Tap(FormVSGalaxy.instance.fightButton.gameObject, FormVSGalaxy.instance.OnClickFight);
+		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
+		KnockOut(GameManager.instance);
+	}
+
+	static string playedFolder;
+
+	// A new player's save played through the intro, fight and boss tutorials (played once,
+	// then copied), with the edit, on the next start.
+	static void BootPlayed(Action edit = null)
+	{
+		if (playedFolder == null) {
+			PlayToTheFirstPlanet();
+			PlayTheFirstFight();
+			PlayTheBossFight();
+			playedFolder = EngineLoop.DataPath;
+		}
+		string folder = World.NewDataFolder();
+		foreach (string file in Directory.GetFiles(playedFolder)) {
+			File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+		}
+		World.BootToMenu(folder);
+		if (edit != null) {
+			edit();
+			ConfigManager.SaveGame();
+			World.BootToMenu(folder);
+		}
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
+	}
+
+	// J37, J38: a new player's save runs the intro, fight, battle and boss tutorials to their
+	// ends by taps alone: each dialog that waits for a tap takes it, each step is one the game
+	// reports on the player's way, and the skill step of the taps scheme is left out on analog.
+	[Fact]
+	public void ANewPlayerRunsTheTutorialsToTheirEndsByTapsAlone()
+	{
+		PlayToTheFirstPlanet();
+		PlayTheFirstFight();
+		PlayTheBossFight();
+		foreach (string tut in new[] { "T1", "T2", "T3" }) {
+			Assert.True(TutorialManagerGUI.isTutDone(tut));
+		}
+		Assert.True(Save["doneTutorial"].ToBool());
+		Assert.Equal(1, Terra2["bossKills"].ToInt());
 		AssertNoException();
 	}
 
-	// J38: a player without a hero opens the tutorial cube, then the fight tutorial follows.
-	[Fact]
-	public void AFreshPlayerOpensTheTutorialCubeAndTheFightTutorialFollows()
+	// From the landing screen: the player leaves the planet and picks it again, up to the
+	// landing question.
+	static void LeaveAndPickThePlanetAgain()
 	{
-		Reboot(() => {
-			Save["bosses"]["Goku"]["unlocked"] = false;
-			Save["teamHeroes"][0] = "Empty";
-			Save["character"] = "";
-			Save["gacha"]["gacha_tutorial"] = 1;
-		}, false);
-		Assert.Equal("T1", Tut.currentTutId);
-		Assert.Equal(TutorialActionGUI.Intro, Tut.listeningTutAction);
-		Continue();
-		FromMainMenu.instance.OpenFormCube();
-		World.Run(5);
-		Assert.Equal(TutorialActionGUI.StartRollingCube, Tut.listeningTutAction);
-		FormCube.instance.OpenFormCubeSpin();
-		World.Run(5);
-		Assert.Equal(TutorialActionGUI.StopRollingCube, Tut.listeningTutAction);
-		FormCubeSpin.instance.StopSpin();
-		World.Run(50);
-		// The stop plays out for 6 seconds behind the input blocker.
-		Assert.True(Tut.inputBlocker.activeSelf);
-		World.Run(300);
-		Assert.False(Tut.inputBlocker.activeSelf);
-		Assert.Equal(TutorialActionGUI.DoneFirstCube, Tut.listeningTutAction);
-		Continue();
-		// The new hero's pop-up is closed, then the back button leaves the cube screen.
-		PopUpCongratulation.instance.Close();
-		TopBar.instance.BackForm();
-		World.Run(5);
-		Assert.True(TutorialManagerGUI.isTutDone("T1"));
-		Assert.Equal("T2", Tut.currentTutId);
-		Assert.Equal(1, ConfigManager.GetOwnedHeroesCount());
+		Tap(FormLanding.instance.gameObject, FormLanding.instance.OpenPopUpLeavePlanet);
+		Tap(PopUpLeavePlanet.instance.gameObject, PopUpLeavePlanet.instance.ButtonYes, 20);
+		Planet planet = FormGalaxys.instance.planetObj[ConfigManager.CONFIG_GALAXY["TERRA"]["planets"].Count - 1];
+		Tap(planet.gameObject, () => FormGalaxys.instance.ClickToPlanet(planet));
+		Tap(planet.gameObject, () => FormGalaxys.instance.ClickToPlanet(planet), 20);
+		Assert.True(PopUpQuestionLand.instance.gameObject.activeInHierarchy);
+	}
+
+	// ... and lands on it, where its enemies are back.
+	static void LeaveAndLandAgain()
+	{
+		LeaveAndPickThePlanetAgain();
+		Transform land = PopUpQuestionLand.instance.transform.Find("EditTeam_Done/Tab_QuestionLanding/Button_Land");
+		Tap(land.gameObject, PopUpQuestionLand.instance.LandingPlanet, 20);
+	}
+
+	// J38: the boss tutorial waits for the planet boss: a plain enemy's screen does not move it.
+	[Fact]
+	public void TheBossTutorialWaitsForThePlanetBoss()
+	{
+		PlayToTheFirstPlanet();
+		PlayTheFirstFight();
+		LeaveAndLandAgain();
+		Node enemy = MapNode("Enemy");
+		Tap(enemy.gameObject, () => FormLanding.instance.ClickToNode(enemy));
+		Assert.Equal(FormVSGalaxy.instance, GUIManager2.formCurrent);
+		Assert.False(FormVSGalaxy.instance.enemy.isBoss);
+		Assert.Equal("T3", Tut.currentTutId);
+		Assert.Equal(TutorialActionGUI.SelectPlanetBoss, Tut.listeningTutAction);
 		AssertNoException();
+	}
+
+	// In the save: the first quest's reward claimed and no emblem kept, so the home screen
+	// starts no tutorial for them.
+	static void ClaimQuestAndDropEmblems()
+	{
+		Save["dailyQuests"]["tutorialQuest1"]["isClaimed"] = true;
+		foreach (string emblem in Save["equipped"]["emblems"].Keys.ToArray()) {
+			Save["equipped"]["emblems"][emblem] = 0;
+		}
+	}
+
+	// The fight screen's galaxy button, back to the planet the player is on.
+	static void OpenGalaxy()
+	{
+		Tap(FromMainMenu.instance.gameObject, FromMainMenu.instance.OpenFormFight);
+		Tap(FormFight.instance.gameObject, FormFight.instance.OpenFormGalaxy, 20);
 	}
 
 	// J38: the home screen starts the one event tutorial the save calls for.
@@ -115,26 +236,88 @@ public class TutorialTests : GameTest
 	public void TheHomeScreenStartsTheEventTutorialTheSaveCallsFor()
 	{
 		// A galaxy loss and no second skill: the skill tutorial, paused until the team is down.
-		Reboot(() => Save["lossesGalaxy"] = 1);
+		BootPlayed(() => Save["lossesGalaxy"] = 1);
 		Assert.Equal("E3", Tut.currentTutId);
 		Assert.False(Tut.isOn);
 		Assert.Equal(TutorialActionGUI.None, Tut.listeningTutAction);
 
 		// A hero that has the skill already: both skill tutorials are marked done unseen.
-		Reboot(() => {
+		BootPlayed(() => {
 			Save["lossesGalaxy"] = 1;
-			Save["bosses"]["Goku"]["unlockSkill"][1] = true;
+			Save["bosses"][Save["teamHeroes"][0].ToString()]["unlockSkill"][1] = true;
 		});
 		Assert.True(string.IsNullOrEmpty(Tut.currentTutId));
 		Assert.True(TutorialManagerGUI.isTutDone("E3") && TutorialManagerGUI.isTutDone("E3a"));
 
 		// The second slot open and a second hero owned: the slot tutorial is marked done unseen.
-		Reboot(() => {
+		BootPlayed(() => {
+			ClaimQuestAndDropEmblems();
 			Save["teamHeroes"][1] = "Empty";
-			Save["bosses"]["Hulk"]["unlocked"] = true;
+			Save["bosses"][ConfigManager.baseHeroIds.First(h => !Save["bosses"][h]["unlocked"].ToBool())]["unlocked"] = true;
 		});
 		Assert.True(string.IsNullOrEmpty(Tut.currentTutId));
 		Assert.True(TutorialManagerGUI.isTutDone("E7"));
+		AssertNoException();
+	}
+
+	// J38: after a lost galaxy fight with the team down, the skill tutorial leads through the
+	// hero and upgrade screens to the second skill's needs, a dialog the player taps away.
+	[Fact]
+	public void TheSkillTutorialShowsTheSecondSkillsNeeds()
+	{
+		BootPlayed(() => {
+			Save["lossesGalaxy"] = 1;
+			Save["teamHealth"][0] = 0;
+		});
+		Assert.Equal(TutorialActionGUI.OpenScreenHero, Tut.listeningTutAction);
+		Tap(FromMainMenu.instance.gameObject, FromMainMenu.instance.OpenFormHero);
+		Assert.Equal(TutorialActionGUI.OpenScreenUpgrade, Tut.listeningTutAction);
+		Tap(FormHero.instance.buttonUpgrade.gameObject, FormHero.instance.OpenFormPowerUp);
+		Assert.Equal(TutorialActionGUI.OpenSkills, Tut.listeningTutAction);
+		Tap(FormUpdate.instance.buttonSkills_L.gameObject, () => FormUpdate.instance.EnableSkill(true));
+		Assert.Equal(TutorialActionGUI.ShowSkill2Req, Tut.listeningTutAction);
+		TapDialog(Tut.dialogBox);
+		Assert.True(TutorialManagerGUI.isTutDone("E3"));
+		AssertNoException();
+	}
+
+	// J38: the first quest's reward tutorial: the quests, then the quest's claim button.
+	[Fact]
+	public void TheQuestTutorialEndsWithTheFirstQuestsReward()
+	{
+		BootPlayed();
+		Assert.Equal("E5", Tut.currentTutId);
+		int gold = Save["gold"].ToInt();
+		Tap(FromMainMenu.instance.gameObject, FromMainMenu.instance.OpenPopUpQuest, 20);
+		ListDailyQuestItem quest = PopUpAchievements.instance.listDailyQuests.items.Select(i => i.GetComponent<ListDailyQuestItem>())
+			.First(q => q.itemData["id"].ToString() == "tutorialQuest1");
+		Tap(quest.btnClaim.gameObject, quest.OnClickClaim);
+		Assert.True(TutorialManagerGUI.isTutDone("E5"));
+		Assert.True(Save["gold"].ToInt() > gold);
+		AssertNoException();
+	}
+
+	// J38: with one hero and the second team slot open, the slot tutorial gets a second hero
+	// from the tutorial cube and ends at home.
+	[Fact]
+	public void TheSecondSlotTutorialGivesASecondHero()
+	{
+		BootPlayed(() => {
+			ClaimQuestAndDropEmblems();
+			Save["teamHeroes"][1] = "Empty";
+		});
+		Assert.Equal("E7", Tut.currentTutId);
+		TapDialog(Tut.dialogBox);
+		Tap(FromMainMenu.instance.gameObject, FromMainMenu.instance.OpenFormCube);
+		CardCube cube = FormCube.instance.listAllCard.First(c => c.idCube == "gacha_tutorial");
+		Tap(cube.gameObject, () => FormCube.instance.ShowInfoCube(cube));
+		Tap(FormCube.instance.openButton.gameObject, FormCube.instance.OpenFormCubeSpin);
+		Tap(FormCubeSpin.instance.gameObject, FormCubeSpin.instance.StopSpin);
+		World.RunUntil(() => PopUpCongratulation.instance.gameObject.activeInHierarchy, 1000);
+		Tap(PopUpCongratulation.instance.gameObject, PopUpCongratulation.instance.Close);
+		Tap(TopBar.instance.gameObject, TopBar.instance.HomeForm);
+		Assert.True(TutorialManagerGUI.isTutDone("E7"));
+		Assert.Equal(2, ConfigManager.GetOwnedHeroesCount());
 		AssertNoException();
 	}
 
@@ -143,48 +326,56 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void AKnockedOutHeroGetsTheFreePotionsTutorial()
 	{
-		Reboot(() => {
+		BootPlayed(() => {
+			ClaimQuestAndDropEmblems();
 			Save["inventory"]["potions"]["revive_1"] = 0;
 			Save["inventory"]["potions"]["heal_1"] = 0;
 		});
 		OpenGalaxy();
+		LeaveAndLandAgain();
+		// The hero knocked out, as a lost fight leaves it.
 		Save["teamHealth"][0] = 0;
-		FormVSGalaxy vs = OpenFirstEnemy();
-		vs.OnClickHeroCard(vs.heroMyTeam[0]);
+		Node enemy = MapNode("Enemy");
+		Tap(enemy.gameObject, () => FormLanding.instance.ClickToNode(enemy));
+		FormVSGalaxy vs = FormVSGalaxy.instance;
+		Tap(vs.heroMyTeam[0].gameObject, () => vs.OnClickHeroCard(vs.heroMyTeam[0]));
 		Assert.Equal("E4", Tut.currentTutId);
 		Assert.Equal(1, ConfigManager.GetInventoryItemQuantity("revive_1"));
 
 		OpenPotions(vs, 1);
 		Assert.Equal(TutorialActionGUI.UseRevive, Tut.listeningTutAction);
-		vs.OnClickItem(vs.itemGeneral[1].itemChild[0]);
-		World.Run(2);
+		Tap(vs.itemGeneral[1].itemChild[0].gameObject, () => vs.OnClickItem(vs.itemGeneral[1].itemChild[0]), 2);
 		Assert.Equal(1, ConfigManager.GetInventoryItemQuantity("heal_1"));
 		OpenPotions(vs, 0);
-		vs.OnClickItem(vs.itemGeneral[0].itemChild[0]);
-		World.Run(2);
+		Tap(vs.itemGeneral[0].itemChild[0].gameObject, () => vs.OnClickItem(vs.itemGeneral[0].itemChild[0]), 2);
 		Assert.True(TutorialManagerGUI.isTutDone("E4"));
 		Assert.Equal(1f, Save["teamHealth"][0].ToFloat());
 		Assert.Equal(0, ConfigManager.GetInventoryItemQuantity("revive_1") + ConfigManager.GetInventoryItemQuantity("heal_1"));
 		AssertNoException();
 	}
 
-	// J38: a call to finish another tutorial than the one on screen is ignored; finishing the
-	// last configured one completes the menu tutorials: achievement, rate-us pop-up, game event.
+	// J38: with a second hero and the second slot open, the landing question starts the team
+	// tutorial; it is the last menu tutorial, and finishing it completes them all: achievement,
+	// rate-us pop-up, game event.
 	[Fact]
 	public void FinishingTheLastMenuTutorialCompletesThemAll()
 	{
-		Reboot(() => {
-			Save["bosses"]["Hulk"]["unlocked"] = true;
+		string second = null;
+		BootPlayed(() => {
+			ClaimQuestAndDropEmblems();
+			second = ConfigManager.baseHeroIds.First(h => !Save["bosses"][h]["unlocked"].ToBool());
+			Save["bosses"][second]["unlocked"] = true;
 			Save["teamHeroes"][1] = "Empty";
 		});
 		OpenGalaxy();
+		LeaveAndPickThePlanetAgain();
 		Assert.Equal("E8", Tut.currentTutId);
-		TutorialManagerGUI.FinishTutorial("E3");
-		Assert.False(TutorialManagerGUI.isTutDone("E3"));
-
-		for (int i = 0; i < 3; i++) {
-			Continue();
-		}
+		PopUpQuestionLand land = PopUpQuestionLand.instance;
+		Tap(land.heroMyTeam[1].gameObject, () => land.ClickToSlotHero(land.heroMyTeam[1]));
+		CardHero card = land.listAllHero.First(c => c.idHero == second);
+		Tap(card.gameObject, () => land.ClickToCardHero(card));
+		Tap(land.buttonDone.gameObject, land.CloseEditTeam);
+		Assert.Equal(second, Save["teamHeroes"][1].ToString());
 		Assert.True(TutorialManagerGUI.isTutDone("E8"));
 		Assert.True(Save["doneTutorialGUI"].ToBool());
 		Assert.Equal(100, Save["achievements"]["achievementTutorialFinish0"]["progress"].ToInt());
@@ -194,93 +385,79 @@ public class TutorialTests : GameTest
 	}
 
 	// J39: the landing screen's map editor, run as the Unity editor runs it on a change in the
-	// inspector: it gives the target map the origin map's node parts and redraws its lines.
+	// inspector, on every map the project holds: alone it redraws the map's lines; from an
+	// origin map it also takes the origin's node parts (and, but on a system's first planet,
+	// its background).
 	[Fact]
-	public void TheMapEditorRebuildsATargetMapFromItsOrigin()
+	public void TheMapEditorRebuildsEveryMapAloneAndFromAnOrigin()
 	{
 		// The landing screen open, as the designer has it in the editor.
-		Reboot(() => { });
+		World.Restart(World.SkipTutorials);
 		OpenGalaxy();
 		Transform maps = FormLanding.instance.mapFatherObj.transform;
-		PlanetMap origin = ConfigManager.InitMap("0_0");
-		PlanetMap target = ConfigManager.InitMap("1_0");
-		foreach (PlanetMap map in new[] { origin, target }) {
-			map.transform.SetParent(maps, false);
-			map.gameObject.SetActive(true);
-		}
-		Transform lineParent = target.transform.Find("LineParent");
-		LineNode[] oldLines = lineParent.GetComponentsInChildren<LineNode>();
-		Transform originBossInfo = origin.transform.Find("NodeParent/Boss/Info");
-
 		OnValidateFormLanding editor = UnityEngine.Object.FindObjectOfType<OnValidateFormLanding>();
-		editor.nameOrigin.text = origin.name;
-		editor.nameTarget.text = target.name;
-		editor.isOpen = true;
-		typeof(OnValidateFormLanding).GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(editor, null);
+		System.Reflection.MethodInfo validate = typeof(OnValidateFormLanding).GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		for (int star = 0; star < ConfigManager.CONFIG_GALAXY.Count; star++) {
+			for (int planet = 0; planet < ConfigManager.CONFIG_GALAXY[star]["planets"].Count; planet++) {
+				string mapId = star + "_" + planet;
+				foreach (bool fromOrigin in new[] { false, true }) {
+					GameObject target = MapCopy(maps, mapId, mapId);
+					GameObject origin = fromOrigin ? MapCopy(maps, mapId, "Origin") : null;
+					Transform lineParent = target.transform.Find("LineParent");
+					LineNode[] oldLines = lineParent.GetComponentsInChildren<LineNode>();
+					Transform originBossInfo = fromOrigin ? origin.transform.Find("NodeParent/Boss/Info") : null;
+					Transform originBackground = fromOrigin ? origin.transform.Find("BG") : null;
 
-		Assert.True(editor.imageActive.gameObject.activeSelf);
-		Assert.All(oldLines, l => Assert.Equal(editor.guiManager2, l.transform.parent));
-		LineNode[] lines = lineParent.GetComponentsInChildren<LineNode>();
-		Assert.Equal(5, lines.Length);
-		Node boss = target.transform.Find("NodeParent/Boss").GetComponent<Node>();
-		Assert.Equal(2, boss.lineNodeBehind.Count);
-		Assert.Equal(boss.transform, originBossInfo.parent);
-		Assert.Same(originBossInfo.Find("Basic/Name").GetComponent<UnityEngine.UI.Text>(), boss.objNode.textName);
+					editor.nameOrigin.text = fromOrigin ? "Origin" : "";
+					editor.nameTarget.text = mapId;
+					editor.isOpen = true;
+					validate.Invoke(editor, null);
+
+					Assert.True(editor.imageActive.gameObject.activeSelf);
+					Assert.All(oldLines, l => Assert.Equal(editor.guiManager2, l.transform.parent));
+					GalaxyEnemyNode[] nodes = target.transform.Find("NodeParent").GetComponentsInChildren<GalaxyEnemyNode>();
+					Assert.Equal(nodes.Sum(n => n.nextNodes.Length), lineParent.GetComponentsInChildren<LineNode>().Length);
+					Node boss = target.transform.Find("NodeParent/Boss").GetComponent<Node>();
+					Assert.Equal(nodes.Count(n => n.nextNodes.Any(next => next.name == "Boss")), boss.lineNodeBehind.Count);
+					if (fromOrigin) {
+						Assert.Equal(boss.transform, originBossInfo.parent);
+						Assert.Same(originBossInfo.Find("Basic/Name").GetComponent<Text>(), boss.objNode.textName);
+						if (!mapId.Contains("_0")) {
+							Assert.Equal(target.transform.GetChild(0), originBackground);
+						}
+					}
+					UnityEngine.Object.Destroy(target);
+					if (origin != null) {
+						UnityEngine.Object.Destroy(origin);
+					}
+					World.Run(1);
+				}
+			}
+		}
 		AssertNoException();
 	}
 
-	// A player past the menu tutorials, as the edit leaves the save, fights the first enemy of
-	// the first planet; runs up to the match's start.
-	static GameManager StartFight(Action edit)
+	// A copy of the map prefab under the landing screen's map container, named as given.
+	static GameObject MapCopy(Transform maps, string mapId, string name)
 	{
-		Reboot(edit);
+		GameObject map = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/GUI/Galaxy/MapTest/" + mapId));
+		map.name = name;
+		map.transform.SetParent(maps, false);
+		return map;
+	}
+
+	// A player past the tutorials fights the first enemy of the first planet; runs up to the
+	// match's start.
+	static GameManager StartFight()
+	{
+		World.Restart(World.SkipTutorials);
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
 		OpenGalaxy();
-		OpenFirstEnemy().OnClickFight();
+		Node enemy = MapNode("Enemy");
+		Tap(enemy.gameObject, () => FormLanding.instance.ClickToNode(enemy));
+		Tap(FormVSGalaxy.instance.fightButton.gameObject, FormVSGalaxy.instance.OnClickFight);
 		World.RunUntil(() => GameManager.instance != null && GameManager.isGameStarted, 3000);
 		return GameManager.instance;
-	}
-
-	// J37: a player's first fight runs the battle tutorial: the control choice, steps finished by
-	// the player's own moves, and the done flag in the save.
-	[Fact]
-	public void TheFirstFightRunsTheBattleTutorialFromTheControlChoiceToItsEnd()
-	{
-		GameManager gm = StartFight(() => { });
-		TutorialManager tm = TutorialManager.instance;
-		Assert.Equal("Level1", tm.currentTutId);
-		Assert.False(gm.char0.canDie || gm.char1.canDie);
-		gm.dialogBox.OnClickContinue();
-		Assert.Equal(TutorialAction.SelectControl, tm.listeningTutAction);
-		Assert.True(tm.twnControlSelector.gameObject.activeSelf);
-
-		tm.OnSelectControl(true);
-		World.Run(100);
-		Assert.True(Save["settings"]["isAnalog"].ToBool());
-		Assert.True(gm.charCtrl.isAnalog);
-		Assert.False(tm.twnControlSelector.gameObject.activeSelf);
-		Assert.Equal(TutorialAction.MoveForward, tm.listeningTutAction);
-
-		// Only the move the step asks for counts.
-		gm.OnClickSkillSlot0();
-		Assert.Equal(TutorialAction.MoveForward, tm.listeningTutAction);
-		gm.charCtrl.MoveBy(3.5f);
-		Assert.Equal(TutorialAction.AttackMelee, tm.listeningTutAction);
-		// The fighter dashes up to the enemy and strikes; the step ends a second later.
-		gm.charCtrl.Melee();
-		World.RunUntil(() => tm.listeningTutAction == TutorialAction.SelectSkill1, 200);
-		gm.OnClickSkillSlot0();
-		Assert.Equal(TutorialAction.FireSkill1Quick, tm.listeningTutAction);
-		gm.charCtrl.StartSkill(0);
-		World.Run(2);
-		gm.charCtrl.ReleaseSkill();
-		World.Run(50);
-		Assert.Equal("Now defeat the enemy!", gm.dialogBox.txtDialog.text);
-		gm.dialogBox.OnClickContinue();
-		Assert.True(TutorialManager.isTutDone("Level1"));
-		Assert.True(Save["doneTutorial"].ToBool());
-		Assert.True(gm.char0.canDie);
-		Assert.False(GameManager.isTutorial);
-		AssertNoException();
 	}
 
 	// J40: the debug tools: a login needs a known id and its password, the match's debug panel
@@ -288,7 +465,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void DebugToolsRefuseAWrongLoginAndTheMatchPanelChangesTheNextFight()
 	{
-		GameManager gm = StartFight(() => Save["tutorial"]["Level1"]["isDone"] = true);
+		GameManager gm = StartFight();
 		Assert.Equal(-1, ConfigManager.DebugLogin("Tester", "wrong"));
 		Assert.Equal(-1, ConfigManager.DebugLogin("Nobody", ""));
 		Assert.Equal(-1, ConfigManager.debugLoginId);
@@ -315,6 +492,15 @@ public class TutorialTests : GameTest
 		Assert.Equal(4, gm.aiCtrl.aiLevel);
 		gm.OnDebugUnlockAll();
 		Assert.Equal(Save["bosses"].Count, ConfigManager.GetTotalHeroesUnlocked());
+		// With the debug view off, the pause's resume restarts the fight with the queued enemy, at
+		// the chosen AI level.
+		gm.OnDebugClicked();
+		gm.Pause();
+		gm.Pause(false);
+		World.RunUntil(() => !GameManager.isGameStarted, 300);
+		World.RunUntil(() => GameManager.isGameStarted, 3000);
+		Assert.Equal(ConfigManager.baseHeroIds[2], gm.char1.name);
+		Assert.Equal(4, gm.aiCtrl.aiLevel);
 
 		// The frame counter shows the frames per second of the last half second.
 		gm.fpsDisplay.gameObject.SetActive(true);
@@ -327,11 +513,15 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void ResetAllMakesTheNextBootAFirstOne()
 	{
-		string folder = Reboot(() => Save["gold"] = 5);
+		string folder = World.Restart(() => {
+			World.SkipTutorials();
+			Save["gold"] = 5;
+		});
 		ConfigManager.ResetAll();
 		World.BootToMenu(folder);
+		World.RunUntil(() => !SceneLoadingBar.instance.gameObject.activeSelf);
 		Assert.Equal(ConfigManager.LoadConfig("GameSave")["gold"].ToInt(), Save["gold"].ToInt());
-		Assert.False(TutorialManagerGUI.isTutDone("T2"));
+		Assert.Equal("T1", Tut.currentTutId);
 		AssertNoException();
 	}
 

@@ -56,8 +56,10 @@ public class FormVSGalaxy : FormBase2
 		Refresh();
 
 		TutorialManagerGUI.OnFinishAction(TutorialActionGUI.SelectFirstEnemy);
-		TutorialManagerGUI.OnFinishAction(TutorialActionGUI.SelectPlanetBoss);
-		TutorialManagerGUI.OnFinishAction(TutorialActionGUI.SelectPlanetBoss_second);
+		if (enemy.isBoss) {
+			TutorialManagerGUI.OnFinishAction(TutorialActionGUI.SelectPlanetBoss);
+			TutorialManagerGUI.OnFinishAction(TutorialActionGUI.SelectPlanetBoss_second);
+		}
 	}
 
 	static bool IsHeroSlot(int slot)

@@ -2609,6 +2609,8 @@ public class GameManager : BaseGameObject
         index--;
         // Debug hero changes are only queued. They take effect on the next unpause through
         // DebugChange.
+        // Kept as the match's forced level, so InitAI applies it again when the fight restarts.
+        aiLevel = index + 1;
         if (aiCtrl.aiLevel != index + 1)
         {
             aiCtrl.ApplyDifLevel(index + 1);

@@ -435,7 +435,7 @@ public class TutorialManagerGUI : MonoBehaviour {
                 hand.PlayAnimTap();
                 break;
             case TutorialActionGUI.ClaimFirstAchReward:
-                // WaitAchievement blocks input until the achievement list has loaded, then focuses
+                // WaitAchievement blocks input until the quest list has loaded, then focuses
                 // its first claim button. Vertical scrolling is locked so that button stays under
                 // the focus box until the claim unlocks it.
                 StartCoroutine(WaitAchievement());
@@ -689,7 +689,7 @@ public class TutorialManagerGUI : MonoBehaviour {
         }
         SetBlockInput(false);
 
-        focusBox.FocusOn(PopUpAchievements.instance.listAchievement.items[0].GetComponent<ListAchievementItem>().btnClaim.transform, new Vector2(380, 140));
+        focusBox.FocusOn(PopUpAchievements.instance.listDailyQuests.items[0].GetComponent<ListDailyQuestItem>().btnClaim.transform, new Vector2(380, 140));
         hand.PlayAnimTap();
     }
 

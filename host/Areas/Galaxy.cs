@@ -19,6 +19,19 @@ public static partial class Scenes
 		// A planet or star boss fight plays boss music.
 		SceneBuilder.ArraySizes["GameManager.bgms_boss"] = 1;
 		EngineLoop.RegisterAsset("Prefabs/GUI/Galaxy/MapTest/", PlanetMapPrefab);
+		EngineLoop.RegisterAsset(GalaxyCard, path => {
+			CardHero card = Prefabs.Build("CardHero", typeof(RectTransform), typeof(Image), typeof(Toggle), typeof(CardHero)).GetComponent<CardHero>();
+			card.lockObject.SetActive(false);
+			card.activeObj.SetActive(false);
+			return card.gameObject;
+		});
+		// The line a map node draws to each next node: a LineNode whose first child is the
+		// stretched line image.
+		EngineLoop.RegisterAsset(GalaxyLine, path => {
+			GameObject line = Part("LineNode", null, typeof(RectTransform), typeof(LineNode));
+			line.GetComponent<LineNode>().image = Part("Image", line.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+			return line;
+		});
 	}
 
 	static partial void GalaxyScene(GameObject root)
@@ -62,15 +75,9 @@ public static partial class Scenes
 		landing.twnScale_EffectSelected = Tween<TweenScale>(landing.effectSelected);
 		landing.twnAlpha_EffectSelected = Tween<TweenAlpha>(landing.effectSelected);
 
-		// Land-confirm pop-up: hero cards made from a card template; the edit and done buttons
-		// fade, the panels slide.
-		GameObject card = Part("CardHero", land.factoryCard.transform, typeof(RectTransform), typeof(Image), typeof(Toggle), typeof(CardHero));
-		card.SetActive(false);
-		SceneBuilder.Wire(card);
-		CardHero template = card.GetComponent<CardHero>();
-		template.lockObject.SetActive(false);
-		template.activeObj.SetActive(false);
-		land.factoryCard.componentBase = card;
+		// Land-confirm pop-up: hero cards made from a card template (a prefab, so its copies
+		// show); the edit and done buttons fade, the panels slide.
+		land.factoryCard.componentBase = Resources.Load<GameObject>(GalaxyCard);
 		land.cardNone.idCard = -1;
 		Tween<TweenAlpha>(land.buttonEditTeam.gameObject);
 		Tween<TweenAlpha>(land.buttonDone.gameObject);
@@ -128,7 +135,10 @@ public static partial class Scenes
 		return group;
 	}
 
-	// A planet map "<system>_<planet>": the landing zone, then two branches to the boss, one
+	const string GalaxyLine = "HostPrefabs/Galaxy/LineNode";
+	const string GalaxyCard = "HostPrefabs/Galaxy/CardHero";
+
+	// A planet map "<system>_<planet>": its background, the landing zone, then two branches to the boss, one
 	// through an enemy, one through an item and a mystery (buff) node.
 	//   Landing Zone → Enemy → Boss
 	//   Landing Zone → Item → Mystery → Boss
@@ -143,6 +153,7 @@ public static partial class Scenes
 		PitchZoom zoom = map.GetComponent<PitchZoom>();
 		zoom.minValue = 0.6f;
 		zoom.maxValue = 1.4f;
+		Part("BG", map.transform, typeof(RectTransform), typeof(Image));
 		Transform nodeParent = Part("NodeParent", map.transform, typeof(RectTransform)).transform;
 		Transform lineParent = Part("LineParent", map.transform, typeof(RectTransform)).transform;
 
@@ -163,6 +174,8 @@ public static partial class Scenes
 			nodes[i].nodeGID = mapId + "_" + i;
 			nodes[i].GetComponent<Node>().id = i;
 			nodes[i].GetComponent<Node>().objNode = nodes[i];
+			nodes[i].GetComponent<Node>().linePrefab = Resources.Load<GameObject>(GalaxyLine);
+			nodes[i].GetComponent<Node>().lineParent = lineParent.gameObject;
 		}
 		Link(lineParent, landing, enemy, item);
 		Link(lineParent, enemy, boss);

@@ -64,6 +64,12 @@ public static partial class Scenes
 			row.textRankUpdate.gameObject.AddComponent<Outline>();
 		}
 		update.popUpUpgradeIndex.textRank.gameObject.AddComponent<Outline>();
+		// The skills button's icon (its first child) and each skill card's image, which the
+		// skill tutorial focuses.
+		new GameObject("Icon", typeof(RectTransform), typeof(Image)).transform.SetParent(update.buttonSkills_L.transform, false);
+		foreach (CardCube skill in update.skillList) {
+			skill.gameObject.AddComponent<Image>();
+		}
 	}
 
 	// The menu's pop-up of the type (a child of the root container), in place of the blank one

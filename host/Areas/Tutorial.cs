@@ -18,6 +18,10 @@ public static partial class Scenes
 			cam.tag = "MainCamera";
 			cam.orthographic = true;
 		}
+		// The menu tutorial's input blocker shows only while the tutorial holds input.
+		TutorialManagerGUI tut = TutFind<TutorialManagerGUI>(root);
+		tut.inputBlocker.SetActive(false);
+		TutContinue(tut.dialogBox);
 		// The menu tutorial points at these buttons by their names in the scene.
 		Transform home = TutFind<FromMainMenu>(root).transform;
 		foreach (string b in new[] { "Cube", "Fight", "Hero" }) {
@@ -67,6 +71,13 @@ public static partial class Scenes
 		tm.twnControlSelector.to = 1;
 		tm.twnControlSelector.SetOnFinished(tm.OnControlSelectorFadedOut);
 		tm.twnControlSelector.gameObject.SetActive(false);
+		TutContinue(TutFind<GameManager>(root).dialogBox);
+	}
+
+	// A tap on the dialog's box continues it (the box takes taps only while its group lets it).
+	static void TutContinue(DialogBox box)
+	{
+		box.cgDialog.gameObject.AddComponent<Button>().onClick.AddListener(box.OnClickContinue);
 	}
 
 	static T TutTween<T>(GameObject go) where T : UITweener
