@@ -65,9 +65,9 @@ public class HeroesTests
 		FormUpdate form = OpenUpgradeInMenu();
 		IndexUpdate health = form.indexUpdate[0];
 		int gold = ConfigManager.DATA_GAMESAVE["gold"].ToInt(), rep = ConfigManager.DATA_GAMESAVE["rep"].ToInt();
-		// Level 10 costs upgradePriceBase * upgradePriceRate^10 gold, and the row asks 5% of it in rep.
+		// Level 10 costs upgradePriceBase * upgradePriceRate^10 gold, and the row asks upgradeRepPerGold of it in rep.
 		int goldCost = Mathf.RoundToInt(ConfigManager.CONFIG_Game["upgradePriceBase"].ToFloat() * Mathf.Pow(ConfigManager.CONFIG_Game["upgradePriceRate"].ToFloat(), 10));
-		int repCost = Mathf.RoundToInt(goldCost * 0.05f);
+		int repCost = Mathf.RoundToInt(goldCost * ConfigManager.CONFIG_Game["upgradeRepPerGold"].ToFloat());
 		form.OpenPopUpUpgradeIndex(health);
 		Assert.True(form.popUpUpgradeIndex.buttonUpgrade.interactable);
 		form.popUpUpgradeIndex.ClosePopUp();
