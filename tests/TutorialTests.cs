@@ -50,7 +50,7 @@ public class TutorialTests : GameTest
 			right.OnButtonUp(button);
 			World.Run(10);
 		}
-		Assert.True(gm.char1.isDead);
+		Assert.True(gm.char1.isDead, "the enemy stands; the player is " + (gm.char0.isDead ? "down" : "up") + ", the match " + (GameManager.isGameStarted ? "on" : "over"));
 		World.RunUntil(() => gm.scoreBoard.gameObject.activeSelf, 3000);
 		Tap(gm.scoreBoard.gameObject, gm.scoreBoard.OnClickContinue);
 		World.RunUntil(() => GUIManager2.instance != null && GUIManager2.instance.rootContainer.activeSelf, 3000);

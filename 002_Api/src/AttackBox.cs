@@ -460,7 +460,8 @@ public class AttackBox : MonoBehaviour
         BasePet pet = col.GetComponent<BasePet>();
 
         BaseCharacter bc = col.GetComponent<BaseCharacter>();
-		if (bc != null && owner.teamId != bc.teamId && affectCharacters)
+		// A pet is a BaseCharacter too; its hits are the pet branch's below (half to its owner).
+		if (bc != null && pet == null && owner.teamId != bc.teamId && affectCharacters)
 		{
             // Dark fighters can dodge by backtracking unless the attacker is transformed or
             // electric, or the dodge is on cooldown; a Dark planet doubles the planet bonus
