@@ -114,10 +114,7 @@ public class MatchTests : GameTest
 		// The heavy is over: the next shot fires.
 		World.Run(20);
 		Assert.False(gm.char0.isUsingHeavyAttack);
-		float mana = gm.char0.mana;
-		Shoot();
-		World.Run(20);
-		Assert.True(gm.char0.mana < mana);
+		AssertTheNextShotFires();
 		AssertNoException();
 	}
 
@@ -134,10 +131,7 @@ public class MatchTests : GameTest
 		right.OnButtonUp(AnalogControlV2Right.SHIELD);
 		World.Run(5);
 		Assert.False(gm.char0.isBlocking);
-		float mana = gm.char0.mana;
-		Shoot();
-		World.Run(20);
-		Assert.True(gm.char0.mana < mana);
+		AssertTheNextShotFires();
 		AssertNoException();
 	}
 
@@ -154,6 +148,15 @@ public class MatchTests : GameTest
 		right.OnButtonUp(AnalogControlV2Right.SCATTER);
 		World.RunUntil(() => !gm.char1.isUsingMiniShield, 200);
 		AssertNoException();
+	}
+
+	// The player's next shot fires: it costs mana.
+	static void AssertTheNextShotFires()
+	{
+		float mana = GameManager.instance.char0.mana;
+		Shoot();
+		World.Run(20);
+		Assert.True(GameManager.instance.char0.mana < mana);
 	}
 
 	// The player's shot at the enemy: scatter pressed and released.
