@@ -283,19 +283,24 @@ public class MatchTests : GameTest
 		AssertNoException();
 	}
 
-	[Fact]
-	public void InTheTrueFormTheBombButtonFiresTheHerosUltimate()
+	// J33: in the true form the bomb button fires the hero's ultimate, which strikes the enemy
+	// standing at range: a plain shot (Goku's), a ring of the first slot's shots closing on the
+	// enemy (Dark1's), and a shot of its own kind in a mirror match (Krobelus's).
+	[Theory]
+	[InlineData("Goku", "Krobelus")]
+	[InlineData("Dark1", "Hulk")]
+	[InlineData("Krobelus", "Krobelus")]
+	public void InTheTrueFormTheBombButtonFiresTheHerosUltimateAtTheEnemy(string hero, string enemy)
 	{
-		// A hero whose ultimate is a ring of its own shots, its true form unlocked.
-		const string hero = "Dark1";
 		StartMatch(GameType.Training, "Map0_1", () => {
 			Save["character"] = hero;
 			Save["bosses"][hero]["unlocked"] = true;
 			Save["bosses"][hero]["isTransUnlocked"] = true;
-		});
+		}, enemy);
 		GameManager gm = GameManager.instance;
 		gm.aiCtrl.gameObject.SetActive(false);
 		BaseCharacter player = gm.char0;
+		Assert.InRange(Mathf.Abs(gm.char1.transform.position.x - player.transform.position.x), 5, 10);
 		AnalogControlV2Right right = gm.charCtrl.actrlRightV2;
 		player.AddUltiCharge(1);
 		World.Run(1);
@@ -303,14 +308,12 @@ public class MatchTests : GameTest
 		right.OnButtonDown(AnalogControlV2Right.ULTI);
 		World.RunUntil(() => player.isOnTrans && !player.isPlayingTrueFormAnim, 200);
 
+		float health = gm.char1.health;
 		right.OnButtonDown(AnalogControlV2Right.BOMB);
 		World.Run(10);
-		string ulti = ConfigManager.CONFIG_CHARACTERS[hero]["ulti"].ToString();
-		Assert.Equal(ulti, player.skillDataSmall.id);
+		Assert.Equal(ConfigManager.CONFIG_CHARACTERS[hero]["ulti"].ToString(), player.skillDataSmall.id);
 		right.OnButtonUp(AnalogControlV2Right.BOMB);
-		// The ultimate calls in its ring of the first slot's shots.
-		string shot = ConfigManager.CONFIG_CHARACTERS[hero]["small"][0].ToString();
-		World.RunUntil(() => player.myProjectiles.Count(p => p.skillData.id == shot) >= 2, 200);
+		World.RunUntil(() => gm.char1.health < health, 200);
 		AssertNoException();
 	}
 

@@ -12,9 +12,19 @@ public class TutorialTests : GameTest
 	static TutorialManagerGUI Tut { get { return TutorialManagerGUI.instance; } }
 	static JsonData Terra2 { get { return Save["galaxy"]["TERRA"]["planets"]["TERRA II"]; } }
 
+	// J38: a dialog the player is shown names no hero the player does not own.
+	static void AssertNamesNoHeroNotOwned(DialogBox dialog)
+	{
+		foreach (string id in ConfigManager.baseHeroIds) {
+			bool named = dialog.gameObject.activeInHierarchy && dialog.txtDialog.text.Contains(ConfigManager.CONFIG_CHARACTERS[id]["name"].ToString());
+			Assert.False(named && !Save["bosses"][id]["unlocked"].ToBool(), "\"" + dialog.txtDialog.text + "\" names a hero the player does not own");
+		}
+	}
+
 	// A tap on the dialog's box: only while it is shown and takes taps.
 	static void TapDialog(DialogBox dialog)
 	{
+		AssertNamesNoHeroNotOwned(dialog);
 		Assert.True(dialog.gameObject.activeInHierarchy && dialog.cgDialog.interactable && dialog.cgDialog.blocksRaycasts,
 			"the dialog \"" + dialog.txtDialog.text + "\" takes no tap");
 		dialog.cgDialog.GetComponent<Button>().onClick.Invoke();
@@ -28,6 +38,7 @@ public class TutorialTests : GameTest
 		Assert.True(control.activeInHierarchy, control.name + " is not shown");
 		if (Tut != null) {
 			World.RunUntil(() => !Tut.inputBlocker.activeInHierarchy && !GUIManager2.instance.isInputBlocked, 500);
+			AssertNamesNoHeroNotOwned(Tut.dialogBox);
 		}
 		handler();
 		World.Run(frames);
@@ -162,8 +173,9 @@ public class TutorialTests : GameTest
 	}
 
 	// J37, J38: a new player's save runs the intro, fight, battle and boss tutorials to their
-	// ends by taps alone: each dialog that waits for a tap takes it, each step is one the game
-	// reports on the player's way, and the skill step of the taps scheme is left out on analog.
+	// ends by taps alone: each dialog that waits for a tap takes it and names no hero the player
+	// does not own, each step is one the game reports on the player's way, and the skill step of
+	// the taps scheme is left out on analog.
 	[Fact]
 	public void ANewPlayerRunsTheTutorialsToTheirEndsByTapsAlone()
 	{

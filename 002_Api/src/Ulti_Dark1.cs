@@ -65,9 +65,11 @@ public class Ulti_Dark1 : SkillBomb
         // The finishing shot is set to maxMult + 2, beyond the skill's usual maximum, then given
         // 0.66 of the damage.
         clone.SetMult(clone.skillData.maxMult + 2, clone.skillData.maxMult + 2);
-        clone.bombTarget = bombTarget;
+        // It rises like the owner's bombs and drops where the ring closed.
+        clone.moveSpeed = clone.skillData.moveSpeed;
+        clone.bombTarget = transform.position;
         clone.damage *= 0.66f;
         clone.ultiChargeAddRate = 0.66f;
-        clone.Launch(transform.position);
+        clone.Launch(Vector3.up);
     }
 }

@@ -239,6 +239,12 @@ public static partial class Scenes
 			// A beam hits what its ray crosses.
 			sp.useRayCast = skill["type"].ToString() == "kame";
 			sp.prefabHit = sp.prefabMuzzle = null;
+			// A teleport skill's shot appears at its target.
+			sp.isTeleport = skill.ContainsKey("isTeleport") && skill["isTeleport"].ToBool();
+			// A shot's mesh is drawn with a material of its own.
+			foreach (Renderer r in go.GetComponentsInChildren<Renderer>(true)) {
+				r.sharedMaterials = new[] { new Material(Shader.Find("Standard")) };
+			}
 			// Saved inactive: the pool switches a copy on once its owner is known.
 			go.SetActive(false);
 			return go;
