@@ -564,7 +564,7 @@ public class AttackBox : MonoBehaviour
                     // cannot block.
                     if (owner.isKeen || dmgOfBC > 1f || (isMelee && owner.isKeenMelee)
                         || isForceCrit || (skillData != null && (skillData.forceCrit || (bc.isKnockdown && skillData.knockdownCrit) || canBackstabCrit))
-                        || ((!bc.isBlocking || hitType == HitType.Knockdown || (hitType == HitType.Heavy && (!owner.isRage && !bc.canBlockHeavy)))
+                        || ((!bc.isBlocking || hitType == HitType.Knockdown || (hitType == HitType.Heavy && (owner.isRage || !bc.canBlockHeavy)))
                         		&& owner.critRate >= UnityEngine.Random.value))
                     {
                         forceCrit = true;
@@ -851,9 +851,9 @@ public class AttackBox : MonoBehaviour
 
             goHit.transform.position = hitPos;
 			
-			// Impact scale runs from 1 at power 1 to maxImpactScale at full power; this divides by
-			// maxPowerMult - 1, so it needs maxPowerMult above 1.
-			if (impactMultScale > 0f)
+			// Impact scale runs from 1 at power 1 to maxImpactScale at full power; with maxPowerMult
+			// 1 or less it stays 1, as in SetMult.
+			if (impactMultScale > 0f && maxPowerMult > 1f)
 				goHit.transform.localScale = Vector3.one * ((maxImpactScale - 1f) * (powerMult - 1f) / (maxPowerMult - 1f) + 1f);
 			else
 				goHit.transform.localScale = Vector3.one;
