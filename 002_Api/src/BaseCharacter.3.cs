@@ -784,7 +784,7 @@ public partial class BaseCharacter : MonoBehaviour {
         AudioSource asrc = PlaySound (acs);
         asrc.outputAudioMixerGroup = AudioManager.instance.mixerGroupSFX_Voice;
         asrc.pitch = voicePitch;
-        asrc.volume = isFemale ? 0.35f : _knockdownFlySpeed;
+        asrc.volume = isFemale ? 0.35f : 1f;
         asrc.rolloffMode = AudioRolloffMode.Linear;
         asrc.maxDistance = 50;
         // Equal min and max distance of 50 keep the voice at a fixed volume within 50 units.

@@ -1293,7 +1293,7 @@ public partial class BaseCharacter : MonoBehaviour
     public int maxBacktrackTicks = 10;
     public float kiblastShotDelay = 0.12f;
     public Vector2 petOutsideCamOffset = Vector2.one;
-    // Base knockdown slide speed; it is also the volume of a male voice (above 1 plays at full).
+    // Base knockdown slide speed.
     [SerializeField] protected float _knockdownFlySpeed = 12f;
 
     [Header ("Runtime")]
