@@ -355,6 +355,7 @@ public partial class BaseCharacter : MonoBehaviour
                         GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (0, false);
                         GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (2, false);
                     }
+                    attackBoxes [4].isForceCrit = false;
                     // The last attack box is skipped here and in the matching loop when entering
                     // the form, so its knockback is never changed by rage.
                     for (int k = 0; k < attackBoxes.Length - 1; k++)
