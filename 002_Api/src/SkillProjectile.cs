@@ -103,6 +103,7 @@ public class SkillProjectile : AttackBox {
 			pellet.skillData = skillData;
 			pellet.owner = owner;
 			pellet.pelletOriSP = oriSP;
+			pellet.pelletLevel = 0;
 			pellet.powerMult = powerMult;
 			var pos = transform.position;
 			pellet.transform.position = pos;
@@ -330,8 +331,8 @@ public class SkillProjectile : AttackBox {
         timeSinceLaunch = 0;
 		oriLaunchPos = transform.position;
 		curMoveDelay = moveDelay;
-		// Only the first projectile of a pellet burst has pelletLevel set; clones launch with
-		// their own counter.
+		// Only the first projectile of a pellet burst has pelletLevel set; its pellets launch
+		// with level 0, so they start no volleys of their own.
 		if (pelletLevel > 0) {
 			StartCoroutine(InitPellets(this));
 		}
