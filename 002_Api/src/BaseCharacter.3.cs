@@ -512,7 +512,7 @@ public partial class BaseCharacter : MonoBehaviour {
         totalMedChargeMult = 0;
         if (isReleasingMedium) {
             isReleasingMedium = false;
-            StopCoroutine (_ReleaseMedium ());
+            StopCoroutine (releaseMediumRoutine);
         }
         if (currentFireFinishingTime > 0) {
             currentFireFinishingTime = 0;

@@ -1330,6 +1330,7 @@ public partial class BaseCharacter : MonoBehaviour
     int tmpSelectedSkillSLot;
     public bool isChargingMedium;
     public bool isReleasingMedium;
+    Coroutine releaseMediumRoutine;
     public bool isLackOfMana;
     public bool isAutoAim;
     public bool isInstantMax;
@@ -2018,7 +2019,7 @@ public partial class BaseCharacter : MonoBehaviour
         {
             GameManager.instance.targetLock.HideLaserPoint ();
         }
-        StartCoroutine (_ReleaseMedium ());
+        releaseMediumRoutine = StartCoroutine (_ReleaseMedium ());
     }
 
     /// <summary>
