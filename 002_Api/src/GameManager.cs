@@ -1637,20 +1637,22 @@ public class GameManager : BaseGameObject
             ConfigManager.DATA_GAMESAVE.AddOrSetInt("versusPlays", 1);
             ConfigManager.UpdateAchievement(Achievement.achievementPlayVersus);
         }
-        // A player win counts only outside Training, and only if the opponent's hero id is already
-        // listed under saved bosses. Otherwise the code falls through to the opponent check and
-        // then to a replay.
-        if (char0Score >= winScore && gameType != GameType.Training && ConfigManager.DATA_GAMESAVE["bosses"].ContainsKey(char1stats.heroId))
+        // A player win counts only outside Training; it is tallied against the opponent's hero
+        // only if that hero id is listed under saved bosses.
+        if (char0Score >= winScore && gameType != GameType.Training)
         {
             gameWinner = 0;
             if (!isMultiplayer)
             {
                 ConfigManager.DATA_GAMESAVE["wins"] = ConfigManager.DATA_GAMESAVE["wins"].ToInt() + 1;
                 int totalWins = ConfigManager.DATA_GAMESAVE["wins"].ToInt();
-                int n_defeatedTimes = ConfigManager.DATA_GAMESAVE["bosses"][char1stats.heroId]["defeatedTimes"].ToInt() + 1;
-                ConfigManager.DATA_GAMESAVE["bosses"][char1stats.heroId]["defeatedTimes"] = n_defeatedTimes;
-                ConfigManager.DATA_GAMESAVE["bosses"][char1stats.heroId]["winsAgainst"].AddOrSetInt(gameType.ToString(), 1);
-                ConfigManager.UpdateAchievement(Achievement.achievementDefeatHero, ConfigManager.baseHeroIdsList.IndexOf(char1stats.heroId));
+                if (ConfigManager.DATA_GAMESAVE["bosses"].ContainsKey(char1stats.heroId))
+                {
+                    int n_defeatedTimes = ConfigManager.DATA_GAMESAVE["bosses"][char1stats.heroId]["defeatedTimes"].ToInt() + 1;
+                    ConfigManager.DATA_GAMESAVE["bosses"][char1stats.heroId]["defeatedTimes"] = n_defeatedTimes;
+                    ConfigManager.DATA_GAMESAVE["bosses"][char1stats.heroId]["winsAgainst"].AddOrSetInt(gameType.ToString(), 1);
+                    ConfigManager.UpdateAchievement(Achievement.achievementDefeatHero, ConfigManager.baseHeroIdsList.IndexOf(char1stats.heroId));
+                }
                 if (gameType == GameType.Versus)
                 {
                     ConfigManager.DATA_GAMESAVE.AddOrSetInt("versusWins", 1);
