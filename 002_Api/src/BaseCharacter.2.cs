@@ -309,8 +309,8 @@ public partial class BaseCharacter : MonoBehaviour {
 			if (hookedToObject != null) {
 				hookTrackPos = hookedToObject.transform.position;
 				// A hook toward an object picks the lane whose height is nearest to it. Ties go to
-				// lane 1, and anything at or below lane 0 is lane 0.
-				if (hookTrackPos.y <= GameManager.heights [0]) {
+				// the lower lane, and anything at or below lane 0 is lane 0.
+				if (Mathf.Abs (hookTrackPos.y - GameManager.heights [0]) <= Mathf.Abs (hookTrackPos.y - GameManager.heights [1])) {
 					heightLevel = 0;
 				} else if (Mathf.Abs (hookTrackPos.y - GameManager.heights [1]) <= Mathf.Abs (hookTrackPos.y - GameManager.heights [2])) {
 					heightLevel = 1;

@@ -699,7 +699,7 @@ public partial class BaseCharacter : MonoBehaviour
                     }
                 }
             }
-            else
+            else if (isPlayer)
             {
                 GameManager.instance.uiPowerMult.Hide();
             }
