@@ -34,6 +34,8 @@ public class FirebaseDB : MonoBehaviour
     private DatabaseReference reference;
     private bool isAuthenticating;
     private bool isAuthenticated;
+    // Reads and writes in flight; the shared database goes offline only when the last one ends.
+    private int onlineCount;
     private string uid = string.Empty;
     private int level;
     void Awake()
@@ -41,7 +43,10 @@ public class FirebaseDB : MonoBehaviour
         if (Instance == null)
             Instance = this;
         else
+        {
             Destroy(this);
+            return;
+        }
 
         if (isTest == true)
         {
@@ -96,9 +101,14 @@ public class FirebaseDB : MonoBehaviour
 
         if (!string.IsNullOrEmpty(PlayerPrefs.GetString(PVP_PLAYER_ID, string.Empty)) && ProfileManager.Instance.myProfile.m_pvp_point > 0)
         {
+            // Read here, on the main thread: the ranking is written from the database's continuation.
+            GetOrRandomUserId(ref uid);
             Authenticate((bool callback) =>
             {
-                UpdatePvpGlobaleRanking();
+                if (callback)
+                {
+                    UpdatePvpGlobaleRanking();
+                }
             });
         }
         else
@@ -140,7 +150,7 @@ public class FirebaseDB : MonoBehaviour
             auth.SignInAnonymouslyAsync().ContinueWith(task =>
             {
                 isAuthenticating = false;
-                isAuthenticated = task.IsCompleted;
+                isAuthenticated = !task.IsFaulted && !task.IsCanceled;
                 if (task.IsCanceled)
                 {
                     callback?.Invoke(false);
@@ -168,8 +178,10 @@ public class FirebaseDB : MonoBehaviour
         {
             Debug.Log("Firebase is not authenticate");
             callback?.Invoke(null);
+            return;
         }
-        reference.Database.GoOnline();
+        rankList.Clear();
+        lock (this) { if (onlineCount++ == 0) reference.Database.GoOnline(); }
         reference.Child(PvPBadge).LimitToLast(30).GetValueAsync().ContinueWith(task =>
         {
             if (task.IsFaulted)
@@ -217,17 +229,15 @@ public class FirebaseDB : MonoBehaviour
                         }
                         rankList.Add(data);
                     }
+                    callback?.Invoke(rankList);
                 }
                 else
                 {
                     callback?.Invoke(null);
                 }
-
-                callback?.Invoke(rankList);
             }
-            reference.Database.GoOffline();
+            lock (this) { if (--onlineCount == 0) reference.Database.GoOffline(); }
         });
-        rankList.Clear();
     }
     public void GetRankingGlobalData(string PvPBadge, UnityAction<List<PvPRankUserJson>> callback = null)
     {
@@ -235,8 +245,10 @@ public class FirebaseDB : MonoBehaviour
         {
             Debug.Log("Firebase is not authenticate");
             callback?.Invoke(null);
+            return;
         }
-        reference.Database.GoOnline();
+        rankGlobalList.Clear();
+        lock (this) { if (onlineCount++ == 0) reference.Database.GoOnline(); }
         reference.Child(PvPBadge).LimitToLast(30).GetValueAsync().ContinueWith(task =>
         {
             if (task.IsFaulted)
@@ -284,17 +296,15 @@ public class FirebaseDB : MonoBehaviour
                         }
                         rankGlobalList.Add(data);
                     }
+                    callback?.Invoke(rankGlobalList);
                 }
                 else
                 {
                     callback?.Invoke(null);
                 }
-
-                callback?.Invoke(rankGlobalList);
             }
-            reference.Database.GoOffline();
+            lock (this) { if (--onlineCount == 0) reference.Database.GoOffline(); }
         });
-        rankGlobalList.Clear();
     }
     private void UpdatePvpGlobaleRanking()
     {
@@ -325,7 +335,7 @@ public class FirebaseDB : MonoBehaviour
                     ProfileManager.Instance.myProfile.m_pvp_name,
                     ProfileManager.Instance.myProfile.m_win_rate_string,
                     ProfileManager.Instance.myProfile.m_pvp_point.ToString());
-            string myId = GetOrRandomUserId(ref myData.Id);
+            string myId = myData.Id = uid;
             Debug.Log(myId);
             bool exist = false;
             for (int i = 0; i < data.Count; i++)
@@ -369,7 +379,7 @@ public class FirebaseDB : MonoBehaviour
             }
             Debug.Log("dic count = " + paths.Count);
             string json = JsonMapper.ToJson(paths);
-            reference.Database.GoOnline();
+            lock (this) { if (onlineCount++ == 0) reference.Database.GoOnline(); }
             Debug.Log("GoOnline = ");
             reference.Child(PvPBadge).SetRawJsonValueAsync(json).ContinueWith(task =>
             {
@@ -386,7 +396,7 @@ public class FirebaseDB : MonoBehaviour
                     Debug.Log("Update IsCanceled");
                 }
                 Debug.Log("Update done");
-                reference.Database.GoOffline();
+                lock (this) { if (--onlineCount == 0) reference.Database.GoOffline(); }
 
             });
         }
@@ -398,12 +408,12 @@ public class FirebaseDB : MonoBehaviour
                     ProfileManager.Instance.myProfile.m_pvp_name,
                     ProfileManager.Instance.myProfile.m_win_rate_string,
                     ProfileManager.Instance.myProfile.m_pvp_point.ToString());
-            string myId = GetOrRandomUserId(ref myData.Id);
+            string myId = myData.Id = uid;
             string json = JsonMapper.ToJson(myData);
-            reference.Database.GoOnline();
+            lock (this) { if (onlineCount++ == 0) reference.Database.GoOnline(); }
             reference.Child(PvPBadge).Child(myId).SetRawJsonValueAsync(json).ContinueWith(task =>
             {
-                reference.Database.GoOffline();
+                lock (this) { if (--onlineCount == 0) reference.Database.GoOffline(); }
             });
         }
         
