@@ -65,7 +65,8 @@ public class AdmobManager : Singleton<AdmobManager>
         AdmobManager[] admmobManagers = FindObjectsOfType<AdmobManager>();
         if (admmobManagers.Length > 1)
         {
-            Destroy(admmobManagers[1].gameObject);
+            Destroy(gameObject);
+            return;
         }
 
 
@@ -290,6 +291,13 @@ public class AdmobManager : Singleton<AdmobManager>
         }
 
         string adUnitId = INTERSTITIAL_ID;
+
+        // An interstitial is single-use once shown, so each load gets a new one.
+        interstitial = new InterstitialAd(adUnitId);
+        interstitial.OnAdLoaded += this.HandleInterstitialLoaded;
+        interstitial.OnAdFailedToLoad += this.HandleInterstitialFailedToLoad;
+        interstitial.OnAdOpening += this.HandleInterstitialOpened;
+        interstitial.OnAdClosed += this.HandleInterstitialClosed;
 
         // Load an interstitial ad.
         interstitial.LoadAd(createAdRequest());
