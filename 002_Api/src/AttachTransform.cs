@@ -20,7 +20,7 @@ public class AttachTransform : MonoBehaviour
 
         // Position follows the target plus offsetPos; rotation below copies the target with no
         // offset.
-        if (position && target.position != transform.position)
+        if (position && target.position + offsetPos != transform.position)
         {
             transform.position = target.position + offsetPos;
         }

@@ -16,6 +16,8 @@ public class BannerNewHero : MonoBehaviour
 
 	void OnEnable()
 	{
+		// A disabled component keeps its coroutines, so the old chain is stopped before a new one starts.
+		StopAllCoroutines ();
 		StartCoroutine (ChangeBanner ());
 	}
 

@@ -25,9 +25,9 @@ public class FPS_CSharp : MonoBehaviour
 
     void Update()
     {
-        fps_timeleft -= Time.deltaTime;
+        fps_timeleft -= Time.unscaledDeltaTime;
         // Sums instantaneous fps scaled by timeScale, so a paused game shows 0.
-        fps_accum += Time.timeScale / Time.deltaTime;
+        fps_accum += Time.timeScale / Time.unscaledDeltaTime;
         ++fps_frames;
 
         if (fps_timeleft <= 0.0)

@@ -16,7 +16,7 @@ public class FactoryObject : MonoBehaviour
     		// Rebuilds the list from the HeroVersusScroll children already present so existing
     		// entries are reused, not duplicated.
     		listComponents = new List<GameObject>();
-            HeroVersusScroll[] list = this.gameObject.GetComponentsInChildren<HeroVersusScroll>();
+            HeroVersusScroll[] list = this.gameObject.GetComponentsInChildren<HeroVersusScroll>(true);
             for (int i = 0; i < list.Length; i++)
             {
                 listComponents.Add(list[i].gameObject);
