@@ -57,8 +57,8 @@ public class CubeComponentSpin : CardHero
             else
             {
                 velocity = 0;
-                // This branch runs on every frame while velocity stays at 0, so a new DelayTime
-                // coroutine starts each frame.
+                // The slow-down ends here, so DelayTime starts once and SpinCompleted runs once.
+                isDecreaseVelocity = false;
                 StartCoroutine(DelayTime());
             }
         }
