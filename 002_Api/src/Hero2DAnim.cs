@@ -29,15 +29,14 @@ public class Hero2DAnim : MonoBehaviour {
 
         if (useClassIntro) {
             if (classIntroPool == null) classIntroPool = new SimplePool();
-			// The class intro object is taken from heroPool; classIntroPool is created but not
-			// used here.
-			EvneLin.Utils.ReplaceTransformRef(ref classIntroT, heroPool.GetObject(CLASS_INTRO_PATH + ConfigManager.GetHeroClassName(heroId)).transform);
+			EvneLin.Utils.ReplaceTransformRef(ref classIntroT, classIntroPool.GetObject(CLASS_INTRO_PATH + ConfigManager.GetHeroClassName(heroId)).transform);
         }
 
 		PlayAnimIntro();
     }
 
     void Update() {
+        if (heroMat == null) return;
         float emission = GetHeroEmi();
         if (emission != targetHeroEmi) {
             // The lerp is frame-rate scaled. At speed 10 and 60 fps, about 17% of the remaining
