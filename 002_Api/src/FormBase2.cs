@@ -89,7 +89,7 @@ public class FormBase2 : BaseGameObject
 
     public virtual void ChangeForm(FormBase2 formNext, int tabOpening = 0)
     {
-        if (formNext.gameObject != null)
+        if (formNext != null)
         {
             TopBar.backFormSpec = null;
             TopBar.backTab = 0;
@@ -132,8 +132,9 @@ public class FormBase2 : BaseGameObject
         if ( GUIManager2.formCurrent.tabObject.Length > 0
             && GUIManager2.formCurrent.tabObject.Length >= index)
         {
+            // tabOpen counts tabs from 1; 0, ChangeForm's default, means the first tab is open.
+            GUIManager2.formCurrent.tabObject[Mathf.Max(GUIManager2.formCurrent.tabOpen, 1) - 1].SetActive(false);
             GUIManager2.formCurrent.tabObject[index].SetActive(true);
-            GUIManager2.formCurrent.tabObject[GUIManager2.formCurrent.tabOpen - 1].SetActive(false);
             GUIManager2.formCurrent.tabOpen = index + 1;
         }
     }
