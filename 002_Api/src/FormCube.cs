@@ -75,8 +75,8 @@ public class FormCube : FormBase2
 			// Copy into a local so each click handler captures its own card, not the shared loop
 			// variable.
 			var card = listAllCard[i];
-			// A listener is added on every OnEnable, so a card may hold several identical
-			// listeners after repeated visits.
+			// A reused card drops the listener of its last visit first.
+			listAllCard[i].GetComponent<Button>().onClick.RemoveAllListeners();
 			listAllCard[i].GetComponent<Button>().onClick.AddListener(() => { ShowInfoCube(card);});
 			if (ConfigManager.CONFIG_Equips["gacha_pack"][i]["isLocked"].ToBool())
 			{

@@ -119,8 +119,8 @@ public class FormHero : FormBase2
 
 			var card = cardHero[idStart + i];
 			// The card is copied into a local so each listener keeps its own card, not the shared
-			// loop index. Listeners are added on every OnEnable, so a reused card can carry
-			// several of them; each one calls ShowHeroActive for the same card.
+			// loop index. A reused card drops the listener of its last opening first.
+			cardHero[idStart + i].toggle.onValueChanged.RemoveAllListeners();
 			cardHero[idStart + i].toggle.onValueChanged.AddListener((bool a) => ShowHeroActive(card));
 			cardHero[idStart + i].toggle.group = factoryHero.GetComponent<ToggleGroup>();
 			// The attention icon shows only when the level earned by exp is above the current

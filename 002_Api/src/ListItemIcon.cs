@@ -41,6 +41,11 @@ public class ListItemIcon : ListItem {
 				imgIcon.SetAlpha(0.5f);
 			}
 			txtExp.text = "+" + _itemData["duplicated"].ToInt();
+		} else if (duplicatedObj != null) {
+			duplicatedObj.SetActive(false);
+			if (imgIcon != null) {
+				imgIcon.SetAlpha(1f);
+			}
 		}
 	}
 
