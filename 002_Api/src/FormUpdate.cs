@@ -426,20 +426,22 @@ public class FormUpdate : FormBase2 {
 			// The entry is copied to a local so each click handler captures its own emblem rather
 			// than the shared loop variable.
 			EmblemBase temp = emblemList[i];
-			// Listeners are added without clearing old ones. If CreateObj reuses objects, each
-			// reopen adds another UsingEmblem call per click.
+			// CreateObj reuses the entries, so each drops the listeners of the last opening first.
+			emblemList[i].buttonEquipItem.GetComponent<Button>().onClick.RemoveAllListeners();
 			emblemList[i].buttonEquipItem.GetComponent<Button>().onClick.AddListener(() =>
 			{
 				UsingEmblem(temp);
 				
 			});
 			
+			emblemList[i].buttonEquipItem2.GetComponent<Button>().onClick.RemoveAllListeners();
 			emblemList[i].buttonEquipItem2.GetComponent<Button>().onClick.AddListener(() =>
 			{
 				UsingEmblem(temp);
 				
 			});
 			
+			emblemList[i].buttonEquipItem3.GetComponent<Button>().onClick.RemoveAllListeners();
 			emblemList[i].buttonEquipItem3.GetComponent<Button>().onClick.AddListener(() =>
 			{
 				UsingEmblem(temp);
