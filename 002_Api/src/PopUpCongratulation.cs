@@ -76,26 +76,25 @@ public class PopUpCongratulation : PopUpBase2 {
         base.Close();
         // Every close reports the first-cube tutorial step as done.
         TutorialManagerGUI.OnFinishAction(TutorialActionGUI.DoneFirstCube);
-        if (FormCubeSpin.instance.gameObject.activeSelf){
+        if (FormCubeSpin.instance.gameObject.activeSelf && GUIManager2.instance.popUpStack.Count == 0){
             FormCubeSpin.instance.cubeObj.SetActive (true);
         }
         TopBar.instance.RefreshResource();
     }
 
     /// <summary>
-    /// Staggers each item's tweens and sound: 0.5s for the first item, then 0.3s more per item. The
-    /// delays are added to the current values, so showing again adds them up.
+    /// Staggers each item's tweens and sound: 0.5s for the first item, then 0.3s more per item.
     /// </summary>
     public void PlayAnimShowList()
     {
         var delay = 0.5f;
         for (var i = 0; i < listRewards.items.Count; i++) {
 			foreach (UITweener twn in listRewards.items[i].GetComponentsInChildren<UITweener>()) {
-				twn.delay += delay;
+				twn.delay = delay;
 				twn.PlayFromStart ();
 			}
 	
-			listRewards.items [i].GetComponent<AutoAudio> ().delay += delay;
+			listRewards.items [i].GetComponent<AutoAudio> ().delay = delay;
 			delay += 0.3f;
 		}
     }
