@@ -93,7 +93,8 @@ public class StoreTests
 	}
 
 	// J15: each destiny cube paid in fragments takes its fragments and no cube; every new Rare or
-	// Epic hero is offered the rating, also after a duplicate hero came out of an earlier open.
+	// Epic hero is offered the rating, also after a duplicate hero came out of an earlier open;
+	// each reward pop-up plays its reward's sound as soon after opening as the first did.
 	[Fact]
 	public void DestinyCubesPaidInFragmentsLeaveTheCubeCountAndOfferTheRatingForEachNewRareHero()
 	{
@@ -107,6 +108,7 @@ public class StoreTests
 			Save["frag_destiny"] = 12 * price;
 		});
 		World.Run(50);
+		float soundDelay = 0;
 		for (int open = 0; open < 12; open++) {
 			JsonData before = JsonMapper.ToObject(Save.ToJson());
 			OpenCubeScreenOn("gacha_destiny");
@@ -119,6 +121,9 @@ public class StoreTests
 			string hero = PopUpCongratulation.instance.listRewards.listData[0]["icon"].ToString();
 			bool isNew = !before["bosses"][hero]["unlocked"].ToBool();
 			Assert.Equal(isNew && ConfigManager.CONFIG_CHARACTERS[hero]["rare"].ToString() != "Common", PopUpRateUs.instance.isOpened);
+			AutoAudio sound = PopUpCongratulation.instance.listRewards.items[0].GetComponent<AutoAudio>();
+			if (open == 0) soundDelay = sound.delay;
+			Assert.Equal(soundDelay, sound.delay);
 			if (PopUpRateUs.instance.isOpened) {
 				PopUpRateUs.instance.OnClickLater();
 			}
