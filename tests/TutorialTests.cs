@@ -261,6 +261,18 @@ public class TutorialTests : GameTest
 		Assert.True(string.IsNullOrEmpty(Tut.currentTutId));
 		Assert.True(TutorialManagerGUI.isTutDone("E3") && TutorialManagerGUI.isTutDone("E3a"));
 
+		// ... and the upgrade tutorial already behind the player: the skill tutorial is marked
+		// done too, and the next visit home starts the next one.
+		BootPlayed(() => {
+			Save["lossesGalaxy"] = 1;
+			Save["bosses"][Save["teamHeroes"][0].ToString()]["unlockSkill"][1] = true;
+			Save["tutorialGUI"]["E3a"]["isDone"] = true;
+		});
+		Assert.True(TutorialManagerGUI.isTutDone("E3"));
+		Tap(FromMainMenu.instance.gameObject, FromMainMenu.instance.OpenFormHero);
+		Tap(TopBar.instance.gameObject, TopBar.instance.HomeForm);
+		Assert.Equal("E5", Tut.currentTutId);
+
 		// The second slot open and a second hero owned: the slot tutorial is marked done unseen.
 		BootPlayed(() => {
 			ClaimQuestAndDropEmblems();

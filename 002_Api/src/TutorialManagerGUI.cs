@@ -534,7 +534,11 @@ public class TutorialManagerGUI : MonoBehaviour {
             case TutorialActionGUI.OpenScreenHero_emblem: //hand point
                 if(!isFirstPlanetBossDefeated()
                     || ConfigManager.IsShowingSurvivalMap())
+                {
+                    isOn = false;
+                    listeningTutAction = TutorialActionGUI.None;
                     return false;
+                }
 
                 // Marks the current node as won and leaves the planet before pointing at the Hero
                 // button.
@@ -1019,7 +1023,7 @@ public class TutorialManagerGUI : MonoBehaviour {
                     {
                         ShowTut(TutEventIdGUI.E3.ToString());
                     }
-                    else if (!isEventHandled(TutEventIdGUI.E3a))
+                    else
                     {
 						TutorialManagerGUI.MarkTutorialsAsFinished (new string[]{TutEventIdGUI.E3.ToString (), TutEventIdGUI.E3a.ToString ()});
                     }
