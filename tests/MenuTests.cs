@@ -13,11 +13,20 @@ public class MenuTests
 		Assert.True(BufferManager.loaded);
 		int gold = ConfigManager.DATA_GAMESAVE["gold"].ToInt() + 250;
 		ConfigManager.DATA_GAMESAVE["gold"] = gold;
+		// A tired hero; the game was left ten minutes ago.
+		ConfigManager.DATA_GAMESAVE["bosses"]["Goku"]["stamina"] = 0.5;
+		ConfigManager.DATA_GAMESAVE["lastGameRunningTime"] = System.DateTime.Now.AddMinutes(-10).Ticks;
 		ConfigManager.SaveGame();
 		Assert.True(File.Exists(Path.Combine(folder, "playerprefs.json")));
 
 		World.BootToMenu(folder);
 		Assert.Equal(gold, ConfigManager.DATA_GAMESAVE["gold"].ToInt());
+		// The start gives the stamina of those ten minutes (a hundredth per minutesPerStamina) once,
+		// though the focus comes as well.
+		float stamina = ConfigManager.DATA_GAMESAVE["bosses"]["Goku"]["stamina"].ToFloat();
+		Assert.True(stamina > 0.5f + 0.01f * 10 / ConfigManager.CONFIG_Game["minutesPerStamina"].ToFloat());
+		EngineLoop.SendFocus(true);
+		Assert.Equal(stamina, ConfigManager.DATA_GAMESAVE["bosses"]["Goku"]["stamina"].ToFloat());
 	}
 
 	[Fact]

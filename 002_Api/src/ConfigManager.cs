@@ -1293,9 +1293,9 @@ public class ConfigManager : MonoBehaviour
             map.systemId = systemId;
             map.planetId = planetId;
             map.planetConfig = CONFIG_GALAXY[systemId]["planets"][planetId];
-            if (DATA_GAMESAVE.ContainsKey(systemId) && DATA_GAMESAVE[systemId]["planets"].ContainsKey(planetId))
+            if (DATA_GAMESAVE["galaxy"].ContainsKey(systemId) && DATA_GAMESAVE["galaxy"][systemId]["planets"].ContainsKey(planetId))
             {
-                map.planetData = DATA_GAMESAVE[systemId]["planets"][planetId];
+                map.planetData = DATA_GAMESAVE["galaxy"][systemId]["planets"][planetId];
             }
             if (pid == 0)
             {
@@ -1617,7 +1617,7 @@ public class ConfigManager : MonoBehaviour
         {
             startVersion = Application.version;
             DATA_GAMESAVE["startVersion"] = startVersion;
-            DATA_GAMESAVE["playerId"] = Guid.NewGuid().ToString();
+            DATA_GAMESAVE["playerId"] = playerId = Guid.NewGuid().ToString();
             AnalyticManager.Instance.ReportEvent("NewPlayer", DATA_GAMESAVE["playerId"].ToString());
         }
         else
@@ -1823,7 +1823,7 @@ public class ConfigManager : MonoBehaviour
         maxScreenHeight = isOn ? nativeResolution.height : 720;
 
         float rate = (float)Screen.currentResolution.width / (float)Screen.currentResolution.height;
-        if (Screen.currentResolution.height > maxScreenHeight)
+        if (Screen.currentResolution.height > maxScreenHeight || isOn && Screen.currentResolution.height < maxScreenHeight)
         {
             Screen.SetResolution(Mathf.RoundToInt(rate * maxScreenHeight), maxScreenHeight, true);
         }
@@ -2268,11 +2268,13 @@ public class ConfigManager : MonoBehaviour
 								DATA_GAMESAVE["bosses"][i]["stamina"].ToFloat() + (float)dif.TotalSeconds * staminaPerSec, 0f, 1f);
 						}
 					}
+					DATA_GAMESAVE["lastGameRunningTime"] = 0;
 	            }
 	        }
 	        else
 	        {
 				DATA_GAMESAVE["lastGameRunningTime"] = DateTime.Now.Ticks;
+				SaveGame();
 	        }
 		}
     }
