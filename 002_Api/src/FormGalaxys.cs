@@ -104,11 +104,10 @@ public class FormGalaxys : FormBase2
 			}
 
 			//Planet landing
-			for (int j = 0; j < planetObj.Length; j++)
+			for (int j = 0; j < planetObj.Length && j < ConfigManager.CONFIG_GALAXY[idStarLanding]["planets"].Count; j++)
 			{
-				// Planet names are read from the landing star's config by position, so planetObj
-				// must have no more slots than that star has planets, or GetKeyByIndex runs past
-				// the end.
+				// Planet names are read from the landing star's config by position, so only the
+				// slots that star has planets for are named, as OpenTabStar shows them.
 				planetObj[j].namePlanet = ConfigManager.CONFIG_GALAXY[idStarLanding]["planets"].GetKeyByIndex(j);
 				if (planetObj[j].namePlanet == ConfigManager.DATA_GAMESAVE["currentPlanet"].ToString())
 				{
