@@ -251,6 +251,35 @@ public class GalaxyTests : GameTest
 		AssertNoException();
 	}
 
+	// The map editor (J39; run by the Unity editor only, called as it calls it) building a map from
+	// an origin map where one node has no Node part yet: the node gets one and every line is drawn.
+	[Fact]
+	public void TheMapEditorGivesANodeWithoutItsNodePartOneAndDrawsEveryLine()
+	{
+		BootLanded();
+		Transform maps = FormLanding.instance.mapFatherObj.transform;
+		GameObject[] copies = new GameObject[2];
+		for (int i = 0; i < 2; i++) {
+			copies[i] = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/GUI/Galaxy/MapTest/0_1"));
+			copies[i].name = i == 0 ? "Target" : "Origin";
+			copies[i].transform.SetParent(maps, false);
+		}
+		GameObject target = copies[0];
+		UnityEngine.Object.DestroyImmediate(target.transform.Find("NodeParent/Item").GetComponent<Node>());
+		OnValidateFormLanding editor = UnityEngine.Object.FindObjectOfType<OnValidateFormLanding>();
+		editor.nameOrigin.text = "Origin";
+		editor.nameTarget.text = "Target";
+		editor.isOpen = true;
+		typeof(OnValidateFormLanding).GetMethod("OnValidate", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(editor, null);
+
+		GalaxyEnemyNode[] nodes = target.transform.Find("NodeParent").GetComponentsInChildren<GalaxyEnemyNode>();
+		Node item = target.transform.Find("NodeParent/Item").GetComponent<Node>();
+		Assert.Equal(Array.IndexOf(nodes, item.objNode), item.id);
+		Assert.Equal(nodes.Sum(n => n.nextNodes.Length), target.transform.Find("LineParent").GetComponentsInChildren<LineNode>().Length);
+		Assert.Equal(nodes.Count(n => n.nextNodes.Any(next => next.name == "Mystery")), target.transform.Find("NodeParent/Mystery").GetComponent<Node>().lineNodeBehind.Count);
+		AssertNoException();
+	}
+
 	// Home, then back to the galaxy: the landing screen opens again on the save as it is.
 	static void ReturnToGalaxy()
 	{

@@ -35,9 +35,9 @@ public class OnValidateFormLanding : MonoBehaviour
             {
                 mapTarget.AddComponent<PitchZoom>();
             }
-            // Ids follow array position. This assumes every GalaxyEnemyNode under NodeParent also
-            // has a Node in the same order; otherwise indexes shift.
-            for (int i = 0; i < nodeList.Length; i++)
+            // Ids follow array position. With an origin map, a GalaxyEnemyNode without a Node yet
+            // gets one and every node its id below, and nodeListAll is read again.
+            for (int i = 0; i < FormLanding.nodeListAll.Length; i++)
             {
                 FormLanding.nodeListAll[i].id = i;
             }
@@ -112,6 +112,7 @@ public class OnValidateFormLanding : MonoBehaviour
                     nodeList[i].GetComponent<Node>().objNode = nodeList[i];
 
                 }
+                FormLanding.nodeListAll = FormLanding.instance.transform.Find("PlanetSide/Scroll View/Viewport/Content/Map/" + nameTarget.text + "/NodeParent").GetComponentsInChildren<Node>();
                 
             }
             // Old lines are moved out to guiManager2 before redrawing, so they do not stay under
