@@ -276,9 +276,8 @@ public class PopUpQuestionLand : PopUpBase2
         int num = 0;
         for (int i = 0; i < heroMyTeam.Length; i++)
         {
-            // Only string.Empty counts as an empty slot. SetHeroSlotTeam turns "Empty" and null
-            // into string.Empty, but "Locked" slots keep their earlier id, so a locked slot never
-            // counts as empty here.
+            // Only string.Empty counts as an empty slot. SetHeroSlotTeam turns "Empty", "Locked"
+            // and null into string.Empty, so a locked slot counts as empty here.
             if (heroMyTeam[i].idHero == string.Empty)
             {
                 num++;
@@ -501,6 +500,7 @@ public class PopUpQuestionLand : PopUpBase2
         }
         else if (idHero == "Locked")
         {
+            heroMyTeam[idSlot].idHero = string.Empty;
             heroMyTeam[idSlot].openObject.SetActive(false);
             heroMyTeam[idSlot].lockObject.SetActive(true);
             heroMyTeam[idSlot].nullObject.SetActive(false);
