@@ -661,7 +661,7 @@ public class FormLanding : FormBase2
                         }
                         else
                         {
-                            ConfigManager.AddItemToInventory(nextNode.objNode.itemId.ToString(), 1);
+                            ConfigManager.AddItemToInventory(nextNode.objNode.itemId.ToString(), nextNode.objNode.itemQuantity);
                         }
                         JsonData list = JsonMapper.ToObject("[]");
                         JsonData item = new JsonData();

@@ -78,11 +78,11 @@ public class HeroVersusScroll : CardHero
                 if (ConfigManager.GetVersusCooldown(idHero).TotalSeconds > 0)
                 {
                     System.TimeSpan time = ConfigManager.GetVersusCooldown(idHero);
-                    if (time.Hours > 0)
+                    if ((int)time.TotalHours > 0)
                     {
-                        // TimeSpan.Hours drops whole days, so a cooldown of a day or more shows
-                        // only its remainder.
-                        timeCountdown.text = "Countdown: " + time.Hours + "h-" + time.Minutes + "m-" + time.Seconds + "s";
+                        // TotalHours keeps whole days, so a cooldown of a day or more shows them as
+                        // hours.
+                        timeCountdown.text = "Countdown: " + (int)time.TotalHours + "h-" + time.Minutes + "m-" + time.Seconds + "s";
                     }
                     else if (time.Minutes > 0)
                     {
