@@ -34,7 +34,7 @@ public class FirebaseDB : MonoBehaviour
     private DatabaseReference reference;
     private bool isAuthenticating;
     private bool isAuthenticated;
-    // Reads and writes in flight; the shared database goes offline only when the last one ends.
+    // Reads and writes in flight (GoOnline/GoOffline).
     private int onlineCount;
     private string uid = string.Empty;
     private int level;
@@ -181,7 +181,7 @@ public class FirebaseDB : MonoBehaviour
             return;
         }
         rankList.Clear();
-        lock (this) { if (onlineCount++ == 0) reference.Database.GoOnline(); }
+        GoOnline();
         reference.Child(PvPBadge).LimitToLast(30).GetValueAsync().ContinueWith(task =>
         {
             if (task.IsFaulted)
@@ -236,7 +236,7 @@ public class FirebaseDB : MonoBehaviour
                     callback?.Invoke(null);
                 }
             }
-            lock (this) { if (--onlineCount == 0) reference.Database.GoOffline(); }
+            GoOffline();
         });
     }
     public void GetRankingGlobalData(string PvPBadge, UnityAction<List<PvPRankUserJson>> callback = null)
@@ -248,7 +248,7 @@ public class FirebaseDB : MonoBehaviour
             return;
         }
         rankGlobalList.Clear();
-        lock (this) { if (onlineCount++ == 0) reference.Database.GoOnline(); }
+        GoOnline();
         reference.Child(PvPBadge).LimitToLast(30).GetValueAsync().ContinueWith(task =>
         {
             if (task.IsFaulted)
@@ -303,7 +303,7 @@ public class FirebaseDB : MonoBehaviour
                     callback?.Invoke(null);
                 }
             }
-            lock (this) { if (--onlineCount == 0) reference.Database.GoOffline(); }
+            GoOffline();
         });
     }
     private void UpdatePvpGlobaleRanking()
@@ -379,7 +379,7 @@ public class FirebaseDB : MonoBehaviour
             }
             Debug.Log("dic count = " + paths.Count);
             string json = JsonMapper.ToJson(paths);
-            lock (this) { if (onlineCount++ == 0) reference.Database.GoOnline(); }
+            GoOnline();
             Debug.Log("GoOnline = ");
             reference.Child(PvPBadge).SetRawJsonValueAsync(json).ContinueWith(task =>
             {
@@ -396,7 +396,7 @@ public class FirebaseDB : MonoBehaviour
                     Debug.Log("Update IsCanceled");
                 }
                 Debug.Log("Update done");
-                lock (this) { if (--onlineCount == 0) reference.Database.GoOffline(); }
+                GoOffline();
 
             });
         }
@@ -410,10 +410,10 @@ public class FirebaseDB : MonoBehaviour
                     ProfileManager.Instance.myProfile.m_pvp_point.ToString());
             string myId = myData.Id = uid;
             string json = JsonMapper.ToJson(myData);
-            lock (this) { if (onlineCount++ == 0) reference.Database.GoOnline(); }
+            GoOnline();
             reference.Child(PvPBadge).Child(myId).SetRawJsonValueAsync(json).ContinueWith(task =>
             {
-                lock (this) { if (--onlineCount == 0) reference.Database.GoOffline(); }
+                GoOffline();
             });
         }
         
@@ -444,6 +444,15 @@ public class FirebaseDB : MonoBehaviour
             
     }
 
+    // The shared database is online while any read or write is in flight.
+    private void GoOnline()
+    {
+        lock (this) { if (onlineCount++ == 0) reference.Database.GoOnline(); }
+    }
+    private void GoOffline()
+    {
+        lock (this) { if (--onlineCount == 0) reference.Database.GoOffline(); }
+    }
     public string GetOrRandomUserId(ref string id)
     {
         id = PlayerPrefs.GetString(PVP_PLAYER_ID, string.Empty);
