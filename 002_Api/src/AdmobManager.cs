@@ -322,13 +322,16 @@ public class AdmobManager : Singleton<AdmobManager>
 
     private AdRequest createAdRequest()
     {
-        // Banner, interstitial and video loads all use this same request setup.
-        return new AdRequest.Builder()
-                .AddTestDevice(AdRequest.TestDeviceSimulator)
-                .AddTestDevice("0123456789ABCDEF0123456789ABCDEF")
+        // Banner, interstitial and video loads all use this same request setup; test devices only
+        // for a debug login, and no gender or birthday, since none is known of the player.
+        AdRequest.Builder builder = new AdRequest.Builder();
+        if (ConfigManager.isLoggedInDebug)
+        {
+            builder.AddTestDevice(AdRequest.TestDeviceSimulator)
+                .AddTestDevice("0123456789ABCDEF0123456789ABCDEF");
+        }
+        return builder
                 .AddKeyword("game")
-                .SetGender(Gender.Male)
-                .SetBirthday(new DateTime(1985, 1, 1))
                 .TagForChildDirectedTreatment(false)
                 .AddExtra("color_bg", "9B30FF")
                 .Build();

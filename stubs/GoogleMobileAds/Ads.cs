@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace GoogleMobileAds.Api
 {
 	public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
-	public enum Gender { Unknown, Male, Female }
 
 	public class AdSize
 	{
@@ -33,8 +32,6 @@ namespace GoogleMobileAds.Api
 
 		public List<string> TestDevices { get; private set; }
 		public HashSet<string> Keywords { get; private set; }
-		public Gender? Gender { get; private set; }
-		public DateTime? Birthday { get; private set; }
 		public bool? TagForChildDirectedTreatment { get; private set; }
 		public Dictionary<string, string> Extras { get; private set; }
 
@@ -46,8 +43,6 @@ namespace GoogleMobileAds.Api
 
 			public Builder AddTestDevice(string deviceId) { m_Request.TestDevices.Add(deviceId); return this; }
 			public Builder AddKeyword(string keyword) { m_Request.Keywords.Add(keyword); return this; }
-			public Builder SetGender(Gender gender) { m_Request.Gender = gender; return this; }
-			public Builder SetBirthday(DateTime birthday) { m_Request.Birthday = birthday; return this; }
 			public Builder TagForChildDirectedTreatment(bool tag) { m_Request.TagForChildDirectedTreatment = tag; return this; }
 			public Builder AddExtra(string key, string value) { m_Request.Extras[key] = value; return this; }
 			public AdRequest Build() { return m_Request; }
