@@ -89,7 +89,7 @@ public class AdPayCallback : MonoBehaviour
 
         if (AdPayCallback.pause && (AdPayCallback.realTime - AdPayCallback.pauseTime >=5.0f))
         {
-            Evledex4Unity.Instance.DoScreenAd("11");
+            Adunion4Unity.Instance.DoScreenAd("11");
             AdPayCallback.pause = false;
         }
         if (AdPayCallback.menuFlag)

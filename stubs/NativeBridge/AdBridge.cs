@@ -7,9 +7,7 @@ public class Adunion4Unity
 {
 	static Adunion4Unity s_Instance;
 
-	protected Adunion4Unity() { }
-
-	public static Adunion4Unity Instance { get { return s_Instance ?? (s_Instance = new Evledex4Unity()); } }
+	public static Adunion4Unity Instance { get { return s_Instance ?? (s_Instance = new Adunion4Unity()); } }
 
 	public void CloseBanner()
 	{
@@ -26,11 +24,6 @@ public class Adunion4Unity
 	{
 		Debug.Log("Ad bridge: no ad network, screen ad at position " + adPosition + " not shown");
 	}
-}
-
-// The same SDK facade under its other name (AdPayCallback calls it so); one object serves both names.
-public sealed class Evledex4Unity : Adunion4Unity
-{
 }
 
 public class AdVedioCallBack
