@@ -60,9 +60,9 @@ public partial class BaseCharacter : MonoBehaviour
                 heroLevel = ConfigManager.GetHeroLevel(ourCName);
                 //player point upgrade-based upgrade level
                 int upgradeSum = 0;
-                for (int i = 0; i < (ConfigManager.DATA_GAMESAVE["bosses"][ourCName]["upgrades"] as JsonData).Count; i++)
+                for (int i = 0; i < ConfigManager.DATA_GAMESAVE["bosses"][ourCName]["upgrades"].Count; i++)
                 {
-                    upgradeSum += (ConfigManager.DATA_GAMESAVE["bosses"][ourCName]["upgrades"] as JsonData)[i].ToInt();
+                    upgradeSum += ConfigManager.DATA_GAMESAVE["bosses"][ourCName]["upgrades"][i].ToInt();
                 }
                 // Integer division averages the six upgrade slots and drops the remainder: a sum
                 // of 17 gives upgrade level 2.
@@ -854,7 +854,7 @@ public partial class BaseCharacter : MonoBehaviour
         {
             return mediumCharges[new KeyValuePair<SkillData, Transform>(sd, mount)];
         }
-        MediumCharge mc = (Instantiate(Resources.Load<GameObject>("Prefabs/Effects/Charges/" + sd.id)) as GameObject).GetComponent<MediumCharge>();
+        MediumCharge mc = Instantiate(Resources.Load<GameObject>("Prefabs/Effects/Charges/" + sd.id)).GetComponent<MediumCharge>();
         mediumCharges.Add(new KeyValuePair<SkillData, Transform>(sd, mount), mc);
         mc.name = "[Charge] " + sd.id;
         mc.owner = this;
