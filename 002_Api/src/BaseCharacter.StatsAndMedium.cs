@@ -50,9 +50,9 @@ public partial class BaseCharacter : MonoBehaviour
             else if (GameManager.gameType == GameType.Story)
             {
                 //stage-based hero level
-                heroLevel = Mathf.RoundToInt(5 * (GameManager.stageLevel / ConfigManager.maxStageLevel));
+                heroLevel = Mathf.RoundToInt(ConfigManager.maxHeroLevel * (GameManager.stageLevel / ConfigManager.maxStageLevel));
                 //stage-based upgrade level
-                GameManager.aiUpgradeLevel = (Mathf.Clamp(Mathf.RoundToInt(50 * (GameManager.stageLevel / ConfigManager.maxStageLevel)), 0, ((heroLevel + 1) * 10) - 1));
+                GameManager.aiUpgradeLevel = (Mathf.Clamp(Mathf.RoundToInt(ConfigManager.maxUpgradeLevel * (GameManager.stageLevel / ConfigManager.maxStageLevel)), 0, ((heroLevel + 1) * 10) - 1));
             }
             else
             {
