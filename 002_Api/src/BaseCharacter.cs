@@ -314,8 +314,8 @@ public partial class BaseCharacter : MonoBehaviour
                     isKeenMelee = false;
                     if (isPlayer && GameManager.instance.charCtrl.isAnalog)
                     {
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (0, false);
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (2, false);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.MELEE, false);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.HEAVY, false);
                     }
                     break;
                 case "electrified":
@@ -328,7 +328,7 @@ public partial class BaseCharacter : MonoBehaviour
                     {
                         if (GameManager.instance.charCtrl.isAnalog)
                         {
-                            GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (4, false);
+                            GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.BEAM, false);
                         } else
                         {
                             GameManager.instance.FlashSkillSlotHighlight (1, false);
@@ -341,7 +341,7 @@ public partial class BaseCharacter : MonoBehaviour
                     {
                         if (GameManager.instance.charCtrl.isAnalog)
                         {
-                            GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (1, false);
+                            GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.BOMB, false);
                         } else
                         {
                             GameManager.instance.FlashSkillSlotHighlight (2, false);
@@ -352,8 +352,8 @@ public partial class BaseCharacter : MonoBehaviour
                     isRage = false;
                     if (isPlayer && GameManager.instance.charCtrl.isAnalog)
                     {
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (0, false);
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (2, false);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.MELEE, false);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.HEAVY, false);
                     }
                     attackBoxes [4].isForceCrit = false;
                     // The last attack box is skipped here and in the matching loop when entering
@@ -424,8 +424,8 @@ public partial class BaseCharacter : MonoBehaviour
             {
                 // A held ultimate button is released before it is hidden, so it can't stay stuck
                 // down.
-                GameManager.instance.charCtrl.actrlRightV2.buttonDown = 5;
-                GameManager.instance.charCtrl.actrlRightV2.OnButtonUp (5);
+                GameManager.instance.charCtrl.actrlRightV2.buttonDown = AnalogControlV2Right.ULTI;
+                GameManager.instance.charCtrl.actrlRightV2.OnButtonUp (AnalogControlV2Right.ULTI);
                 GameManager.instance.charCtrl.actrlRightV2.ShowButtonUlti (false);
             }
 
@@ -526,8 +526,8 @@ public partial class BaseCharacter : MonoBehaviour
                     }
                     if (isPlayer && GameManager.instance.charCtrl.isAnalog)
                     {
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (0);
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (2);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.MELEE);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.HEAVY);
                     }
                     break;
                 case "electrified":
@@ -540,7 +540,7 @@ public partial class BaseCharacter : MonoBehaviour
                     {
                         if (GameManager.instance.charCtrl.isAnalog)
                         {
-                            GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (4);
+                            GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.BEAM);
                         } else
                         {
                             GameManager.instance.FlashSkillSlotHighlight (1, true);
@@ -558,7 +558,7 @@ public partial class BaseCharacter : MonoBehaviour
                     {
                         if (GameManager.instance.charCtrl.isAnalog)
                         {
-                            GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (1);
+                            GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.BOMB);
                         } else
                         {
                             GameManager.instance.FlashSkillSlotHighlight (2, true);
@@ -582,8 +582,8 @@ public partial class BaseCharacter : MonoBehaviour
                     }
                     if (isPlayer && GameManager.instance.charCtrl.isAnalog)
                     {
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (0);
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (2);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.MELEE);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.HEAVY);
                     }
                     // Index 4 always gets forced crits, so this character needs at least five
                     // attack boxes.
@@ -604,15 +604,15 @@ public partial class BaseCharacter : MonoBehaviour
                 {
                     if (transSkillSlots [0])
                     {
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (3);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.SCATTER);
                     }
                     if (transSkillSlots [1])
                     {
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (4);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.BEAM);
                     }
                     if (transSkillSlots [2])
                     {
-                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (1);
+                        GameManager.instance.charCtrl.actrlRightV2.FlashButtonG (AnalogControlV2Right.BOMB);
                     }
                 }
             }
