@@ -546,10 +546,10 @@ public partial class BaseCharacter : MonoBehaviour
                             GameManager.instance.FlashSkillSlotHighlight (1, true);
                         }
                     }
-                    string skillDataD = GetSkillDataAt (1).id;
-                    if (CheckSkillCoolingDown (skillDataD))
+                    string skillIdD = GetSkillDataAt (1).id;
+                    if (CheckSkillCoolingDown (skillIdD))
                     {
-                        skillsCooldown [skillDataD] = 0;
+                        skillsCooldown [skillIdD] = 0;
                     }
                     break;
                 case "biohazard":
@@ -564,10 +564,10 @@ public partial class BaseCharacter : MonoBehaviour
                             GameManager.instance.FlashSkillSlotHighlight (2, true);
                         }
                     }
-                    string skillDataB = GetSkillDataAt (2).id;
-                    if (CheckSkillCoolingDown (skillDataB))
+                    string skillIdB = GetSkillDataAt (2).id;
+                    if (CheckSkillCoolingDown (skillIdB))
                     {
-                        skillsCooldown [skillDataB] = 0;
+                        skillsCooldown [skillIdB] = 0;
                     }
                     break;
                 case "rage":
