@@ -118,15 +118,15 @@ public partial class BaseCharacter : MonoBehaviour {
 								// global and per-side damage multipliers, and the toxic planet
 								// bonus. A negative debuff value lowers health, so the score uses
 								// the absolute value.
-								var percent = debuffData [i].ToFloat () * currentDebuffLevel * ConfigManager.ApplyResistOnSpell (heroStats.finalStats [HeroStatId.Resist], bcEnemy.heroStats.finalStats [HeroStatId.Spell]) * Time.deltaTime * (1 - prDiffResistBonus) * ConfigManager.globalDamageMult * bcEnemy.damageDealtMult * damageTakenMult * (EnvironmentManager.instance != null && EnvironmentManager.instance.planetType == PlanetType.TOXIC ? ConfigManager.planetBonus_Toxic_DoT : 1);
-							percent += percent * bcEnemy.heroStats.finalStats [HeroStatId.Spell] * ConfigManager.toxicSpellBonus;
+								var hpChange = debuffData [i].ToFloat () * currentDebuffLevel * ConfigManager.ApplyResistOnSpell (heroStats.finalStats [HeroStatId.Resist], bcEnemy.heroStats.finalStats [HeroStatId.Spell]) * Time.deltaTime * (1 - prDiffResistBonus) * ConfigManager.globalDamageMult * bcEnemy.damageDealtMult * damageTakenMult * (EnvironmentManager.instance != null && EnvironmentManager.instance.planetType == PlanetType.TOXIC ? ConfigManager.planetBonus_Toxic_DoT : 1);
+							hpChange += hpChange * bcEnemy.heroStats.finalStats [HeroStatId.Spell] * ConfigManager.toxicSpellBonus;
 							// Poison can never push health below minDoThealth, so it alone cannot
 							// kill.
-							health = Mathf.Clamp (health + percent, ConfigManager.minDoThealth, maxHealth);
+							health = Mathf.Clamp (health + hpChange, ConfigManager.minDoThealth, maxHealth);
 
 							// Score is the percent of max health removed. For example, 5 damage on
 							// 200 max health gives 2.5, plus 2.5 × comboBonusRate.
-							var scoreIncr = 100 * Mathf.Abs (percent) / maxHealth;
+							var scoreIncr = 100 * Mathf.Abs (hpChange) / maxHealth;
 							GameManager.instance.score += scoreIncr + (scoreIncr * GameManager.instance.comboBonusRate);
 						} 
 
