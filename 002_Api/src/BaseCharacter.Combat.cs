@@ -365,11 +365,9 @@ public partial class BaseCharacter : MonoBehaviour {
             hud.FadeHP (health / maxHealth);
         }
         if (blocked) {
-            float blockedDamage = 0;
             // When blocking, the part of the damage given by shieldHealthToMana is removed. With
             // 0.3, a block lets 70% through.
-            blockedDamage = finalDamage * (1 - shieldHealthToMana);
-            finalDamage = blockedDamage;
+            finalDamage = finalDamage * (1 - shieldHealthToMana);
         }
         #endregion
         #region health minus
@@ -760,22 +758,19 @@ public partial class BaseCharacter : MonoBehaviour {
     }
 
     public void PlayDyingVoice () {
-        VoiceType vt = voiceType;
-        if (vt == VoiceType.Human) {
+        if (voiceType == VoiceType.Human) {
             PlayVoice (isFemale ? GameManager.instance.acDie_girl : GameManager.instance.acDie);
         }
     }
 
     public void PlayGetHitLightVoice () {
-        VoiceType vt = voiceType;
-        if (vt == VoiceType.Human) {
+        if (voiceType == VoiceType.Human) {
             PlayVoice (isFemale ? GameManager.instance.acGetHitLight_girl : GameManager.instance.acGetHitLight);
         }
     }
 
     public void PlayGetHitHeavyVoice () {
-        VoiceType vt = voiceType;
-        if (vt == VoiceType.Human) {
+        if (voiceType == VoiceType.Human) {
             PlayVoice (isFemale ? GameManager.instance.acGetHitHeavy_girl : GameManager.instance.acGetHitHeavy);
         }
     }
@@ -794,8 +789,7 @@ public partial class BaseCharacter : MonoBehaviour {
     public AudioSource PlaySound (AudioClip[] acs) {
         // The clip is picked at random from the whole array, so the array must not be empty.
         AudioClip ac = acs[UnityEngine.Random.Range (0, acs.Length)];
-        AudioSource asrc = AudioManager.instance.Play (ac, true, transform.position);
-        return asrc;
+        return AudioManager.instance.Play (ac, true, transform.position);
     }
 
     public virtual bool isBusyPlayingAnim () {
