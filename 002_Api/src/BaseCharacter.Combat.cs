@@ -52,10 +52,10 @@ public partial class BaseCharacter : MonoBehaviour {
             aimTargetObj = new GameObject ();
             aimTargetObj.name = "AimTargetObj " + teamId;
             aimTargetObj.transform.SetParent (transform.parent);
-            var c1 = aimTargetObj.AddComponent<CircleCollider2D> ();
-            c1.radius = 0.2f;
+            var aimCollider = aimTargetObj.AddComponent<CircleCollider2D> ();
+            aimCollider.radius = 0.2f;
             aimTargetObj.layer = LayerMask.NameToLayer ("Targ" + teamId);
-            c1.isTrigger = true;
+            aimCollider.isTrigger = true;
         }
         aimTargetObj.transform.position = oriFirePos;
     }
