@@ -1822,7 +1822,7 @@ public class ConfigManager : MonoBehaviour
     {
         maxScreenHeight = isOn ? nativeResolution.height : 720;
 
-        float rate = (float)Screen.currentResolution.width / (float)Screen.currentResolution.height;
+        float rate = (float)Screen.currentResolution.width / Screen.currentResolution.height;
         if (Screen.currentResolution.height > maxScreenHeight || isOn && Screen.currentResolution.height < maxScreenHeight)
         {
             Screen.SetResolution(Mathf.RoundToInt(rate * maxScreenHeight), maxScreenHeight, true);

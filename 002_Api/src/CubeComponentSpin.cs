@@ -52,7 +52,7 @@ public class CubeComponentSpin : CardHero
             {
                 // Slows by 1200 / 2.4 = 500 units per second, so the reel takes about 2.4 seconds
                 // to stop from full speed.
-                velocity -= (float)MAX_VELOCITY/2.4f * RealTime.deltaTime;
+                velocity -= MAX_VELOCITY/2.4f * RealTime.deltaTime;
             }
             else
             {

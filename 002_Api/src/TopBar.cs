@@ -43,7 +43,7 @@ public class TopBar : FormBase2
 
         // Button layout is chosen once in Awake from the aspect ratio. 1920x1080 (1.78) gets the
         // 16:9 buttons and 1024x768 (1.33) the 4:3 ones.
-        if ((float)Screen.width / (float)Screen.height > 1.47f)
+        if ((float)Screen.width / Screen.height > 1.47f)
         {
             buttonBack_16_9.SetActive(true);
             buttonHome_16_9.SetActive(true);
