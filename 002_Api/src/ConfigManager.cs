@@ -995,7 +995,7 @@ public class ConfigManager : MonoBehaviour
                     upgradingList[i].stats.RemoveAt(j);
                     SaveUpgrading();
                     ApplyUpgrade(upgradingList[i].heroId, statId, 1);
-                    for (int sk = 1; sk <= maxHeroLevel; sk++)
+                    for (int sk = 1; sk <= 5; sk++)
                     {
                         CheckUnlockSkill(upgradingList[i].heroId, sk);
                     }
@@ -1839,7 +1839,7 @@ public class ConfigManager : MonoBehaviour
 
     public void ApplySettings()
     {
-        Application.targetFrameRate = SETTING_Lockfps ? maxUpgradeLevel - 15 : maxUpgradeLevel;
+        Application.targetFrameRate = SETTING_Lockfps ? 35 : 50;
     }
 
     public static void LoadSkillData()
