@@ -1749,15 +1749,15 @@ public class ConfigManager : MonoBehaviour
 #region UPGRADE RATIONS
     public static int GetOwnedHeroesCount()
     {
-        int num = 0;
+        int ownedCount = 0;
         for (int i = 0; i < DATA_GAMESAVE["bosses"].Count; i++)
         {
             if (DATA_GAMESAVE["bosses"][i]["unlocked"].ToBool())
             {
-                num++;
+                ownedCount++;
             }
         }
-        return num;
+        return ownedCount;
     }
 #endregion
 
@@ -2115,20 +2115,20 @@ public class ConfigManager : MonoBehaviour
             return 0;
         }
         int ret = 0;
-        float divider = 0;
-        int num = 0;
+        float weightedSum = 0;
+        int matchedStats = 0;
         foreach (var item in statWeight)
         {
             HeroStatId sId = (HeroStatId)System.Enum.Parse(typeof(HeroStatId), item.Key);
             if (stats.ContainsKey(sId))
             {
-                divider += stats[sId] * item.Value;
-                num++;
+                weightedSum += stats[sId] * item.Value;
+                matchedStats++;
             }
         }
-        if (num > 0)
+        if (matchedStats > 0)
         {
-            ret = Mathf.RoundToInt(divider / statWeight.Count);
+            ret = Mathf.RoundToInt(weightedSum / statWeight.Count);
         }
         return ret;
     }
@@ -3045,7 +3045,7 @@ public class ConfigManager : MonoBehaviour
 
     public void Compensate()
     {
-        bool isUnlockSomeMoreHeroes = false;
+        bool isCurrencyRestored = false;
         JsonData pastData = null;
         if (!DATA_GAMESAVE.ContainsKey(compensateHeroId) && IsPlayerPrefsHasKey("GameSave", true))
         {
@@ -3054,14 +3054,14 @@ public class ConfigManager : MonoBehaviour
                 pastData = LoadData("GameSave", true);
             }
 
-            int num = 0;
+            int compensatedHeroes = 0;
             for (int i = 0; i < pastData["bosses"].Count; i++)
             {
                 string hid = pastData["bosses"].GetKeyByIndex(i);
                 if (pastData["bosses"][hid]["unlocked"].ToBool() && DATA_GAMESAVE["bosses"].ContainsKey(hid))
                 {
                     Debug.Log("-------- Compensate hero " + hid);
-                    num++;
+                    compensatedHeroes++;
                     DATA_GAMESAVE["bosses"][hid]["unlocked"] = true;
 
                     if (pastData["bosses"][hid]["exp"].ToFloat() > DATA_GAMESAVE["bosses"][hid]["exp"].ToFloat())
@@ -3081,7 +3081,7 @@ public class ConfigManager : MonoBehaviour
                 }
             }
 
-            if (num > 1)
+            if (compensatedHeroes > 1)
             {
                 UpdateAchievement(Achievement.achievementCommander);
                 UpdateAchievement(Achievement.achievementClassCollectAll);
@@ -3105,13 +3105,13 @@ public class ConfigManager : MonoBehaviour
             }
             DATA_GAMESAVE ["gold"] = Mathf.RoundToInt(pastData ["gold"].ToFloat () + DATA_GAMESAVE ["gold"].ToFloat ());
             UpdateAchievement(Achievement.achievementGoldMiner);
-            isUnlockSomeMoreHeroes = true;
+            isCurrencyRestored = true;
             DATA_GAMESAVE ["diamond"] = Mathf.RoundToInt(pastData ["diamond"].ToFloat () + DATA_GAMESAVE ["diamond"].ToFloat ());
             DATA_GAMESAVE ["rep"] = Mathf.RoundToInt(pastData ["rep"].ToFloat () + DATA_GAMESAVE ["rep"].ToFloat ());
             DATA_GAMESAVE ["accountExp"] = Mathf.RoundToInt(pastData ["accountExp"].ToFloat () + DATA_GAMESAVE ["accountExp"].ToFloat ());
         }
 
-        if (isUnlockSomeMoreHeroes)
+        if (isCurrencyRestored)
         {
             DATA_GAMESAVE ["justCompensated"] = true;
             Debug.Log("COMPENSATE gold " + GoldGained + " diamond " + DATA_GAMESAVE ["diamond"].ToFloat () + " rep " + DATA_GAMESAVE ["rep"].ToFloat ());
