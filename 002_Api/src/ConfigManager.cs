@@ -1870,8 +1870,7 @@ public class ConfigManager : MonoBehaviour
             }
             JsonData jsonData = JsonMapper.ToObject(playerPrefsString);
 
-            JsonData validatedData = ValidateData(jsonData, name);
-            return validatedData;
+            return ValidateData(jsonData, name);
         }
     }
 
@@ -2071,8 +2070,7 @@ public class ConfigManager : MonoBehaviour
     /* Story Mode */
 	public static float GetStoryLevel()
 	{
-		float returnValue = maxStageLevel - DATA_GAMESAVE ["story"] ["stage"].ToInt () + 1;
-		return returnValue;
+		return maxStageLevel - DATA_GAMESAVE ["story"] ["stage"].ToInt () + 1;
 	}
 
 	public static float GetStoryScore()
@@ -2622,8 +2620,7 @@ public class ConfigManager : MonoBehaviour
         {
             curentR = 2;
         }
-        int rowIndex = curentR;
-        return GameManager.heights[rowIndex];
+        return GameManager.heights[curentR];
     }
 
     #endregion
