@@ -11,7 +11,7 @@ using EvneLin;
 using UnityEngine.EventSystems;
 using System.Linq;
 
-#if !UNITY_ANDROID_BUILD && !UNITY_IOS_BUILD && !UNITY_WEBGL_BUILD
+#if !UNITY_ANDROID && !UNITY_IOS && !UNITY_WEBGL
 using System.Security.Cryptography;
 using System.Text;
 #endif
