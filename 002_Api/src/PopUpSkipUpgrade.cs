@@ -59,7 +59,7 @@ public class PopUpSkipUpgrade : PopUpBase2
 	{
 		if (ans) {
 			PopUpStore.instance.Open();
-			PopUpStore.instance.selectedCategoryIndex = 10;
+			PopUpStore.instance.selectedCategoryIndex = (int)StoreCategory.diamond;
 		}
 	}
 

@@ -107,13 +107,13 @@ public class TopBar : FormBase2
     {
         PopUpStore.instance.Open();
         // The category is set only after Open has been called.
-        PopUpStore.instance.selectedCategoryIndex = 9;
+        PopUpStore.instance.selectedCategoryIndex = (int)StoreCategory.gold;
     }
 
     public void OpenPopUpBuyDiamond()
     {
         PopUpStore.instance.Open();
-        PopUpStore.instance.selectedCategoryIndex = 10;
+        PopUpStore.instance.selectedCategoryIndex = (int)StoreCategory.diamond;
     }
 
     public void OpenPopUpRep()
