@@ -3296,20 +3296,20 @@ public class ConfigManager : MonoBehaviour
 
             if (DATA_GAMESAVE["currentNodeId"].ToString() == "Boss")
             {
-                string[] arr = DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["currentPath"].ToArrayString();
-                for (int i = 0; i < arr.Length; i++)
+                string[] pathLinks = DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["currentPath"].ToArrayString();
+                for (int i = 0; i < pathLinks.Length; i++)
                 {
-                    if (!DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["pastLinks"].ContainsString(arr[i]))
+                    if (!DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["pastLinks"].ContainsString(pathLinks[i]))
                     {
-                        DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["pastLinks"].Add(arr[i]);
+                        DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["pastLinks"].Add(pathLinks[i]);
                     }
                 }
-                string[] arr2 = DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["currentDefeatedEnemies"].ToArrayString();
-                for (int i = 0; i < arr2.Length; i++)
+                string[] defeatedIds = DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["currentDefeatedEnemies"].ToArrayString();
+                for (int i = 0; i < defeatedIds.Length; i++)
                 {
-                    if (!DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].ContainsString(arr2[i]))
+                    if (!DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].ContainsString(defeatedIds[i]))
                     {
-                        DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].Add(arr2[i]);
+                        DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].Add(defeatedIds[i]);
                     }
                 }
                 if (DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].Count ==
