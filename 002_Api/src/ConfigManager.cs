@@ -11,7 +11,7 @@ using EvneLin;
 using UnityEngine.EventSystems;
 using System.Linq;
 
-#if !UNITY_ANDROID_BUILD && !UNITY_IOS_BUILD && !UNITY_WEBGL_BUILD
+#if !UNITY_ANDROID && !UNITY_IOS && !UNITY_WEBGL
 using System.Security.Cryptography;
 using System.Text;
 #endif
@@ -995,7 +995,7 @@ public class ConfigManager : MonoBehaviour
                     upgradingList[i].stats.RemoveAt(j);
                     SaveUpgrading();
                     ApplyUpgrade(upgradingList[i].heroId, statId, 1);
-                    for (int sk = 1; sk <= maxHeroLevel; sk++)
+                    for (int sk = 1; sk <= 5; sk++)
                     {
                         CheckUnlockSkill(upgradingList[i].heroId, sk);
                     }
@@ -1749,15 +1749,15 @@ public class ConfigManager : MonoBehaviour
 #region UPGRADE RATIONS
     public static int GetOwnedHeroesCount()
     {
-        int num = 0;
+        int ownedCount = 0;
         for (int i = 0; i < DATA_GAMESAVE["bosses"].Count; i++)
         {
             if (DATA_GAMESAVE["bosses"][i]["unlocked"].ToBool())
             {
-                num++;
+                ownedCount++;
             }
         }
-        return num;
+        return ownedCount;
     }
 #endregion
 
@@ -1822,7 +1822,7 @@ public class ConfigManager : MonoBehaviour
     {
         maxScreenHeight = isOn ? nativeResolution.height : 720;
 
-        float rate = (float)Screen.currentResolution.width / (float)Screen.currentResolution.height;
+        float rate = (float)Screen.currentResolution.width / Screen.currentResolution.height;
         if (Screen.currentResolution.height > maxScreenHeight || isOn && Screen.currentResolution.height < maxScreenHeight)
         {
             Screen.SetResolution(Mathf.RoundToInt(rate * maxScreenHeight), maxScreenHeight, true);
@@ -1839,7 +1839,7 @@ public class ConfigManager : MonoBehaviour
 
     public void ApplySettings()
     {
-        Application.targetFrameRate = SETTING_Lockfps ? maxUpgradeLevel - 15 : maxUpgradeLevel;
+        Application.targetFrameRate = SETTING_Lockfps ? 35 : 50;
     }
 
     public static void LoadSkillData()
@@ -1870,8 +1870,7 @@ public class ConfigManager : MonoBehaviour
             }
             JsonData jsonData = JsonMapper.ToObject(playerPrefsString);
 
-            JsonData validatedData = ValidateData(jsonData, name);
-            return validatedData;
+            return ValidateData(jsonData, name);
         }
     }
 
@@ -2071,8 +2070,7 @@ public class ConfigManager : MonoBehaviour
     /* Story Mode */
 	public static float GetStoryLevel()
 	{
-		float returnValue = maxStageLevel - DATA_GAMESAVE ["story"] ["stage"].ToInt () + 1;
-		return returnValue;
+		return maxStageLevel - DATA_GAMESAVE ["story"] ["stage"].ToInt () + 1;
 	}
 
 	public static float GetStoryScore()
@@ -2115,20 +2113,20 @@ public class ConfigManager : MonoBehaviour
             return 0;
         }
         int ret = 0;
-        float divider = 0;
-        int num = 0;
+        float weightedSum = 0;
+        int matchedStats = 0;
         foreach (var item in statWeight)
         {
             HeroStatId sId = (HeroStatId)System.Enum.Parse(typeof(HeroStatId), item.Key);
             if (stats.ContainsKey(sId))
             {
-                divider += stats[sId] * item.Value;
-                num++;
+                weightedSum += stats[sId] * item.Value;
+                matchedStats++;
             }
         }
-        if (num > 0)
+        if (matchedStats > 0)
         {
-            ret = Mathf.RoundToInt(divider / statWeight.Count);
+            ret = Mathf.RoundToInt(weightedSum / statWeight.Count);
         }
         return ret;
     }
@@ -2622,8 +2620,7 @@ public class ConfigManager : MonoBehaviour
         {
             curentR = 2;
         }
-        int rowIndex = curentR;
-        return GameManager.heights[rowIndex];
+        return GameManager.heights[curentR];
     }
 
     #endregion
@@ -3045,7 +3042,7 @@ public class ConfigManager : MonoBehaviour
 
     public void Compensate()
     {
-        bool isUnlockSomeMoreHeroes = false;
+        bool isCurrencyRestored = false;
         JsonData pastData = null;
         if (!DATA_GAMESAVE.ContainsKey(compensateHeroId) && IsPlayerPrefsHasKey("GameSave", true))
         {
@@ -3054,14 +3051,14 @@ public class ConfigManager : MonoBehaviour
                 pastData = LoadData("GameSave", true);
             }
 
-            int num = 0;
+            int compensatedHeroes = 0;
             for (int i = 0; i < pastData["bosses"].Count; i++)
             {
                 string hid = pastData["bosses"].GetKeyByIndex(i);
                 if (pastData["bosses"][hid]["unlocked"].ToBool() && DATA_GAMESAVE["bosses"].ContainsKey(hid))
                 {
                     Debug.Log("-------- Compensate hero " + hid);
-                    num++;
+                    compensatedHeroes++;
                     DATA_GAMESAVE["bosses"][hid]["unlocked"] = true;
 
                     if (pastData["bosses"][hid]["exp"].ToFloat() > DATA_GAMESAVE["bosses"][hid]["exp"].ToFloat())
@@ -3081,7 +3078,7 @@ public class ConfigManager : MonoBehaviour
                 }
             }
 
-            if (num > 1)
+            if (compensatedHeroes > 1)
             {
                 UpdateAchievement(Achievement.achievementCommander);
                 UpdateAchievement(Achievement.achievementClassCollectAll);
@@ -3105,13 +3102,13 @@ public class ConfigManager : MonoBehaviour
             }
             DATA_GAMESAVE ["gold"] = Mathf.RoundToInt(pastData ["gold"].ToFloat () + DATA_GAMESAVE ["gold"].ToFloat ());
             UpdateAchievement(Achievement.achievementGoldMiner);
-            isUnlockSomeMoreHeroes = true;
+            isCurrencyRestored = true;
             DATA_GAMESAVE ["diamond"] = Mathf.RoundToInt(pastData ["diamond"].ToFloat () + DATA_GAMESAVE ["diamond"].ToFloat ());
             DATA_GAMESAVE ["rep"] = Mathf.RoundToInt(pastData ["rep"].ToFloat () + DATA_GAMESAVE ["rep"].ToFloat ());
             DATA_GAMESAVE ["accountExp"] = Mathf.RoundToInt(pastData ["accountExp"].ToFloat () + DATA_GAMESAVE ["accountExp"].ToFloat ());
         }
 
-        if (isUnlockSomeMoreHeroes)
+        if (isCurrencyRestored)
         {
             DATA_GAMESAVE ["justCompensated"] = true;
             Debug.Log("COMPENSATE gold " + GoldGained + " diamond " + DATA_GAMESAVE ["diamond"].ToFloat () + " rep " + DATA_GAMESAVE ["rep"].ToFloat ());
@@ -3299,20 +3296,20 @@ public class ConfigManager : MonoBehaviour
 
             if (DATA_GAMESAVE["currentNodeId"].ToString() == "Boss")
             {
-                string[] arr = DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["currentPath"].ToArrayString();
-                for (int i = 0; i < arr.Length; i++)
+                string[] pathLinks = DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["currentPath"].ToArrayString();
+                for (int i = 0; i < pathLinks.Length; i++)
                 {
-                    if (!DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["pastLinks"].ContainsString(arr[i]))
+                    if (!DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["pastLinks"].ContainsString(pathLinks[i]))
                     {
-                        DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["pastLinks"].Add(arr[i]);
+                        DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["pastLinks"].Add(pathLinks[i]);
                     }
                 }
-                string[] arr2 = DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["currentDefeatedEnemies"].ToArrayString();
-                for (int i = 0; i < arr2.Length; i++)
+                string[] defeatedIds = DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["currentDefeatedEnemies"].ToArrayString();
+                for (int i = 0; i < defeatedIds.Length; i++)
                 {
-                    if (!DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].ContainsString(arr2[i]))
+                    if (!DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].ContainsString(defeatedIds[i]))
                     {
-                        DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].Add(arr2[i]);
+                        DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].Add(defeatedIds[i]);
                     }
                 }
                 if (DATA_GAMESAVE["galaxy"][starId]["planets"][planetId]["defeatedEnemies"].Count ==
