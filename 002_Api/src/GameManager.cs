@@ -1704,11 +1704,11 @@ public class GameManager : BaseGameObject
         // -0.91.
         if (aiPowerRating >= charPR)
         {
-            prdRate = ConfigManager.expDifRate * ((float)(aiPowerRating - charPR)) / (1 + ConfigManager.expDifRate * Mathf.Abs(aiPowerRating - charPR));
+            prdRate = ConfigManager.expDifRate * (aiPowerRating - charPR) / (1 + ConfigManager.expDifRate * Mathf.Abs(aiPowerRating - charPR));
         }
         else
         {
-            prdRate = ConfigManager.expDifRate * 10 * ((float)(aiPowerRating - charPR)) / (1 + ConfigManager.expDifRate * 10 * Mathf.Abs(aiPowerRating - charPR));
+            prdRate = ConfigManager.expDifRate * 10 * (aiPowerRating - charPR) / (1 + ConfigManager.expDifRate * 10 * Mathf.Abs(aiPowerRating - charPR));
         }
         // The score is scaled by the gap. A base of 100 with prdRate 0.5 gives 150. A loss starts
         // from 0 and stays 0.
@@ -2851,12 +2851,12 @@ public class GameManager : BaseGameObject
             }
             float totalStamina = ConfigManager.DATA_GAMESAVE["bosses"][char0stats.heroId]["stamina"].ToFloat();
             float staminaCost = ConfigManager.staminaCostInit + (slotCount - 2) * ConfigManager.staminaCostPerSlot;
-            ConfigManager.DATA_GAMESAVE["bosses"][char0stats.heroId]["stamina"] = (float)Mathf.Clamp(totalStamina - staminaCost, 0, 1);
+            ConfigManager.DATA_GAMESAVE["bosses"][char0stats.heroId]["stamina"] = Mathf.Clamp(totalStamina - staminaCost, 0, 1);
             for (int i = 0; i < ConfigManager.DATA_GAMESAVE["bosses"].Count; i++)
             {
                 if (ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"].ToFloat() < 1 && ConfigManager.DATA_GAMESAVE["bosses"].GetKeyByIndex(i) != char0stats.heroId)
                 {
-                    ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"] = (float)Mathf.Clamp(ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"].ToFloat() + 0.1f, 0, 1);
+                    ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"] = Mathf.Clamp(ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"].ToFloat() + 0.1f, 0, 1);
                 }
             }
         }
