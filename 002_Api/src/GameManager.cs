@@ -2667,12 +2667,12 @@ public class GameManager : BaseGameObject
 
     public void InitObjectPool_Skill(GameObject prefab, BaseCharacter owner, SkillData skd, int slotIndex, bool isClone = false)
     {
-        GameObject obj1 = PoolManager.InitObject(prefab);
-        SkillProjectile sp = obj1.GetComponent<SkillProjectile>();
+        GameObject projectile = PoolManager.InitObject(prefab);
+        SkillProjectile sp = projectile.GetComponent<SkillProjectile>();
         sp.owner = owner;
         sp.skillData = skd;
-        obj1.transform.SetParent(projectileContainer);
-        obj1.SetActive(false);
+        projectile.transform.SetParent(projectileContainer);
+        projectile.SetActive(false);
 
         if (sp.prefabMuzzle != null && !isClone)
         {
@@ -2688,22 +2688,22 @@ public class GameManager : BaseGameObject
         }
         if (slotIndex == 2)
         {
-            var prefabClone = sp.GetComponent<SkillBomb>();
-            if (prefabClone != null)
+            var bomb = sp.GetComponent<SkillBomb>();
+            if (bomb != null)
             {
                 if (isClone)
                 {
-                    prefabClone.selfClones = 0;
+                    bomb.selfClones = 0;
                 }
-                else if (prefabClone.selfClones > 0)
+                else if (bomb.selfClones > 0)
                 {
-                    GameObject prefabb = prefabClone.prefabClone != null ? prefabClone.prefabClone : prefabClone.gameObject;
+                    GameObject prefabb = bomb.prefabClone != null ? bomb.prefabClone : bomb.gameObject;
                     SkillBomb pc = prefabb.GetComponent<SkillBomb>();
-                    int clones = prefabClone.selfClones;
+                    int clones = bomb.selfClones;
                     // Clones made for self-cloning bombs are pooled with isClone true, which
                     // zeroes their selfClones and stops the recursion. The muzzle is only pooled
                     // for the first copy.
-                    for (int i = 0; i < prefabClone.selfClones; i++)
+                    for (int i = 0; i < bomb.selfClones; i++)
                     {
                         InitObjectPool_Skill(prefabb, owner, skd, slotIndex, true);
                     }
@@ -2743,9 +2743,9 @@ public class GameManager : BaseGameObject
         {
             PoolManager.POOLprefab.Add(resPath, prototype);
         }
-        GameObject obj = PoolManager.InitObject(prototype);
-        obj.transform.SetParent(projectileContainer);
-        obj.SetActive(false);
+        GameObject sonicBlast = PoolManager.InitObject(prototype);
+        sonicBlast.transform.SetParent(projectileContainer);
+        sonicBlast.SetActive(false);
     }
 
     public void InitObjectPool(int teamId = -1)
@@ -2786,18 +2786,18 @@ public class GameManager : BaseGameObject
 
         if (teamId < 0)
         {
-            string resPath1 = "Prefabs/Effects/GroundDirtHit";
-            var prototype1 = Resources.Load<GameObject>(resPath1);
-            if (!PoolManager.POOLprefab.ContainsKey(resPath1))
+            string dirtResPath = "Prefabs/Effects/GroundDirtHit";
+            var dirtPrototype = Resources.Load<GameObject>(dirtResPath);
+            if (!PoolManager.POOLprefab.ContainsKey(dirtResPath))
             {
-                PoolManager.POOLprefab.Add(resPath1, prototype1);
+                PoolManager.POOLprefab.Add(dirtResPath, dirtPrototype);
             }
             // The shared ground-dirt effect is only pooled when both characters are set up.
             for (int i = 0; i < 12; i++)
             {
-                GameObject obj1 = PoolManager.InitObject(prototype1);
-                obj1.transform.SetParent(projectileContainer);
-                obj1.SetActive(false);
+                GameObject dirtHit = PoolManager.InitObject(dirtPrototype);
+                dirtHit.transform.SetParent(projectileContainer);
+                dirtHit.SetActive(false);
             }
         }
     }
