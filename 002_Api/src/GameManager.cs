@@ -505,8 +505,8 @@ public class GameManager : BaseGameObject
         base.Start();
     }
 
-    public static float mapWidth = 30;
-    public static float mapHeight = 10;
+    public static float mapWidth = ConfigManager.DEFAULT_MAP_WIDTH;
+    public static float mapHeight = ConfigManager.DEFAULT_MAP_HEIGHT;
 
     public static float hMargin = 12;
     public static float hMarginAbs
@@ -2349,9 +2349,9 @@ public class GameManager : BaseGameObject
         }
         else
         {
-            mapWidth = 30;
+            mapWidth = ConfigManager.DEFAULT_MAP_WIDTH;
         }
-        mapHeight = 10;
+        mapHeight = ConfigManager.DEFAULT_MAP_HEIGHT;
         // The walls sit one unit beyond half the map width: ±16 on normal maps and ±11 in
         // Training.
         EnvironmentManager.instance.wallLeft.transform.localPosition = Vector3.left * (mapWidth / 2 + 1);
