@@ -58,7 +58,7 @@ public class PopUpUpgradeIndex : PopUpBase2 {
 		// When the stat is nearly full (fill at least 0.9) and its rank has reached the hero
 		// level, the next rank is required first. Hero level 5 is exempt. This check runs after
 		// the cost check, so it can disable a button that the cost check enabled.
-		if (indexUpdate.countUpdate.fillAmount >= 0.9f && indexUpdate.rankUpdate >= ConfigManager.GetHeroLevel(FormUpdate.idHeroActive) && ConfigManager.GetHeroLevel(FormUpdate.idHeroActive) != 5) {
+		if (indexUpdate.countUpdate.fillAmount >= 0.9f && indexUpdate.rankUpdate >= ConfigManager.GetHeroLevel(FormUpdate.idHeroActive) && ConfigManager.GetHeroLevel(FormUpdate.idHeroActive) != ConfigManager.maxHeroLevel) {
 			textUpgrade.text = "Need " + (indexUpdate.rankUpdate + 1);
 			iconStar.gameObject.SetActive (true);
 			buttonUpgrade.interactable = false;
