@@ -166,7 +166,7 @@ public class PopUpAchievements : PopUpBase2 {
 			PopUpStore.instance.backPopUp = this;
 			PopUpStore.instance.Open();
 			// The category is set after Open, so the store switches to it after it has opened.
-			PopUpStore.instance.selectedCategoryIndex = 10;
+			PopUpStore.instance.selectedCategoryIndex = (int)StoreCategory.diamond;
 		}
 	}
 
