@@ -53,7 +53,7 @@ public class FormCube : FormBase2
 		}
 		// Scale grows with aspect ratio: 4:3 (1.33) gives 0.85, and each 0.44 of extra ratio adds
 		// 0.15, so about 1.77 (16:9) gives about 1.0.
-		float _scale = ((float)Screen.width / (float)Screen.height - 1.33f) * 0.15f/0.44f + 0.85f;
+		float _scale = ((float)Screen.width / Screen.height - 1.33f) * 0.15f/0.44f + 0.85f;
 
 		topPrizes.transform.localScale =  new Vector3(_scale, _scale, 1);
 
