@@ -237,8 +237,8 @@ public class FormCube : FormBase2
 			var now = DateTime.Now;
 			// Local midnight at the start of tomorrow; the shown hours, minutes and seconds are
 			// the time left until then.
-			var time1 = new DateTime(now.AddDays(1).Year, now.AddDays(1).Month, now.AddDays(1).Day);
-			var diff = time1 - now;
+			var midnight = new DateTime(now.AddDays(1).Year, now.AddDays(1).Month, now.AddDays(1).Day);
+			var diff = midnight - now;
 			var hours = diff.Hours;
 			var minutes = diff.Minutes;
 			var seconds = diff.Seconds;
