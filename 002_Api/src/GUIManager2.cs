@@ -284,7 +284,7 @@ public class GUIManager2 : BaseGameObject {
 	public override bool ProcessKey(KeyCode key) {
 		if (popUpStack.Count > 0) {
 			for (int i = popUpStack.Count - 1; i >= 0; i--) {
-				if (((FormBase2)popUpStack[i]).ProcessKey(key))
+				if (popUpStack[i].ProcessKey(key))
 					return true;
 			}
 		}
