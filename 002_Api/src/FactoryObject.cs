@@ -25,7 +25,7 @@ public class FactoryObject : MonoBehaviour
         // Starts at the current count, so an amount at or below it creates nothing.
         for (int i = listComponents.Count; i < amount; i++)
         {
-            GameObject obj = Instantiate(componentBase, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity) as GameObject;
+            GameObject obj = Instantiate(componentBase, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity);
             obj.transform.SetParent(this.transform);
             obj.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
             listComponents.Add(obj);
