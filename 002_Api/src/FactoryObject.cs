@@ -16,19 +16,19 @@ public class FactoryObject : MonoBehaviour
     		// Rebuilds the list from the HeroVersusScroll children already present so existing
     		// entries are reused, not duplicated.
     		listComponents = new List<GameObject>();
-            HeroVersusScroll[] list = this.gameObject.GetComponentsInChildren<HeroVersusScroll>(true);
-            for (int i = 0; i < list.Length; i++)
+            HeroVersusScroll[] scrolls = this.gameObject.GetComponentsInChildren<HeroVersusScroll>(true);
+            for (int i = 0; i < scrolls.Length; i++)
             {
-                listComponents.Add(list[i].gameObject);
+                listComponents.Add(scrolls[i].gameObject);
             }
     	}
         // Starts at the current count, so an amount at or below it creates nothing.
         for (int i = listComponents.Count; i < amount; i++)
         {
-            GameObject obj = Instantiate(componentBase, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity);
-            obj.transform.SetParent(this.transform);
-            obj.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-            listComponents.Add(obj);
+            GameObject created = Instantiate(componentBase, new Vector3(0.0f, 0.0f, 0.0f), Quaternion.identity);
+            created.transform.SetParent(this.transform);
+            created.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+            listComponents.Add(created);
         }
     }
 
