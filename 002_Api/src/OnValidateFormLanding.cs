@@ -93,9 +93,9 @@ public class OnValidateFormLanding : MonoBehaviour
                                 // localPosition is saved before SetParent and restored afterwards,
                                 // so each moved child keeps its offset from the new parent.
                                 Vector3 pos = nodeListDe[z].transform.GetChild(0).localPosition;
-                                Transform obj = nodeListDe[z].transform.GetChild(0);
-                                obj.SetParent(nodeList[i].transform);
-                                obj.localPosition = pos;
+                                Transform child = nodeListDe[z].transform.GetChild(0);
+                                child.SetParent(nodeList[i].transform);
+                                child.localPosition = pos;
                             }
                             
                         }
