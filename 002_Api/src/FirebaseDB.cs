@@ -200,31 +200,31 @@ public class FirebaseDB : MonoBehaviour
                     {
                         Dictionary<string, object> player = item.Value as Dictionary<string, object>;
                         PvPRankUserJson data = new PvPRankUserJson();
-                        foreach (KeyValuePair<string, object> item2 in player)
+                        foreach (KeyValuePair<string, object> field in player)
                         {
-                            if (item2.Key == "Id")
+                            if (field.Key == "Id")
                             {
-                                data.Id = item2.Value.ToString();
+                                data.Id = field.Value.ToString();
                             }
-                            if (item2.Key == "RankIcon")
+                            if (field.Key == "RankIcon")
                             {
-                                data.RankIcon = item2.Value.ToString();
+                                data.RankIcon = field.Value.ToString();
                             }
-                            if (item2.Key == "RankNo")
+                            if (field.Key == "RankNo")
                             {
-                                data.RankNo = item2.Value.ToString();
+                                data.RankNo = field.Value.ToString();
                             }
-                            if (item2.Key == "PlayerName")
+                            if (field.Key == "PlayerName")
                             {
-                                data.PlayerName = item2.Value.ToString();
+                                data.PlayerName = field.Value.ToString();
                             }
-                            if (item2.Key == "WinRate")
+                            if (field.Key == "WinRate")
                             {
-                                data.WinRate = item2.Value.ToString();
+                                data.WinRate = field.Value.ToString();
                             }
-                            if (item2.Key == "PvPPoint")
+                            if (field.Key == "PvPPoint")
                             {
-                                data.PvPPoint = item2.Value.ToString();
+                                data.PvPPoint = field.Value.ToString();
                             }
                         }
                         rankList.Add(data);
@@ -267,31 +267,31 @@ public class FirebaseDB : MonoBehaviour
                     {
                         Dictionary<string, object> player = item.Value as Dictionary<string, object>;
                         PvPRankUserJson data = new PvPRankUserJson();
-                        foreach (KeyValuePair<string, object> item2 in player)
+                        foreach (KeyValuePair<string, object> field in player)
                         {
-                            if (item2.Key == "Id")
+                            if (field.Key == "Id")
                             {
-                                data.Id = item2.Value.ToString();
+                                data.Id = field.Value.ToString();
                             }
-                            if (item2.Key == "RankIcon")
+                            if (field.Key == "RankIcon")
                             {
-                                data.RankIcon = item2.Value.ToString();
+                                data.RankIcon = field.Value.ToString();
                             }
-                            if (item2.Key == "RankNo")
+                            if (field.Key == "RankNo")
                             {
-                                data.RankNo = item2.Value.ToString();
+                                data.RankNo = field.Value.ToString();
                             }
-                            if (item2.Key == "PlayerName")
+                            if (field.Key == "PlayerName")
                             {
-                                data.PlayerName = item2.Value.ToString();
+                                data.PlayerName = field.Value.ToString();
                             }
-                            if (item2.Key == "WinRate")
+                            if (field.Key == "WinRate")
                             {
-                                data.WinRate = item2.Value.ToString();
+                                data.WinRate = field.Value.ToString();
                             }
-                            if (item2.Key == "PvPPoint")
+                            if (field.Key == "PvPPoint")
                             {
-                                data.PvPPoint = item2.Value.ToString();
+                                data.PvPPoint = field.Value.ToString();
                             }
                         }
                         rankGlobalList.Add(data);
