@@ -103,9 +103,9 @@ public class FirebaseDB : MonoBehaviour
         {
             // Read here, on the main thread: the ranking is written from the database's continuation.
             GetOrRandomUserId(ref uid);
-            Authenticate((bool callback) =>
+            Authenticate((bool success) =>
             {
-                if (callback)
+                if (success)
                 {
                     UpdatePvpGlobaleRanking();
                 }
@@ -308,9 +308,9 @@ public class FirebaseDB : MonoBehaviour
     }
     private void UpdatePvpGlobaleRanking()
     {
-        GetRankingData(CURRENT_PVP_RANKING, (List<PvPRankUserJson> callback) =>
+        GetRankingData(CURRENT_PVP_RANKING, (List<PvPRankUserJson> ranking) =>
         {
-            OnRankingLoaded(CURRENT_PVP_RANKING, callback);
+            OnRankingLoaded(CURRENT_PVP_RANKING, ranking);
         });
      
         StartCoroutine(Wait());
@@ -318,9 +318,9 @@ public class FirebaseDB : MonoBehaviour
     IEnumerator Wait()
     {
         yield return new WaitForSeconds(2f);
-        GetRankingGlobalData(PVP_GLOBAL_RANKING_DB, (List<PvPRankUserJson> callback) =>
+        GetRankingGlobalData(PVP_GLOBAL_RANKING_DB, (List<PvPRankUserJson> ranking) =>
         {
-            OnRankingLoaded(PVP_GLOBAL_RANKING_DB, callback);
+            OnRankingLoaded(PVP_GLOBAL_RANKING_DB, ranking);
         });
     }
     void OnRankingLoaded(string PvPBadge, List<PvPRankUserJson> data)
