@@ -36,12 +36,12 @@ public class ListAchievementItem : ListItem
         JsonData rewardList = JsonMapper.ToObject("[]");
         for (int i = 0; i < _itemData["rewards"].Count; i++)
         {
-            JsonData jsonData = new JsonData();
-            jsonData["value"] = _itemData["rewards"][i].ToInt();
+            JsonData reward = new JsonData();
+            reward["value"] = _itemData["rewards"][i].ToInt();
             // Rewards is a key-to-amount object; each pair becomes a {value, icon} entry for the
             // reward list.
-            jsonData["icon"] = _itemData["rewards"].GetKeyByIndex(i);
-            rewardList.Add(jsonData);
+            reward["icon"] = _itemData["rewards"].GetKeyByIndex(i);
+            rewardList.Add(reward);
         }
         listRewards.RenderList(rewardList, false);
 
