@@ -1875,8 +1875,7 @@ public class GameManager : BaseGameObject
             }
             else
             {
-                var lt = ConfigManager.mergedInventoryConfig;
-                float[] chances = new float[lt.Count];
+                float[] chances = new float[ConfigManager.mergedInventoryConfig.Count];
                 for (int i = 0; i < chances.Length; i++)
                 {
                     chances[i] = ConfigManager.mergedInventoryConfig[i]["dropChance"].ToFloat();
