@@ -217,7 +217,7 @@ public class FormGalaxys : FormBase2
 		tabObject[1].SetActive(true);
 
 		//Đề phòng chọn planet, rồi quay lại chọn star khác, có planet đang select
-		int tempID = idPlanetSelect;
+		int earlierPlanetSelect = idPlanetSelect;
 
 		iconRaySun.color = iconRaySun2.color = Color.yellow;
 
@@ -307,8 +307,8 @@ public class FormGalaxys : FormBase2
 
 		// The earlier selection is kept only if that slot is still active for this star, which
 		// avoids pointing at a hidden planet after switching stars.
-		if (tempID != -1 && planetObj[tempID].gameObject.activeSelf)
-			idPlanetSelect = tempID;
+		if (earlierPlanetSelect != -1 && planetObj[earlierPlanetSelect].gameObject.activeSelf)
+			idPlanetSelect = earlierPlanetSelect;
 		
 		// When the selected star is the one landed on, the landed planet wins over any other
 		// selection and the landing marker follows it.
