@@ -103,9 +103,9 @@ public class FirebaseDB : MonoBehaviour
         {
             // Read here, on the main thread: the ranking is written from the database's continuation.
             GetOrRandomUserId(ref uid);
-            Authenticate((bool callback) =>
+            Authenticate((bool success) =>
             {
-                if (callback)
+                if (success)
                 {
                     UpdatePvpGlobaleRanking();
                 }
@@ -200,31 +200,31 @@ public class FirebaseDB : MonoBehaviour
                     {
                         Dictionary<string, object> player = item.Value as Dictionary<string, object>;
                         PvPRankUserJson data = new PvPRankUserJson();
-                        foreach (KeyValuePair<string, object> item2 in player)
+                        foreach (KeyValuePair<string, object> field in player)
                         {
-                            if (item2.Key == "Id")
+                            if (field.Key == "Id")
                             {
-                                data.Id = item2.Value.ToString();
+                                data.Id = field.Value.ToString();
                             }
-                            if (item2.Key == "RankIcon")
+                            if (field.Key == "RankIcon")
                             {
-                                data.RankIcon = item2.Value.ToString();
+                                data.RankIcon = field.Value.ToString();
                             }
-                            if (item2.Key == "RankNo")
+                            if (field.Key == "RankNo")
                             {
-                                data.RankNo = item2.Value.ToString();
+                                data.RankNo = field.Value.ToString();
                             }
-                            if (item2.Key == "PlayerName")
+                            if (field.Key == "PlayerName")
                             {
-                                data.PlayerName = item2.Value.ToString();
+                                data.PlayerName = field.Value.ToString();
                             }
-                            if (item2.Key == "WinRate")
+                            if (field.Key == "WinRate")
                             {
-                                data.WinRate = item2.Value.ToString();
+                                data.WinRate = field.Value.ToString();
                             }
-                            if (item2.Key == "PvPPoint")
+                            if (field.Key == "PvPPoint")
                             {
-                                data.PvPPoint = item2.Value.ToString();
+                                data.PvPPoint = field.Value.ToString();
                             }
                         }
                         rankList.Add(data);
@@ -267,31 +267,31 @@ public class FirebaseDB : MonoBehaviour
                     {
                         Dictionary<string, object> player = item.Value as Dictionary<string, object>;
                         PvPRankUserJson data = new PvPRankUserJson();
-                        foreach (KeyValuePair<string, object> item2 in player)
+                        foreach (KeyValuePair<string, object> field in player)
                         {
-                            if (item2.Key == "Id")
+                            if (field.Key == "Id")
                             {
-                                data.Id = item2.Value.ToString();
+                                data.Id = field.Value.ToString();
                             }
-                            if (item2.Key == "RankIcon")
+                            if (field.Key == "RankIcon")
                             {
-                                data.RankIcon = item2.Value.ToString();
+                                data.RankIcon = field.Value.ToString();
                             }
-                            if (item2.Key == "RankNo")
+                            if (field.Key == "RankNo")
                             {
-                                data.RankNo = item2.Value.ToString();
+                                data.RankNo = field.Value.ToString();
                             }
-                            if (item2.Key == "PlayerName")
+                            if (field.Key == "PlayerName")
                             {
-                                data.PlayerName = item2.Value.ToString();
+                                data.PlayerName = field.Value.ToString();
                             }
-                            if (item2.Key == "WinRate")
+                            if (field.Key == "WinRate")
                             {
-                                data.WinRate = item2.Value.ToString();
+                                data.WinRate = field.Value.ToString();
                             }
-                            if (item2.Key == "PvPPoint")
+                            if (field.Key == "PvPPoint")
                             {
-                                data.PvPPoint = item2.Value.ToString();
+                                data.PvPPoint = field.Value.ToString();
                             }
                         }
                         rankGlobalList.Add(data);
@@ -308,9 +308,9 @@ public class FirebaseDB : MonoBehaviour
     }
     private void UpdatePvpGlobaleRanking()
     {
-        GetRankingData(CURRENT_PVP_RANKING, (List<PvPRankUserJson> callback) =>
+        GetRankingData(CURRENT_PVP_RANKING, (List<PvPRankUserJson> ranking) =>
         {
-            OnRankingLoaded(CURRENT_PVP_RANKING, callback);
+            OnRankingLoaded(CURRENT_PVP_RANKING, ranking);
         });
      
         StartCoroutine(Wait());
@@ -318,9 +318,9 @@ public class FirebaseDB : MonoBehaviour
     IEnumerator Wait()
     {
         yield return new WaitForSeconds(2f);
-        GetRankingGlobalData(PVP_GLOBAL_RANKING_DB, (List<PvPRankUserJson> callback) =>
+        GetRankingGlobalData(PVP_GLOBAL_RANKING_DB, (List<PvPRankUserJson> ranking) =>
         {
-            OnRankingLoaded(PVP_GLOBAL_RANKING_DB, callback);
+            OnRankingLoaded(PVP_GLOBAL_RANKING_DB, ranking);
         });
     }
     void OnRankingLoaded(string PvPBadge, List<PvPRankUserJson> data)

@@ -505,8 +505,8 @@ public class GameManager : BaseGameObject
         base.Start();
     }
 
-    public static float mapWidth = 30;
-    public static float mapHeight = 10;
+    public static float mapWidth = ConfigManager.DEFAULT_MAP_WIDTH;
+    public static float mapHeight = ConfigManager.DEFAULT_MAP_HEIGHT;
 
     public static float hMargin = 12;
     public static float hMarginAbs
@@ -1704,11 +1704,11 @@ public class GameManager : BaseGameObject
         // -0.91.
         if (aiPowerRating >= charPR)
         {
-            prdRate = ConfigManager.expDifRate * ((float)(aiPowerRating - charPR)) / (1 + ConfigManager.expDifRate * Mathf.Abs(aiPowerRating - charPR));
+            prdRate = ConfigManager.expDifRate * (aiPowerRating - charPR) / (1 + ConfigManager.expDifRate * Mathf.Abs(aiPowerRating - charPR));
         }
         else
         {
-            prdRate = ConfigManager.expDifRate * 10 * ((float)(aiPowerRating - charPR)) / (1 + ConfigManager.expDifRate * 10 * Mathf.Abs(aiPowerRating - charPR));
+            prdRate = ConfigManager.expDifRate * 10 * (aiPowerRating - charPR) / (1 + ConfigManager.expDifRate * 10 * Mathf.Abs(aiPowerRating - charPR));
         }
         // The score is scaled by the gap. A base of 100 with prdRate 0.5 gives 150. A loss starts
         // from 0 and stays 0.
@@ -1875,8 +1875,7 @@ public class GameManager : BaseGameObject
             }
             else
             {
-                var lt = ConfigManager.mergedInventoryConfig;
-                float[] chances = new float[lt.Count];
+                float[] chances = new float[ConfigManager.mergedInventoryConfig.Count];
                 for (int i = 0; i < chances.Length; i++)
                 {
                     chances[i] = ConfigManager.mergedInventoryConfig[i]["dropChance"].ToFloat();
@@ -2349,9 +2348,9 @@ public class GameManager : BaseGameObject
         }
         else
         {
-            mapWidth = 30;
+            mapWidth = ConfigManager.DEFAULT_MAP_WIDTH;
         }
-        mapHeight = 10;
+        mapHeight = ConfigManager.DEFAULT_MAP_HEIGHT;
         // The walls sit one unit beyond half the map width: ±16 on normal maps and ±11 in
         // Training.
         EnvironmentManager.instance.wallLeft.transform.localPosition = Vector3.left * (mapWidth / 2 + 1);
@@ -2667,12 +2666,12 @@ public class GameManager : BaseGameObject
 
     public void InitObjectPool_Skill(GameObject prefab, BaseCharacter owner, SkillData skd, int slotIndex, bool isClone = false)
     {
-        GameObject obj1 = PoolManager.InitObject(prefab);
-        SkillProjectile sp = obj1.GetComponent<SkillProjectile>();
+        GameObject projectile = PoolManager.InitObject(prefab);
+        SkillProjectile sp = projectile.GetComponent<SkillProjectile>();
         sp.owner = owner;
         sp.skillData = skd;
-        obj1.transform.SetParent(projectileContainer);
-        obj1.SetActive(false);
+        projectile.transform.SetParent(projectileContainer);
+        projectile.SetActive(false);
 
         if (sp.prefabMuzzle != null && !isClone)
         {
@@ -2688,22 +2687,22 @@ public class GameManager : BaseGameObject
         }
         if (slotIndex == 2)
         {
-            var prefabClone = sp.GetComponent<SkillBomb>();
-            if (prefabClone != null)
+            var bomb = sp.GetComponent<SkillBomb>();
+            if (bomb != null)
             {
                 if (isClone)
                 {
-                    prefabClone.selfClones = 0;
+                    bomb.selfClones = 0;
                 }
-                else if (prefabClone.selfClones > 0)
+                else if (bomb.selfClones > 0)
                 {
-                    GameObject prefabb = prefabClone.prefabClone != null ? prefabClone.prefabClone : prefabClone.gameObject;
+                    GameObject prefabb = bomb.prefabClone != null ? bomb.prefabClone : bomb.gameObject;
                     SkillBomb pc = prefabb.GetComponent<SkillBomb>();
-                    int clones = prefabClone.selfClones;
+                    int clones = bomb.selfClones;
                     // Clones made for self-cloning bombs are pooled with isClone true, which
                     // zeroes their selfClones and stops the recursion. The muzzle is only pooled
                     // for the first copy.
-                    for (int i = 0; i < prefabClone.selfClones; i++)
+                    for (int i = 0; i < bomb.selfClones; i++)
                     {
                         InitObjectPool_Skill(prefabb, owner, skd, slotIndex, true);
                     }
@@ -2743,9 +2742,9 @@ public class GameManager : BaseGameObject
         {
             PoolManager.POOLprefab.Add(resPath, prototype);
         }
-        GameObject obj = PoolManager.InitObject(prototype);
-        obj.transform.SetParent(projectileContainer);
-        obj.SetActive(false);
+        GameObject sonicBlast = PoolManager.InitObject(prototype);
+        sonicBlast.transform.SetParent(projectileContainer);
+        sonicBlast.SetActive(false);
     }
 
     public void InitObjectPool(int teamId = -1)
@@ -2786,18 +2785,18 @@ public class GameManager : BaseGameObject
 
         if (teamId < 0)
         {
-            string resPath1 = "Prefabs/Effects/GroundDirtHit";
-            var prototype1 = Resources.Load<GameObject>(resPath1);
-            if (!PoolManager.POOLprefab.ContainsKey(resPath1))
+            string dirtResPath = "Prefabs/Effects/GroundDirtHit";
+            var dirtPrototype = Resources.Load<GameObject>(dirtResPath);
+            if (!PoolManager.POOLprefab.ContainsKey(dirtResPath))
             {
-                PoolManager.POOLprefab.Add(resPath1, prototype1);
+                PoolManager.POOLprefab.Add(dirtResPath, dirtPrototype);
             }
             // The shared ground-dirt effect is only pooled when both characters are set up.
             for (int i = 0; i < 12; i++)
             {
-                GameObject obj1 = PoolManager.InitObject(prototype1);
-                obj1.transform.SetParent(projectileContainer);
-                obj1.SetActive(false);
+                GameObject dirtHit = PoolManager.InitObject(dirtPrototype);
+                dirtHit.transform.SetParent(projectileContainer);
+                dirtHit.SetActive(false);
             }
         }
     }
@@ -2851,12 +2850,12 @@ public class GameManager : BaseGameObject
             }
             float totalStamina = ConfigManager.DATA_GAMESAVE["bosses"][char0stats.heroId]["stamina"].ToFloat();
             float staminaCost = ConfigManager.staminaCostInit + (slotCount - 2) * ConfigManager.staminaCostPerSlot;
-            ConfigManager.DATA_GAMESAVE["bosses"][char0stats.heroId]["stamina"] = (float)Mathf.Clamp(totalStamina - staminaCost, 0, 1);
+            ConfigManager.DATA_GAMESAVE["bosses"][char0stats.heroId]["stamina"] = Mathf.Clamp(totalStamina - staminaCost, 0, 1);
             for (int i = 0; i < ConfigManager.DATA_GAMESAVE["bosses"].Count; i++)
             {
                 if (ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"].ToFloat() < 1 && ConfigManager.DATA_GAMESAVE["bosses"].GetKeyByIndex(i) != char0stats.heroId)
                 {
-                    ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"] = (float)Mathf.Clamp(ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"].ToFloat() + 0.1f, 0, 1);
+                    ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"] = Mathf.Clamp(ConfigManager.DATA_GAMESAVE["bosses"][i]["stamina"].ToFloat() + 0.1f, 0, 1);
                 }
             }
         }
