@@ -136,19 +136,19 @@ public class PopUpQuestionLand : PopUpBase2
 
         int lastValue = -1;
         string[] teamSaved = ConfigManager.DATA_GAMESAVE["teamHeroes"].ToArrayString();
-        int indexSet = 0;
+        int countTeamHeroes = 0;
         for (int i = 0; i < teamSaved.Length; i++)
         {
             if (!string.IsNullOrEmpty(teamSaved[i]) && teamSaved[i] != "Locked" && teamSaved[i] != "Empty")
             {
-                indexSet++;
+                countTeamHeroes++;
             }
         }
         
         // A saved team with no real hero gets the first unlocked hero put into slot 0, both on
         // screen and in the save. This way the popup never opens with an empty team when any hero
         // is unlocked.
-        if(indexSet == 0 && listFilter.Count > 0)
+        if(countTeamHeroes == 0 && listFilter.Count > 0)
         {
             ConfigManager.DATA_GAMESAVE["teamHeroes"][0] = listFilter[0];
             teamSaved[0] = listFilter[0];
@@ -231,16 +231,16 @@ public class PopUpQuestionLand : PopUpBase2
     /// </summary>
     public void ResetRecommended()
     {
-        int num = 0;
+        int teamPower = 0;
         for (int i = 0; i < heroMyTeam.Length; i++)
         {
             if (!string.IsNullOrEmpty(heroMyTeam[i].idHero) && heroMyTeam[i].idHero != "Locked" && heroMyTeam[i].idHero != "Empty")
             {
-                num += HeroStats.GetPlayerHeroStats(heroMyTeam[i].idHero, GameType.Versus).powerRating;
+                teamPower += HeroStats.GetPlayerHeroStats(heroMyTeam[i].idHero, GameType.Versus).powerRating;
             }
         }
-        textRecommended.text = "Recommended " + num + "/" + FormLanding.instance.avergageEnemyPower;
-        imageRecommended.fillAmount = (float)num / (float)FormLanding.instance.avergageEnemyPower;
+        textRecommended.text = "Recommended " + teamPower + "/" + FormLanding.instance.avergageEnemyPower;
+        imageRecommended.fillAmount = (float)teamPower / (float)FormLanding.instance.avergageEnemyPower;
     }
 
     public void LandingPlanet()
@@ -273,18 +273,18 @@ public class PopUpQuestionLand : PopUpBase2
 
     public bool CheckTeamNull()
     {
-        int num = 0;
+        int countEmptySlot = 0;
         for (int i = 0; i < heroMyTeam.Length; i++)
         {
             // Only string.Empty counts as an empty slot. SetHeroSlotTeam turns "Empty", "Locked"
             // and null into string.Empty, so a locked slot counts as empty here.
             if (heroMyTeam[i].idHero == string.Empty)
             {
-                num++;
+                countEmptySlot++;
             }
         }
 
-        if (num == heroMyTeam.Length)
+        if (countEmptySlot == heroMyTeam.Length)
         {
             PopUpWarning.instance.type.text = "WARNING !";
             PopUpWarning.instance.info.text = "Team needs at least 1 hero.\n(Please add a hero to the team)";
