@@ -95,7 +95,7 @@ public class PopUpQuestionLand : PopUpBase2
 
         // Scales the popup linearly with the aspect ratio. At 4:3 (1.33) the scale is 0.75, and at
         // about 1.77 (16:9) it is about 1.0. Wider screens go above 1.
-        float screenScale = 0.25f * ((float)Screen.width / (float)Screen.height - 1.33f) / 0.44f + 0.75f;
+        float screenScale = 0.25f * ((float)Screen.width / Screen.height - 1.33f) / 0.44f + 0.75f;
         mainPopup.localScale = new Vector3(screenScale, screenScale, 1f);
 
         List<string> listFilter = new List<string>();
@@ -240,7 +240,7 @@ public class PopUpQuestionLand : PopUpBase2
             }
         }
         textRecommended.text = "Recommended " + teamPower + "/" + FormLanding.instance.avergageEnemyPower;
-        imageRecommended.fillAmount = (float)teamPower / (float)FormLanding.instance.avergageEnemyPower;
+        imageRecommended.fillAmount = (float)teamPower / FormLanding.instance.avergageEnemyPower;
     }
 
     public void LandingPlanet()
