@@ -417,7 +417,7 @@ public class FormLanding : FormBase2
     public void LoadTeam()
     {
         string[] tempTeam = ConfigManager.DATA_GAMESAVE["teamHeroes"].ToArrayString();
-        int countHeroDefeated = 0;
+        int countHeroAlive = 0;
         int countHeroNotRevived = 0;
         // Each team slot is either a hero id or a "Locked" / "Empty" / empty marker. heroMyTeam
         // needs at least as many entries as the saved team.
@@ -439,11 +439,11 @@ public class FormLanding : FormBase2
                         "Prefabs/GUI2/HeroFull/FormLanding/" + heroMyTeam[i].idHero);
                 heroMyTeam[i].powerUp.text = HeroStats.GetPlayerHeroStats(heroMyTeam[i].idHero, GameType.Versus).powerRating + string.Empty;
 
-                // Despite its name, countHeroDefeated counts heroes with health left. When it
-                // stays 0, every hero is down and the defeat check runs.
+                // countHeroAlive counts heroes with health left. When it stays 0, every hero is
+                // down and the defeat check runs.
                 if (ConfigManager.DATA_GAMESAVE["teamHealth"][i].ToFloat() > 0)
                 {
-                    countHeroDefeated++;
+                    countHeroAlive++;
                     countHeroNotRevived++;
                 }
                 else if (ConfigManager.DATA_GAMESAVE["teamRevived"][i].ToInt() == 0)
@@ -465,7 +465,7 @@ public class FormLanding : FormBase2
             }
         }
 
-        if (countHeroDefeated == 0)
+        if (countHeroAlive == 0)
         {
             StartCoroutine(DelayTime(countHeroNotRevived, false));
         }
