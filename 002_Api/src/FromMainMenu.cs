@@ -251,11 +251,11 @@ public class FromMainMenu : FormBase2 {
         if (focus && isQueuedVideoReward) {
             isQueuedVideoReward = false;
 
-            JsonData levelUpRewards = ConfigManager.RandomizeRewards(ConfigManager.CONFIG_VideoGift);
-            ConfigManager.AddItemsToInventory(levelUpRewards);
+            JsonData videoGiftRewards = ConfigManager.RandomizeRewards(ConfigManager.CONFIG_VideoGift);
+            ConfigManager.AddItemsToInventory(videoGiftRewards);
 
             TopBar.instance.RefreshResource();
-            PopUpCongratulation.instance.Show(ConfigManager.JsonItemListToDict(levelUpRewards));
+            PopUpCongratulation.instance.Show(ConfigManager.JsonItemListToDict(videoGiftRewards));
             instance.CheckAttention();
 			
 	        AnalyticManager.Instance.ReportEvent("VID1_random");  
