@@ -141,8 +141,8 @@ public class HeroStats
 		// RULE: max level/upgrade and stamina not applied in enemy hero mode
 		UnityEngine.Debug.Log("GET MAX HERO STATS " + heroId);
 		// Enemy at hero level 5 and upgrade level 50 on all six stats.
-		return new HeroStats(heroId, 5, gameType, false, node, versusGameIndex, 
-			             HeroStatUpgrades.GetAIStats(50), 
+		return new HeroStats(heroId, ConfigManager.maxHeroLevel, gameType, false, node, versusGameIndex, 
+			             HeroStatUpgrades.GetAIStats(ConfigManager.maxUpgradeLevel), 
 			             null, null, null, opponentId);
 	}
 	public static HeroStats GetLinearHeroStats(string heroId, GameType gameType = GameType.Training, string opponentId = null, GalaxyEnemyNode node = null, int versusGameIndex = 1, int heroLevel = 5, int upgradeLevel = 50)
