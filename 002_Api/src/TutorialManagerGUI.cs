@@ -654,11 +654,11 @@ public class TutorialManagerGUI : MonoBehaviour {
 
     Transform Find2ndSkillUnlockTrans()
     {
-        JsonData ss = ConfigManager.GetSkillUnlockRequirement(FormUpdate.idHeroActive, 1);
+        JsonData requirement = ConfigManager.GetSkillUnlockRequirement(FormUpdate.idHeroActive, 1);
         // The first key of the requirement for skill index 1 names the child object under the
         // upgrade table to focus.
-        string gotSs = ss.GetKeyByIndex(0);
-        return FormUpdate.instance.transform.Find("TableRight/Upgrade active/6IndexHero/" + gotSs);
+        string requiredStat = requirement.GetKeyByIndex(0);
+        return FormUpdate.instance.transform.Find("TableRight/Upgrade active/6IndexHero/" + requiredStat);
     }
 
     Transform GetFirstAvailHeroCard(){
