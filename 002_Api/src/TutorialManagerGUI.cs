@@ -587,8 +587,7 @@ public class TutorialManagerGUI : MonoBehaviour {
                 hand.PlayAnimTap();
                 break;
             case TutorialActionGUI.SelectCubeType_tutorial:
-                Transform tutTrans = GetTutorialCubeTransform();
-                focusBox.FocusOn(tutTrans, new Vector2(440, 180));
+                focusBox.FocusOn(GetTutorialCubeTransform(), new Vector2(440, 180));
                 hand.PlayAnimTap();
                 break;
 			case TutorialActionGUI.OpenFightScreen_2ndSystem:
