@@ -171,7 +171,7 @@ public class FormUpdate : FormBase2 {
 		}
 
 // CountRes :
-		rateScreen = ((float)Screen.width/(float)Screen.height - 1.333f)/0.444f;
+		rateScreen = ((float)Screen.width/Screen.height - 1.333f)/0.444f;
 		// The panel shrinks to 75% on 4:3 and reaches full size on 16:9; for example rateScreen
 		// 0.5 gives a scale of 0.875.
 		float _ratePanel = 0.25f*rateScreen + 0.75f;
@@ -189,7 +189,7 @@ public class FormUpdate : FormBase2 {
 			factoryEmblem.rectTransform().localScale = Vector3.one;
 			// The X offset grows by 50 units for each 0.178 of aspect ratio above 1.6, starting
 			// from 250; at 16:9 (1.777) that comes to about 300.
-			factoryEmblem.rectTransform().position = new Vector3(50f*((float)Screen.width/(float)Screen.height - 1.6f)/0.178f + 250f,factoryEmblem.rectTransform().position.y ,factoryEmblem.rectTransform().position.z);
+			factoryEmblem.rectTransform().position = new Vector3(50f*((float)Screen.width/Screen.height - 1.6f)/0.178f + 250f,factoryEmblem.rectTransform().position.y ,factoryEmblem.rectTransform().position.z);
 			for(int i = 0 ; i < emblemList.Length;i++){
 				emblemList[i].buttonEquipItem.rectTransform().localPosition = new Vector3(225,emblemList[i].buttonEquipItem.rectTransform().localPosition.y,emblemList[i].buttonEquipItem.rectTransform().localPosition.z);
 				emblemList[i].backgroundItem.rectTransform().localScale = Vector3.one;
@@ -207,7 +207,7 @@ public class FormUpdate : FormBase2 {
 			// In the narrow layout the ratio is measured against the 4:3 to 1.6 band (0.267 wide),
 			// so equip buttons move from 210 up to 280 and backgrounds widen from 1x to 1.25x
 			// across that band.
-			float _ratePanel1 = ((float)Screen.width/(float)Screen.height - 1.333f)/0.267f;
+			float _ratePanel1 = ((float)Screen.width/Screen.height - 1.333f)/0.267f;
 			for(int i = 0 ; i < emblemList.Length;i++){
 				emblemList[i].buttonEquipItem.rectTransform().localPosition = new Vector3(210f + _ratePanel1*70f,emblemList[i].buttonEquipItem.rectTransform().localPosition.y,emblemList[i].buttonEquipItem.rectTransform().localPosition.z);
 				emblemList[i].backgroundItem.rectTransform().localScale = new Vector3(1f + _ratePanel1*0.25f,emblemList[i].backgroundItem.rectTransform().localScale.y,emblemList[i].backgroundItem.rectTransform().localScale.z);
