@@ -415,8 +415,7 @@ public class FormUpdate : FormBase2 {
 			emblemList[i] = factoryEmblem.listComponents[i].GetComponent<EmblemBase>();
 			emblemList[i].idEmblem = i;
 
-			RectTransform rect = emblemList[i].rectTransform();
-			rect.localPosition = new Vector3(emblemList[i].rectTransform().localPosition.x,665 - 190*i ,emblemList[i].rectTransform().localPosition.z);
+			emblemList[i].rectTransform().localPosition = new Vector3(emblemList[i].rectTransform().localPosition.x,665 - 190*i ,emblemList[i].rectTransform().localPosition.z);
 			
 			emblemList[i].iconItem.sprite = GUIManager2.instance.listEmblemBase[i].iconEmblemBlack;
 			emblemList[i].textBaseItem.text = string.Empty;
