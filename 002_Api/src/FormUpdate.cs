@@ -119,7 +119,7 @@ public class FormUpdate : FormBase2 {
 		expHeroImageFull.gameObject.SetActive(false);
 		// Below level 5, or with a rank-up waiting, the bar shows progress toward the next threshold;
 		// otherwise it stays full and the text repeats the size of the last step.
-		if(levelHeroBefore < 5 || levelHeroBefore - levelHeroNow >= 1){
+		if(levelHeroBefore < ConfigManager.maxHeroLevel || levelHeroBefore - levelHeroNow >= 1){
 			// The level computed from raw exp being at least one above the stored rank means the
 			// bar is full and the hero is waiting on a manual rank-up, so the bar is pinned full
 			// and the rank-up button is shown.
