@@ -819,15 +819,14 @@ public class AttackBox : MonoBehaviour
 
 	public virtual void ShowHitEffect (BaseCharacter bc, Vector3 hitPos = default(Vector3), bool isCrit = false, float flyMult = 1, BasePet bp = null)
 	{
-		// This flag holds the outside-camera result despite its name; effects are skipped when it
-		// is true.
-		bool insideCam = GetOutsideCam(impactCamOffset);
+		// Effects are skipped when the box is outside the camera.
+		bool outsideCam = GetOutsideCam(impactCamOffset);
 
 		// A melee hit on a pet does not mark the box as having hit.
 		if (bp == null || !isMelee)
 			isHitAlready = true;
 
-		if (prefabHit != null && !insideCam)
+		if (prefabHit != null && !outsideCam)
 		{
 			goHit = PoolManager.GetObject(owner.isOnTrans && prefabHitT != null ? prefabHitT : prefabHit);
 			goHit.transform.parent = GameManager.instance.projectileContainer;
