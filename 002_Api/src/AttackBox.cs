@@ -774,7 +774,7 @@ public class AttackBox : MonoBehaviour
 	}
 	private void PlayVampireEffect (Vector3 fromPos)
 	{
-		HolmingProjectile hp = (HolmingProjectile) PoolManager.GetObject("Prefabs/Effects/VampireEffect").GetComponent<HolmingProjectile>();
+		HolmingProjectile hp = PoolManager.GetObject("Prefabs/Effects/VampireEffect").GetComponent<HolmingProjectile>();
 		hp.transform.SetParent(GameManager.instance.projectileContainer);
 		hp.transform.position = fromPos;
 		hp.StartFlying(owner.transform);
