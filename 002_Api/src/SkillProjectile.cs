@@ -105,8 +105,7 @@ public class SkillProjectile : AttackBox {
 			pellet.pelletOriSP = oriSP;
 			pellet.pelletLevel = 0;
 			pellet.powerMult = powerMult;
-			var pos = transform.position;
-			pellet.transform.position = pos;
+			pellet.transform.position = transform.position;
 			// Spread widens with index: pellet 0 gets spreadPerMult * 0, so its random offset
 			// range is empty and it flies straight; later pellets can stray further.
 			pellet.spreadDir = CalcSpreadRotationShort(owner.currentHardPoint.position, targetDirection, skillData.spreadPerMult * i);
