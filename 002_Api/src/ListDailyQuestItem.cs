@@ -35,10 +35,10 @@ public class ListDailyQuestItem : ListItem
         JsonData rewardList = JsonMapper.ToObject("[]");
         for (int i = 0; i < _itemData["rewards"].Count; i++)
         {
-            JsonData jsonData = new JsonData();
-            jsonData["value"] = _itemData["rewards"][i].ToInt();
-            jsonData["icon"] = _itemData["rewards"].GetKeyByIndex(i);
-            rewardList.Add(jsonData);
+            JsonData reward = new JsonData();
+            reward["value"] = _itemData["rewards"][i].ToInt();
+            reward["icon"] = _itemData["rewards"].GetKeyByIndex(i);
+            rewardList.Add(reward);
         }
         listRewards.RenderList(rewardList, false);
 
