@@ -27,10 +27,10 @@ public class PopUpCongratulation : PopUpBase2 {
     public void Show(string itemId, int quantity)
     {
         var data = JsonMapper.ToObject("[]");
-        var obj = new JsonData();
-        obj["icon"] = itemId;
-        obj["value"] = "x" + quantity;
-        data.Add(obj);
+        var entry = new JsonData();
+        entry["icon"] = itemId;
+        entry["value"] = "x" + quantity;
+        data.Add(entry);
         Show(data);
     }
 
@@ -39,10 +39,10 @@ public class PopUpCongratulation : PopUpBase2 {
         var data = JsonMapper.ToObject("[]");
         foreach (var pair in itemsIdQuantity)
         {
-            JsonData obj = new JsonData();
-            obj["icon"] = pair.Key;
-            obj["value"] = "x" + pair.Value;
-            data.Add(obj);
+            JsonData entry = new JsonData();
+            entry["icon"] = pair.Key;
+            entry["value"] = "x" + pair.Value;
+            data.Add(entry);
         }
         Show(data);
 
