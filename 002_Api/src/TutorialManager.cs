@@ -1008,7 +1008,7 @@ public class TutorialManager : MonoBehaviour {
                     GameManager.instance.ForceSpawnChar1("Blood1", HeroStats.GetLinearHeroStats("Blood1", GameType.Training, null, null, 1, 1, 19));
                     GameManager.instance.char1.hud.Sync();
                     GameManager.instance.char1.transform.position = new Vector3(0f, GameManager.heights[0], 0f);
-                    GameManager.instance.char1.ShowTelePrepAt((Vector2)GameManager.instance.char1.transform.position);
+                    GameManager.instance.char1.ShowTelePrepAt(GameManager.instance.char1.transform.position);
                     break;
                 default:
                     break;
