@@ -270,8 +270,7 @@ public class AttackBox : MonoBehaviour
 			if (isMelee || (skillData != null && (skillData.isInstant || skillData.isTeleport))) // should also have this for instant skills
 			{
 				// A random +- .01f so that the box can detect the character which is not detected since its out of physics time
-				Vector2 newOff = new Vector2(oriBoxOffset.x + UnityEngine.Random.value * .01f, oriBoxOffset.y);
-				box.offset = newOff;
+				box.offset = new Vector2(oriBoxOffset.x + UnityEngine.Random.value * .01f, oriBoxOffset.y);
 			}
 		}
 	}
