@@ -597,8 +597,8 @@ public class AttackBox : MonoBehaviour
 				// give life.
 				if ((vampireRate > 0f && UnityEngine.Random.value <= vampireChance) || canBackstabCrit)
 				{
-                    float newHp = dmgTot * vampireRate * (canBackstabCrit ? 1.5f : 1f) * (EnvironmentManager.instance.planetType == PlanetType.BLOOD? ConfigManager.planetBonus_Blood_Vampire: 1f);
-                    owner.AddHealth(newHp);
+                    float healAmount = dmgTot * vampireRate * (canBackstabCrit ? 1.5f : 1f) * (EnvironmentManager.instance.planetType == PlanetType.BLOOD? ConfigManager.planetBonus_Blood_Vampire: 1f);
+                    owner.AddHealth(healAmount);
                     if (canBackstabCrit)
 					{
 						for (int i = 0; i < 4; i++)
