@@ -270,8 +270,7 @@ public class AttackBox : MonoBehaviour
 			if (isMelee || (skillData != null && (skillData.isInstant || skillData.isTeleport))) // should also have this for instant skills
 			{
 				// A random +- .01f so that the box can detect the character which is not detected since its out of physics time
-				Vector2 newOff = new Vector2(oriBoxOffset.x + UnityEngine.Random.value * .01f, oriBoxOffset.y);
-				box.offset = newOff;
+				box.offset = new Vector2(oriBoxOffset.x + UnityEngine.Random.value * .01f, oriBoxOffset.y);
 			}
 		}
 	}
@@ -598,8 +597,8 @@ public class AttackBox : MonoBehaviour
 				// give life.
 				if ((vampireRate > 0f && UnityEngine.Random.value <= vampireChance) || canBackstabCrit)
 				{
-                    float newHp = dmgTot * vampireRate * (canBackstabCrit ? 1.5f : 1f) * (EnvironmentManager.instance.planetType == PlanetType.BLOOD? ConfigManager.planetBonus_Blood_Vampire: 1f);
-                    owner.AddHealth(newHp);
+                    float healAmount = dmgTot * vampireRate * (canBackstabCrit ? 1.5f : 1f) * (EnvironmentManager.instance.planetType == PlanetType.BLOOD? ConfigManager.planetBonus_Blood_Vampire: 1f);
+                    owner.AddHealth(healAmount);
                     if (canBackstabCrit)
 					{
 						for (int i = 0; i < 4; i++)
@@ -774,7 +773,7 @@ public class AttackBox : MonoBehaviour
 	}
 	private void PlayVampireEffect (Vector3 fromPos)
 	{
-		HolmingProjectile hp = (HolmingProjectile) PoolManager.GetObject("Prefabs/Effects/VampireEffect").GetComponent<HolmingProjectile>();
+		HolmingProjectile hp = PoolManager.GetObject("Prefabs/Effects/VampireEffect").GetComponent<HolmingProjectile>();
 		hp.transform.SetParent(GameManager.instance.projectileContainer);
 		hp.transform.position = fromPos;
 		hp.StartFlying(owner.transform);
@@ -819,15 +818,14 @@ public class AttackBox : MonoBehaviour
 
 	public virtual void ShowHitEffect (BaseCharacter bc, Vector3 hitPos = default(Vector3), bool isCrit = false, float flyMult = 1, BasePet bp = null)
 	{
-		// This flag holds the outside-camera result despite its name; effects are skipped when it
-		// is true.
-		bool insideCam = GetOutsideCam(impactCamOffset);
+		// Effects are skipped when the box is outside the camera.
+		bool outsideCam = GetOutsideCam(impactCamOffset);
 
 		// A melee hit on a pet does not mark the box as having hit.
 		if (bp == null || !isMelee)
 			isHitAlready = true;
 
-		if (prefabHit != null && !insideCam)
+		if (prefabHit != null && !outsideCam)
 		{
 			goHit = PoolManager.GetObject(owner.isOnTrans && prefabHitT != null ? prefabHitT : prefabHit);
 			goHit.transform.parent = GameManager.instance.projectileContainer;
