@@ -11,7 +11,7 @@ using EvneLin;
 using UnityEngine.EventSystems;
 using System.Linq;
 
-#if !UNITY_ANDROID && !UNITY_IOS && !UNITY_WEBGL
+#if !UNITY_ANDROID_BUILD && !UNITY_IOS_BUILD && !UNITY_WEBGL_BUILD
 using System.Security.Cryptography;
 using System.Text;
 #endif
@@ -995,7 +995,7 @@ public class ConfigManager : MonoBehaviour
                     upgradingList[i].stats.RemoveAt(j);
                     SaveUpgrading();
                     ApplyUpgrade(upgradingList[i].heroId, statId, 1);
-                    for (int sk = 1; sk <= 5; sk++)
+                    for (int sk = 1; sk <= maxHeroLevel; sk++)
                     {
                         CheckUnlockSkill(upgradingList[i].heroId, sk);
                     }
