@@ -188,9 +188,9 @@ public class FormVersus2 : FormBase2 {
 	void AnswerBuyDiamond(bool ans) {
 		if (ans) {
 			PopUpStore.instance.Open();
-			// Category 10 is chosen after Open, so it depends on the store reading
+			// The diamond category is chosen after Open, so it depends on the store reading
 			// selectedCategoryIndex after opening.
-			PopUpStore.instance.selectedCategoryIndex = 10;
+			PopUpStore.instance.selectedCategoryIndex = (int)StoreCategory.diamond;
 		}
 	}
 
